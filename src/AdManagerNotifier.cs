@@ -1,0 +1,10 @@
+using UnityEngine;
+
+public class AdManagerNotifier : MonoBehaviour
+
+{
+	public void ShowHeyZap()
+	{
+		AdManager.instance.ShowHeyzap();
+	}
+}

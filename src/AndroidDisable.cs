@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class AndroidDisable : MonoBehaviour
+{
+    void Awake()
+    {
+        gameObject.SetActive(false);
+    }
+}

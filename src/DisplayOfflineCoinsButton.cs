@@ -1,0 +1,12 @@
+using UnityEngine;
+
+public class DisplayOfflineCoinsButton : MonoBehaviour {
+	public DisplayOfflineCoinsButton () {
+	
+	}
+	
+	public void DisplayOfflineCoins()
+	{
+		GameManager.Instance.UpdateOfflineCoins();
+	}
+}

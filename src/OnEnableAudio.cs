@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public class OnEnableAudio : MonoBehaviour {
+    void OnEnable() {
+        AudioController.Play("Spooky_Tank");
+    }
+}

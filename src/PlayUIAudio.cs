@@ -1,0 +1,5 @@
+public class PlayUIAudio : UnityEngine.MonoBehaviour {
+    public void PlayClip(string audioToPlay) {
+        AudioController.Play(audioToPlay);
+    }
+}

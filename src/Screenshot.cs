@@ -1,0 +1,66 @@
+/*
+ * Saves a PNG of the game view, named from the local time to the second, when the press key goes
+ * down while any hold key is held.
+ */
+using System;
+using System.IO;
+using UnityEngine;
+
+public class Screenshot : MonoBehaviour
+{
+	[SerializeField]
+	private KeyCode[] keyToHold = new KeyCode[2]
+	{
+		KeyCode.LeftShift,
+		KeyCode.RightShift
+	};
+
+	[SerializeField]
+	private KeyCode keyToPress = KeyCode.S;
+
+	[Range(1f, 16f)]
+	[SerializeField]
+	private int sizeMultiplier = 1;
+
+	private void OnEnable()
+	{
+		base.enabled = false;
+	}
+
+	private void Update()
+	{
+		if (!Input.GetKeyDown(keyToPress))
+		{
+			return;
+		}
+		// With an empty hold list, the press key alone triggers a capture.
+		if (keyToHold.Length == 0)
+		{
+			CaptureScreenshot();
+			return;
+		}
+		for (int i = 0; i < keyToHold.Length; i++)
+		{
+			if (Input.GetKey(keyToHold[i]))
+			{
+				CaptureScreenshot();
+			}
+		}
+	}
+
+	public void CaptureScreenshot()
+	{
+		string text = "Screenshot_";
+		DateTime now = DateTime.Now;
+		text += now.ToString("yyyyMMdd_HHmmss");
+		text += ".png";
+		if (!Application.isEditor)
+		{
+			text = Path.Combine(Application.persistentDataPath, text);
+		}
+		Debug.Log("Screenshot saving to: " + text);
+		// The multiplier scales the resolution, so a 1920×1080 view with a multiplier of 2 is
+		// written at 3840×2160.
+		ScreenCapture.CaptureScreenshot(text, sizeMultiplier);
+	}
+}
