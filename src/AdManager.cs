@@ -185,7 +185,7 @@ public class AdManager : MonoBehaviour
 					GameManager.lastWatchAdEndTime = Time.time;
 				}
 			};
-			bool flag2 = PlayerPrefs.GetInt("HasFPP") != 1;
+			bool flag2 = !SaveData.IsFPPPurchased();
 			if (flag2)
 			{
 				HZInterstitialAd.SetDisplayListener(adDisplayListener);

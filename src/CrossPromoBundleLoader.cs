@@ -312,7 +312,7 @@ public class CrossPromoBundleLoader : MonoBehaviour
         if (isBusyUpdatingAssetBundle || CrossPromoPopUp.instance != null)
         {
             // Polls every 0.3 s; an existing popup whose type is none does not block.
-            while (isBusyUpdatingAssetBundle || (CrossPromoPopUp.instance != null && CrossPromoPopUp.instance.currentPopupType != CrossPromoPopUp.PopupType.none))
+            while (isBusyUpdatingAssetBundle || (CrossPromoPopUp.instance != null && CrossPromoPopUp.instance.currentPopupType != CrossPromoPopUp.PopupTypes.None))
             {
                 logging.Log("[CROSSPROMO] ...waiting for popup / other download to complete... isBusyUpdatingAssetBundle = '" + isBusyUpdatingAssetBundle + "', CrossPromoPopup.instance = '" + (CrossPromoPopUp.instance != null) + "'");
                 yield return delay;

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using Facebook.Unity;
 using Keiwando.BigInteger;
 using MoreMountains.NiceVibrations;
-using Purchasing;
 using UnityEngine;
 using UnityEngine.Analytics;
 
@@ -702,6 +701,7 @@ public class GameManager : MonoBehaviour {
 
         charactersUnlockedThisRun.Clear();
         CoinsEarnedThisRound = 0;        
+        awaitingAdPlay = false;
 
         previousMilestoneValue = SaveData.GetCurrentMilestone();
 

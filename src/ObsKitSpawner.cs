@@ -244,8 +244,8 @@ public class ObsKitSpawner : BaseKitSpawner
         int index = 0;
         if (!kitData.ContainsKey(_type))
         {
-            index = Random.Range(0, kitData[ObsKitDifficulty.VeryEasy].kits.Length);
-            return kitData[ObsKitDifficulty.VeryEasy].kits[index];
+            index = Random.Range(0, kitData[ObsKitDifficulty.Null].kits.Length);
+            return kitData[ObsKitDifficulty.Null].kits[index];
         }
 
         ObsKitDifficulty localDifficulty = _type;

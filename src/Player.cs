@@ -157,7 +157,7 @@ public class Player : MonoBehaviour
         float minScale = DesignManager.Instance.minTorchScale;
         float maxScale = DesignManager.Instance.maxTorchScale * upgradeSystem.BatteryLengthMultiplier;
 
-        if (PowerupManager.Instance.currentActivePowerup != PowerupType.None)
+        if (PowerupManager.Instance.currentActivePowerup != PowerUpType.None)
         {
             maxScale *= DesignManager.Instance.maxTorchScalePowerup;
         }
@@ -191,8 +191,8 @@ public class Player : MonoBehaviour
         {
             Vector3 pos = playerNode.localPosition;
 
-            pos.z = DataManager.MilestoneAvailable(SaveData.GetCurrentMilestoneValue() - 1) ?
-                DataManager.GetMilestoneData(SaveData.GetCurrentMilestoneValue() - 1).milestoneTarget :
+            pos.z = DataManager.MilestoneAvailable(SaveData.GetCurrentMilestone() - 1) ?
+                DataManager.GetMilestoneData(SaveData.GetCurrentMilestone() - 1).milestoneTarget :
                 SaveData.GetCurrentMilestoneValue() - 200;
 
             playerNode.localPosition = pos;
@@ -365,7 +365,7 @@ public class Player : MonoBehaviour
             float amount = 0.0f;
             float torchTime = DesignManager.Instance.torchOnTime * upgradeSystem.BatteryLifeMultiplier;
             
-            if (PowerupManager.Instance.currentActivePowerup != PowerupType.None)
+            if (PowerupManager.Instance.currentActivePowerup != PowerUpType.None)
             {
                 torchTimer = torchTime;
 
@@ -418,7 +418,7 @@ public class Player : MonoBehaviour
             }
         }
 
-        if (PowerupManager.Instance.currentActivePowerup != PowerupType.None)
+        if (PowerupManager.Instance.currentActivePowerup != PowerUpType.None)
         {
             artParent.characterHighlight.SetActive(true);
         }

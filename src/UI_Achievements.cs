@@ -53,7 +53,7 @@ public class UI_Achievements : MonoBehaviour
             {
                 completeAchievements.Add(achievements[index]);
             }
-            else if (achievements[index].AchievementState == AchievementState.InProgress)
+            else if (achievements[index].AchievementState == AchievementState.NotAchieved)
             {
                 progressAchievements.Add(achievements[index]);
             }

@@ -48,7 +48,7 @@ public class UI_Jackpot : MonoBehaviour
         };
 
         AnalyticsManager.PayloadCustomEvent("rewarded_ad", jackPotAdWatched);
-        AdManager.ShowVideoAd(success: AdSuccessful, failure: AdFailed, skipped: AdFailed);
+        AdManager.ShowVideoAd(successCallback: AdSuccessful, failedToShowAdCallback: AdFailed, userCancelledAdCallBack: AdFailed);
     }
 
     void AdSuccessful()

@@ -112,7 +112,7 @@ public class UI_OfflineCoins : MonoBehaviour
         };
 
         AnalyticsManager.PayloadCustomEvent("rewarded_ad", doublCoinsAdWatched);
-        AdManager.ShowVideoAd(success: () => { CollectCoins(1); }, failure: () => { Debug.Log("Ad Failed"); }, skipped: () => { CollectCoins(0); });
+        AdManager.ShowVideoAd(successCallback: () => { CollectCoins(1); }, failedToShowAdCallback: () => { Debug.Log("Ad Failed"); }, userCancelledAdCallBack: () => { CollectCoins(0); });
     }
 
     public void PlayCollectPFX()

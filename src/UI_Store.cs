@@ -284,7 +284,7 @@ public class UI_Store : MonoBehaviour {
 
         if (isCharStore)
         {
-            if (SaveData.IsCharacterUnlocked(item_id) == false && currentCharacter.purchaseType != PurchaseType.Subscription && currentCharacter.purchaseType != PurchaseType.IAP)
+            if (SaveData.IsCharacterUnlocked(item_id) == CharacterLockState.Locked && currentCharacter.purchaseType != PurchaseType.Subscription && currentCharacter.purchaseType != PurchaseType.IAP)
             {
                 // Sets text depending on type of unlock
                 string unlockText = LocManager.instance.Get(LocIDs.Unlock_Distance);
@@ -294,7 +294,7 @@ public class UI_Store : MonoBehaviour {
         }
         else
         {
-            if (SaveData.IsTorchUnlocked(item_id) == false && currentTorch.purchaseType != PurchaseType.Subscription && currentTorch.purchaseType != PurchaseType.IAP)
+            if (SaveData.IsTorchUnlocked(item_id) == CharacterLockState.Locked && currentTorch.purchaseType != PurchaseType.Subscription && currentTorch.purchaseType != PurchaseType.IAP)
             {
                 // Sets text depending on type of unlock
                 string unlockText = LocManager.instance.Get(LocIDs.Unlock_Distance);

@@ -1,0 +1,146 @@
+// Stand-in for the Heyzap ads SDK (mediation of ad networks). No network is asked: Fetch makes
+// an ad available at once (unless the host sets HeyzapAds.FillAvailable = false, the "no fill"
+// case), and Show plays it to the end at once, telling the display listener what the SDK tells
+// it for an ad watched through:
+//   interstitial: "show", then "hide";
+//   incentivized: "show", then "incentivized_result_complete", then "hide".
+// A shown ad is used up: it is not available until it is fetched again. Every ad shown is
+// recorded in HeyzapAds.Shown and logged.
+using System.Collections.Generic;
+using UnityEngine;
+
+namespace Heyzap
+{
+    public static class HeyzapAds
+    {
+        public delegate void NetworkCallbackListener(string network, string callback);
+
+        public const int FLAG_NO_OPTIONS = 0;
+        public const int FLAG_DISABLE_AUTOMATIC_FETCHING = 1;
+        public const int FLAG_INSTALL_TRACKING_ONLY = 2;
+        public const int FLAG_AMAZON = 4;
+        public const int FLAG_DISABLE_MEDIATION = 8;
+
+        /// <summary>The name the stand-in's ads report as their network.</summary>
+        public const string StandInNetwork = "heyzap";
+
+        static NetworkCallbackListener networkListener;
+
+        /// <summary>False: every fetch fails as with no ad to fill it ("fetch_failed").</summary>
+        public static bool FillAvailable = true;
+        /// <summary>Start was called.</summary>
+        public static bool IsStarted { get; private set; }
+        public static string PublisherId { get; private set; }
+        public static int StartOptions { get; private set; }
+        /// <summary>Every ad shown, in order: "interstitial:tag" or "incentivized:tag".</summary>
+        public static readonly List<string> Shown = new List<string>();
+        /// <summary>How often the mediation test suite was opened.</summary>
+        public static int TestSuiteShownCount { get; private set; }
+
+        public static void Start(string publisherId, int options)
+        {
+            IsStarted = true;
+            PublisherId = publisherId;
+            StartOptions = options;
+            Debug.Log("Heyzap: started (publisher " + publisherId + ", options " + options + ")");
+            ReportNetwork("initialized");
+        }
+
+        public static void SetNetworkCallbackListener(NetworkCallbackListener listener) { networkListener = listener; }
+
+        /// <summary>Once started, the stand-in answers for every network the game asks about.</summary>
+        public static bool IsNetworkInitialized(string network) { return IsStarted; }
+
+        public static void ShowMediationTestSuite()
+        {
+            TestSuiteShownCount++;
+            Debug.Log("Heyzap: mediation test suite shown");
+        }
+
+        public static void ShowDebugLogs() { }
+        public static void HideDebugLogs() { }
+
+        internal static void ReportNetwork(string callback)
+        {
+            if (networkListener != null) networkListener(StandInNetwork, callback);
+        }
+
+        // The ads of one kind, by tag; shared by the interstitial and incentivized stand-ins.
+        internal sealed class AdKind
+        {
+            readonly string kind;
+            readonly HashSet<string> available = new HashSet<string>();
+            public AdKind(string kind) { this.kind = kind; }
+
+            public bool IsAvailable(string tag) { return available.Contains(Tag(tag)); }
+
+            public void Fetch(string tag, System.Action<string, string> notify)
+            {
+                tag = Tag(tag);
+                if (!FillAvailable)
+                {
+                    Debug.Log("Heyzap: no " + kind + " ad to fetch (" + tag + ")");
+                    notify("fetch_failed", tag);
+                    return;
+                }
+                if (available.Add(tag)) notify("available", tag);
+            }
+
+            // False when there was no ad to show.
+            public bool Show(string tag, System.Action<string, string> notify, params string[] states)
+            {
+                tag = Tag(tag);
+                if (!available.Remove(tag))
+                {
+                    Debug.Log("Heyzap: no " + kind + " ad available to show (" + tag + ")");
+                    notify("failed", tag);
+                    return false;
+                }
+                Shown.Add(kind + ":" + tag);
+                Debug.Log("Heyzap: showing " + kind + " ad (" + tag + ")");
+                foreach (var state in states)
+                {
+                    notify(state, tag);
+                    ReportNetwork(state);
+                }
+                return true;
+            }
+
+            static string Tag(string tag) { return string.IsNullOrEmpty(tag) ? "default" : tag; }
+        }
+    }
+
+    public static class HZInterstitialAd
+    {
+        public delegate void AdDisplayListener(string state, string tag);
+
+        static AdDisplayListener listener;
+        static readonly HeyzapAds.AdKind ads = new HeyzapAds.AdKind("interstitial");
+
+        public static void SetDisplayListener(AdDisplayListener displayListener) { listener = displayListener; }
+        public static bool IsAvailable() { return ads.IsAvailable(null); }
+        public static bool IsAvailable(string tag) { return ads.IsAvailable(tag); }
+        public static void Fetch() { ads.Fetch(null, Notify); }
+        public static void Fetch(string tag) { ads.Fetch(tag, Notify); }
+        public static void Show() { ads.Show(null, Notify, "show", "hide"); }
+
+        static void Notify(string state, string tag) { if (listener != null) listener(state, tag); }
+    }
+
+    public static class HZIncentivizedAd
+    {
+        public delegate void AdDisplayListener(string state, string tag);
+
+        static AdDisplayListener listener;
+        static readonly HeyzapAds.AdKind ads = new HeyzapAds.AdKind("incentivized");
+
+        public static void SetDisplayListener(AdDisplayListener displayListener) { listener = displayListener; }
+        public static bool IsAvailable() { return ads.IsAvailable(null); }
+        public static bool IsAvailable(string tag) { return ads.IsAvailable(tag); }
+        public static void Fetch() { ads.Fetch(null, Notify); }
+        public static void Fetch(string tag) { ads.Fetch(tag, Notify); }
+        public static void Show() { ads.Show(null, Notify, "show", "incentivized_result_complete", "hide"); }
+
+        static void Notify(string state, string tag) { if (listener != null) listener(state, tag); }
+    }
+}
