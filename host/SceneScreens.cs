@@ -174,7 +174,8 @@ namespace Host
 
         static void BuildSettings(GameObject panel, PanelManager panelManager)
         {
-            var settings = panel.Add<UI_Settings>();
+            // The settings controller stays active: its reset coroutine goes on after it turns every screen off.
+            var settings = Ui("SettingsController", panel.transform.parent).Add<UI_Settings>();
             Label(panel.transform, "Title", Row.Settings);
             Set(settings, "muteButtonText", Label(Button(panel.transform, "Sound", settings, "ToggleMute").transform, "Label"));
             Set(settings, "hapticButtonText", Label(Button(panel.transform, "Haptics", settings, "ToggleHaptics").transform, "Label"));

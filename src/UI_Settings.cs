@@ -85,7 +85,7 @@ public class UI_Settings : MonoBehaviour {
 
     private void ResetAllPlayerData()
     {
-        var popUp = new PopupMessageBase.PopupInfo(LocIDs.Purchase_Successful, null, LocIDs.Settings_Resetting, LocIDs.Confirm_Ok, PopupWindowContainer.PopupIDs.Loading);
+        var popUp = new PopupMessageBase.PopupInfo(LocIDs.Settings_ResetData, null, LocIDs.Settings_Resetting, LocIDs.Confirm_Ok, PopupWindowContainer.PopupIDs.Loading);
         PopupWindowUI.instance.PopupOrQueue(popUp);
 
         StartCoroutine(ResetData());

@@ -31,12 +31,27 @@ namespace Tests
         /// <summary>Starts the game; with a prefs file, on that save (a later start of the same player).</summary>
         public Game(string prefsFile = null)
         {
-            PrefsFile = prefsFile ?? Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N"), "prefs.json");
+            PrefsFile = prefsFile ?? NewSave(null);
             context = new Context();
             var host = context.LoadFromAssemblyName(new AssemblyName("Host"));
             var type = host.GetType("Host.Session");
             session = Activator.CreateInstance(type, PrefsFile, 1);
             execute = type.GetMethod("Execute");
+        }
+
+        /// <summary>A new save file, holding the given PlayerPrefs (JSON members, e.g. "\"ftueComplete\": 1").</summary>
+        public static string NewSave(string members)
+        {
+            string file = Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N"), "prefs.json");
+            Directory.CreateDirectory(Path.GetDirectoryName(file));
+            if (members != null) File.WriteAllText(file, "{" + members + "}");
+            return file;
+        }
+
+        /// <summary>A player who has finished the tutorial, with the given PlayerPrefs besides.</summary>
+        public static Game Returning(string members = null)
+        {
+            return new Game(NewSave("\"ftueComplete\": 1, \"FirstPlayPopup\": 1" + (members == null ? "" : ", " + members)));
         }
 
         /// <summary>Runs command lines; returns what they printed.</summary>
@@ -46,14 +61,31 @@ namespace Tests
         }
 
         public string Screen() { return Run("screen"); }
+        /// <summary>The game asked to close (Application.Quit).</summary>
+        public bool Quit => (bool)session.GetType().GetProperty("Quit").GetValue(session);
         public string Prefs() { return Run("prefs"); }
 
-        /// <summary>A static member of a type of the running game, for what the screen cannot show.</summary>
-        public object Static(string typeName, string member)
+        /// <summary>
+        /// A value of the running game the screen does not show, by path from a type:
+        /// "GameManager.Instance.adCooldown", "AudioController.GetGlobalVolume()".
+        /// </summary>
+        public object Value(string path)
         {
-            var type = context.Assemblies.Select(a => a.GetType(typeName)).First(t => t != null);
-            var f = type.GetField(member, BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic);
-            return f != null ? f.GetValue(null) : type.GetProperty(member, BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic).GetValue(null);
+            var parts = path.Split('.');
+            var type = context.Assemblies.Select(a => a.GetType(parts[0])).First(t => t != null);
+            object value = null;
+            foreach (var part in parts.Skip(1))
+            {
+                var flags = (value == null ? BindingFlags.Static : BindingFlags.Instance) | BindingFlags.Public | BindingFlags.NonPublic;
+                if (part.EndsWith("()")) value = type.GetMethod(part.TrimEnd('(', ')'), flags, Type.EmptyTypes).Invoke(value, null);
+                else
+                {
+                    var f = type.GetField(part, flags);
+                    value = f != null ? f.GetValue(value) : type.GetProperty(part, flags).GetValue(value);
+                }
+                type = value?.GetType();
+            }
+            return value;
         }
 
         public void Dispose()
