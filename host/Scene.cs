@@ -35,14 +35,18 @@ namespace Host
                 ("deathPrefab", Marker<DeathMarker>("DeathMarker")),
                 ("currencyDivisions", Design.CurrencyDivisions));
             var ui = BuildUI();
-            foreach (var root in new[] { managers, player, world, gameManager.gameObject, ui }.Concat(Prefabs.ToList())) Deserialize(root);
+            var crossPromo = BuildCrossPromo();
+            foreach (var root in new[] { managers, player, world, gameManager.gameObject, ui, crossPromo }.Concat(Prefabs.ToList())) Deserialize(root);
             Engine.EndLoad();
         }
 
-        /// <summary>The scene's component of the class named, the active one first.</summary>
+        /// <summary>The scene's component of the class named ("Object/Class": on that object), the active one first.</summary>
         public static Component Find(string className)
         {
-            var all = Engine.Objects().SelectMany(g => g.GetComponents<Component>()).Where(c => c.GetType().Name == className).ToList();
+            string objectName = className.Contains('/') ? className.Substring(0, className.IndexOf('/')) : null;
+            className = className.Substring(className.IndexOf('/') + 1);
+            var all = Engine.Objects().SelectMany(g => g.GetComponents<Component>())
+                .Where(c => c.GetType().Name == className && (objectName == null || c.gameObject.name == objectName)).ToList();
             return all.FirstOrDefault(c => c.gameObject.activeInHierarchy) ?? all.FirstOrDefault();
         }
 
@@ -109,7 +113,7 @@ namespace Host
             // The beam: a trigger box tagged FlashLight reaching ahead of the player; its length is scaled by the torch.
             var beam = Go("Beam", rotationNode.transform).At(0f, 0f, 0.5f);
             beam.tag = "FlashLight";
-            beam.transform.localScale = new Vector3(1f, 1f, 10f);
+            beam.transform.localScale = new Vector3(1f, 1f, 20f);
             beam.Add<BoxCollider>(("m_IsTrigger", true), ("m_Center", new Vector3(0f, 1f, 0.5f)), ("m_Size", new Vector3(2.5f, 2f, 1f)));
             var beamRenderer = beam.Add<MeshRenderer>();
             var highlight = Go("Highlight", root.transform);

@@ -94,13 +94,16 @@ namespace Host
         }
 
         // What a button wired in the scene does: the public handler on the scene's component
-        // of that class, called inside a frame as the event system would.
+        // of that class (or, as Name/Class.Method, on the one of the active object so named),
+        // called inside a frame as the event system would.
         string Tap(string target, string[] args)
         {
             int dot = target.LastIndexOf('.');
             if (dot < 0) throw new ArgumentException("tap Class.Method [args]");
             string className = target.Substring(0, dot), methodName = target.Substring(dot + 1);
-            var component = Scene.Find(className);
+            int slash = className.IndexOf('/');
+            var component = slash < 0 ? Scene.Find(className) : Engine.Objects().Where(g => g.activeInHierarchy && g.name == className.Substring(0, slash))
+                .SelectMany(g => g.GetComponents<Component>()).FirstOrDefault(c => c.GetType().Name == className.Substring(slash + 1));
             if (component == null) throw new ArgumentException("no " + className + " in the scene");
             var method = component.GetType().GetMethods(BindingFlags.Instance | BindingFlags.Static | BindingFlags.Public)
                 .FirstOrDefault(m => m.Name == methodName && m.GetParameters().Length == args.Length);

@@ -194,7 +194,7 @@ public class UI_Upgrades : MonoBehaviour
                 break;
             case AttributeType.BatteryLife:
                 max = Player.Instance.batteryLifeUpgradeIncrement.maxUpgradeAmount;
-                current = player.BatteryLengthMultiplier;
+                current = player.BatteryLifeMultiplier;
                 break;
             case AttributeType.CriticalHit:
                 max = Player.Instance.criticalUpgradeIncrement.maxUpgradeAmount;

@@ -74,18 +74,38 @@ namespace Tests
             var parts = path.Split('.');
             var type = context.Assemblies.Select(a => a.GetType(parts[0])).First(t => t != null);
             object value = null;
-            foreach (var part in parts.Skip(1))
+            foreach (var whole in parts.Skip(1))
             {
-                var flags = (value == null ? BindingFlags.Static : BindingFlags.Instance) | BindingFlags.Public | BindingFlags.NonPublic;
+                string part = whole.Split('[')[0];
+                var flags = (value == null ? BindingFlags.Static : BindingFlags.Instance) | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.FlattenHierarchy;
                 if (part.EndsWith("()")) value = type.GetMethod(part.TrimEnd('(', ')'), flags, Type.EmptyTypes).Invoke(value, null);
                 else
                 {
-                    var f = type.GetField(part, flags);
+                    var f = Field(type, part, flags);
                     value = f != null ? f.GetValue(value) : type.GetProperty(part, flags).GetValue(value);
                 }
+                if (whole.Contains("[")) value = ((System.Collections.IList)value)[int.Parse(whole.Split('[')[1].TrimEnd(']'))];
                 type = value?.GetType();
             }
             return value;
+        }
+
+        static FieldInfo Field(Type type, string name, BindingFlags flags)
+        {
+            for (var t = type; t != null; t = t.BaseType)
+            {
+                var f = t.GetField(name, flags | BindingFlags.DeclaredOnly);
+                if (f != null) return f;
+            }
+            return null;
+        }
+
+        /// <summary>Runs the game half a second at a time until the screen shows what is asked, at most the seconds given.</summary>
+        public string WaitFor(Func<string, bool> shown, float seconds)
+        {
+            string screen = Screen();
+            for (float t = 0; t < seconds && !shown(screen); t += 0.5f) { Run("wait 0.5"); screen = Screen(); }
+            return screen;
         }
 
         public void Dispose()

@@ -4,8 +4,10 @@
 // it for an ad watched through:
 //   interstitial: "show", then "hide";
 //   incentivized: "show", then "incentivized_result_complete", then "hide".
-// A shown ad is used up: it is not available until it is fetched again. Every ad shown is
-// recorded in HeyzapAds.Shown and logged.
+// A shown ad is used up: it is not available until it is fetched again. As in the SDK, unless
+// Start was given FLAG_DISABLE_AUTOMATIC_FETCHING, the SDK itself fetches the next interstitial
+// (here: at the start of the next frame); incentivized ads are only fetched when the game asks.
+// Every ad shown is recorded in HeyzapAds.Shown and logged.
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -69,8 +71,17 @@ namespace Heyzap
         internal sealed class AdKind
         {
             readonly string kind;
+            readonly bool automaticFetching;
             readonly HashSet<string> available = new HashSet<string>();
-            public AdKind(string kind) { this.kind = kind; }
+            readonly List<string> autoFetches = new List<string>();
+            System.Action<string, string> autoNotify;
+            bool hooked;
+
+            public AdKind(string kind, bool automaticFetching)
+            {
+                this.kind = kind;
+                this.automaticFetching = automaticFetching;
+            }
 
             public bool IsAvailable(string tag) { return available.Contains(Tag(tag)); }
 
@@ -103,7 +114,28 @@ namespace Heyzap
                     notify(state, tag);
                     ReportNetwork(state);
                 }
+                if (automaticFetching && IsStarted && (StartOptions & FLAG_DISABLE_AUTOMATIC_FETCHING) == 0)
+                    ScheduleAutoFetch(tag, notify);
                 return true;
+            }
+
+            // The SDK's own fetch of the next ad, on the game's thread at the next frame.
+            void ScheduleAutoFetch(string tag, System.Action<string, string> notify)
+            {
+                autoNotify = notify;
+                if (!autoFetches.Contains(tag)) autoFetches.Add(tag);
+                if (hooked) return;
+                hooked = true;
+                Engine.BeforeUpdate += RunAutoFetches;
+            }
+
+            void RunAutoFetches()
+            {
+                if (autoFetches.Count == 0) return;
+                var tags = autoFetches.ToArray();
+                autoFetches.Clear();
+                foreach (var tag in tags)
+                    if (!IsAvailable(tag)) Fetch(tag, autoNotify);
             }
 
             static string Tag(string tag) { return string.IsNullOrEmpty(tag) ? "default" : tag; }
@@ -115,7 +147,7 @@ namespace Heyzap
         public delegate void AdDisplayListener(string state, string tag);
 
         static AdDisplayListener listener;
-        static readonly HeyzapAds.AdKind ads = new HeyzapAds.AdKind("interstitial");
+        static readonly HeyzapAds.AdKind ads = new HeyzapAds.AdKind("interstitial", true);
 
         public static void SetDisplayListener(AdDisplayListener displayListener) { listener = displayListener; }
         public static bool IsAvailable() { return ads.IsAvailable(null); }
@@ -132,7 +164,7 @@ namespace Heyzap
         public delegate void AdDisplayListener(string state, string tag);
 
         static AdDisplayListener listener;
-        static readonly HeyzapAds.AdKind ads = new HeyzapAds.AdKind("incentivized");
+        static readonly HeyzapAds.AdKind ads = new HeyzapAds.AdKind("incentivized", false);
 
         public static void SetDisplayListener(AdDisplayListener displayListener) { listener = displayListener; }
         public static bool IsAvailable() { return ads.IsAvailable(null); }
