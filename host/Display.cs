@@ -13,12 +13,15 @@ namespace Host
     {
         // A button's label, printed with the button.
         static Text shownLabel;
+        // How many of the links the game opened (a store or browser over the game) were shown.
+        static int urlsShown;
 
         public static string Print()
         {
             var sb = new StringBuilder();
             sb.AppendLine("== " + GameManager.currentGameState + "  t=" + Time.time.ToString("F1", CultureInfo.InvariantCulture) + "s");
             if (GameManager.IsCurrentGameState(GameState.InGame, GameState.MiniBoss, GameState.Paused, GameState.GameOver)) World(sb);
+            for (; urlsShown < Engine.OpenedUrls.Count; urlsShown++) sb.AppendLine("opened " + Engine.OpenedUrls[urlsShown]);
             var panels = PanelManager.Instance.panels;
             for (int i = 0; i < panels.Length; i++)
             {
@@ -50,10 +53,10 @@ namespace Host
                 var label = go.GetComponentsInChildren<Text>().FirstOrDefault(t => t.text.Length > 0);
                 sb.Append("  button " + go.name + (label == null ? "" : " \"" + label.text + "\""));
                 foreach (var call in button.onClick.m_PersistentCalls)
-                    sb.Append(" (tap " + (call.m_Target is Component c && Scene.Find(c.GetType().Name) != c ? c.gameObject.name + "/" : "")
+                    sb.Append(" (tap " + (call.m_Target is Component c && Scene.Find(c.GetType().Name, call.m_MethodName) != c ? c.gameObject.name + "/" : "")
                         + call.m_Target.GetType().Name + "." + call.m_MethodName + (call.m_Argument == null ? "" : " " + call.m_Argument) + ")");
                 if (promo && button.onClick.m_PersistentCalls.Count == 0)
-                    sb.Append((go.GetComponent<Image>().sprite ? " [" + go.GetComponent<Image>().sprite.name + "]" : "") + " (tap " + go.name + "/Button.Press)");
+                    sb.Append(" (tap " + go.name + "/Button.Press)");
                 sb.AppendLine(button.interactable ? "" : " [disabled]");
                 shownLabel = label;
             }
@@ -83,11 +86,9 @@ namespace Host
                     + ", battery " + Mathf.RoundToInt(100f * player.torchTimer / (DesignManager.Instance.torchOnTime * player.upgradeSystem.BatteryLifeMultiplier)) + "%");
                 if (PowerupManager.Instance.currentActivePowerup != PowerUpType.None) sb.Append(", powerup " + PowerupManager.Instance.currentActivePowerup);
             }
-            if (GameManager.IsCurrentGameState(GameState.MiniBoss))
-            {
-                var boss = UnityEngine.Object.FindObjectOfType<Miniboss>();
-                sb.Append(", miniboss " + (boss ? Num(boss.transform.position.z - node.z) + "m ahead" : "gone") + ", waves passed " + MinibossManager.wavesPassed);
-            }
+            var boss = UnityEngine.Object.FindObjectOfType<Miniboss>();
+            if (boss) sb.Append(", miniboss " + Num(boss.transform.position.z - node.z) + "m ahead");
+            if (GameManager.IsCurrentGameState(GameState.MiniBoss)) sb.Append(", waves passed " + MinibossManager.wavesPassed);
             var marker = GameManager.Instance.currentDeathMarker;
             if (marker) sb.Append(", marker \"" + marker.GetComponent<TMPro.TextMeshPro>().text + "\" " + Num(marker.transform.position.z - node.z) + "m ahead");
             sb.AppendLine();

@@ -20,7 +20,7 @@ namespace Host
             public const float KitLength = 40f;
             public const float ObsKitLength = 30f;
             public static readonly EnvironmentType[] Environments = { EnvironmentType.Bramble, EnvironmentType.Forest, EnvironmentType.Swamp, EnvironmentType.Farmland, EnvironmentType.Mountains };
-            public static readonly string[] CurrencyDivisions = { "K", "M", "B", "T", "q", "Q", "s", "S", "O", "N", "d" };
+            public static readonly string[] CurrencyDivisions = { "K", "M", "B", "T" };
         }
 
         public static void Load()
@@ -40,14 +40,13 @@ namespace Host
             Engine.EndLoad();
         }
 
-        /// <summary>The scene's component of the class named ("Object/Class": on that object), the active one first.</summary>
-        public static Component Find(string className)
+        /// <summary>The scene's component of the class named: the one an active button calls the method on, else the active one, else any.</summary>
+        public static Component Find(string className, string method = null)
         {
-            string objectName = className.Contains('/') ? className.Substring(0, className.IndexOf('/')) : null;
-            className = className.Substring(className.IndexOf('/') + 1);
-            var all = Engine.Objects().SelectMany(g => g.GetComponents<Component>())
-                .Where(c => c.GetType().Name == className && (objectName == null || c.gameObject.name == objectName)).ToList();
-            return all.FirstOrDefault(c => c.gameObject.activeInHierarchy) ?? all.FirstOrDefault();
+            var all = Engine.Objects().SelectMany(g => g.GetComponents<Component>()).Where(c => c.GetType().Name == className).ToList();
+            var pressed = Engine.Objects().Where(g => g.activeInHierarchy).Select(g => g.GetComponent<UnityEngine.UI.Button>()).Where(b => b != null && b.interactable)
+                .SelectMany(b => b.onClick.m_PersistentCalls).Where(c => c.m_MethodName == method).Select(c => c.m_Target as Component);
+            return all.FirstOrDefault(c => pressed.Contains(c)) ?? all.FirstOrDefault(c => c.gameObject.activeInHierarchy) ?? all.FirstOrDefault();
         }
 
         // ---------------- Assets (Resources) ----------------

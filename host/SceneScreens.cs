@@ -53,13 +53,17 @@ namespace Host
             var stick = Ui("Joystick", stickArea.transform);
             stick.Add<JoyStick>(("foregroundJoystick", Ui("Knob", stick.transform).transform), ("maxScreenPos", 0.15f), ("maxRangeFromCentre", 1f));
 
-            var distance = distancePanel.Add<UI_Distance>(("distanceHierachies", Enum.GetValues(typeof(MinigameType)).Cast<MinigameType>()
-                .Select(t => Data<DistanceHieracy>(("currentType", t), ("hierachy", Ui(t + "Progress", distancePanel.transform)))).ToArray()),
-                ("bossMarkers", new[] { Ui("BossMarker", distancePanel.transform), Ui("BossMarkerNext", distancePanel.transform) }));
+            // Each kind of run shows its own progress: the checkpoints, the boss battle's waves, the horde's metres.
+            var shown = Enum.GetValues(typeof(MinigameType)).Cast<MinigameType>().ToDictionary(t => t, t => Ui(t + "Progress", distancePanel.transform).transform);
+            var distance = distancePanel.Add<UI_Distance>(("distanceHierachies", shown.Select(h => Data<DistanceHieracy>(("currentType", h.Key), ("hierachy", h.Value.gameObject))).ToArray()),
+                ("bossMarkers", new[] { Ui("BossMarker", distancePanel.transform), Ui("BossMarkerNext", distancePanel.transform) }),
+                ("currentScoreText", Label(shown[MinigameType.Normal], "currentScoreText")), ("previousCheckpointText", Label(shown[MinigameType.Normal], "previousCheckpointText")),
+                ("nextCheckpointText", Label(shown[MinigameType.Normal], "nextCheckpointText")), ("wavesClearedText", Label(shown[MinigameType.BossBattle], "wavesClearedText")),
+                ("distanceTravelledText", Label(shown[MinigameType.Horde], "distanceTravelledText")));
             var pause = Button(distancePanel.transform, "Pause", distance, "PauseGame", Row.Paused);
             ((RectTransform)pause.transform).anchorMin = ((RectTransform)pause.transform).anchorMax = new Vector2(0.9f, 0.95f);
             Set(distance, "pauseButton", pause.gameObject);
-            Set(distance, "currentScoreSlider", Ui("Progress", distancePanel.transform).Add<Slider>());
+            Set(distance, "currentScoreSlider", Ui("Progress", shown[MinigameType.Normal]).Add<Slider>());
         }
 
         // A score popup: its clip ends with the event that gives it back to the HUD's pool.
@@ -154,13 +158,15 @@ namespace Host
             var item = Prefab("AchievementItem", true);
             var itemAnimator = item.Add<Animator>();
             itemAnimator.runtimeAnimatorController = new RuntimeAnimatorController { defaultState = "Idle" }.On("ClaimReward", "Claim", (0.5f, "MoveAchievementToComplete"));
+            var progress = Ui("InProgress", item.transform);
             var achievementItem = item.Add<AchievementItem>(("animator", itemAnimator), ("descriptionText", Label(item.transform, "Description")), ("rewardText", Label(item.transform, "Reward")),
-                ("progressBar", Ui("Progress", item.transform).Add<Image>(("m_Type", Image.Type.Filled), ("m_RaycastTarget", false))));
+                ("progressBar", Ui("Progress", progress.transform).Add<Image>(("m_Type", Image.Type.Filled), ("m_RaycastTarget", false))), ("progress", progress));
             var ready = Ui("ReadyToClaim", item.transform);
             Set(achievementItem, "readyToClaim", ready);
             Button(ready.transform, "Claim", achievementItem, "ClaimReward", Row.Claim);
-            Set(achievementItem, "progress", Ui("InProgress", item.transform));
-            Set(achievementItem, "completeContainer", Ui("Completed", item.transform));
+            var completed = Ui("Completed", item.transform);
+            Label(completed.transform, "Label", Row.Completed);
+            Set(achievementItem, "completeContainer", completed);
             panel.Add<UI_Achievements>(("achievementPrefab", item), ("claimPFX", Pfx("ClaimPFX")),
                 ("readyToClaimParent", Ui("Ready", panel.transform).transform), ("completedParent", Ui("Completed", panel.transform).transform), ("progressParent", Ui("InProgress", panel.transform).transform));
             Label(panel.transform, "Title", Row.Achievements);

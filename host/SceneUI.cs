@@ -58,7 +58,9 @@ namespace Host
             // Main menu, with the upgrades menu that slides up on it and the events section.
             var menuPanel = Panel(PanelID.MainMenu);
             var menu = menuPanel.Add<UI_MainMenu>(("coinText", Label(menuPanel.transform, "Coins")), ("highscoreText", Label(menuPanel.transform, "Best")),
-                ("offlineCoinsText", Label(menuPanel.transform, "CoinsPerMinute")));
+                ("offlineCoinsText", Label(Button(menuPanel.transform, "OfflineCoins", null, null).transform, "CoinsPerMinute")));
+            var offlineButton = menuPanel.transform.Find("OfflineCoins").gameObject;
+            offlineButton.GetComponent<Button>().Wire(offlineButton.Add<DisplayOfflineCoinsButton>(), "DisplayOfflineCoins");
             Set(menu, "startButton", Button(menuPanel.transform, "Play", menu, "StartGame", Row.Play));
             Button(menuPanel.transform, "Store", menu, "OpenStore", Row.Store);
             Button(menuPanel.transform, "Achievements", menu, "OpenAchievements", Row.Achievements);

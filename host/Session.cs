@@ -102,9 +102,14 @@ namespace Host
             if (dot < 0) throw new ArgumentException("tap Class.Method [args]");
             string className = target.Substring(0, dot), methodName = target.Substring(dot + 1);
             int slash = className.IndexOf('/');
-            var component = slash < 0 ? Scene.Find(className) : Engine.Objects().Where(g => g.activeInHierarchy && g.name == className.Substring(0, slash))
+            var component = slash < 0 ? Scene.Find(className, methodName) : Engine.Objects().Where(g => g.activeInHierarchy && g.name == className.Substring(0, slash))
                 .SelectMany(g => g.GetComponents<Component>()).FirstOrDefault(c => c.GetType().Name == className.Substring(slash + 1));
             if (component == null) throw new ArgumentException("no " + className + " in the scene");
+            // A handler the scene's buttons call is reached through one of them: a hidden or disabled button can't be pressed.
+            var buttons = Engine.Objects().Select(g => g.GetComponent<UnityEngine.UI.Button>()).Where(b => b != null)
+                .Where(b => b.onClick.m_PersistentCalls.Any(c => c.m_Target == component && c.m_MethodName == methodName)).ToList();
+            if (buttons.Count > 0 && !buttons.Any(b => b.isActiveAndEnabled && b.interactable))
+                return "no active button calls " + target + "\n";
             var method = component.GetType().GetMethods(BindingFlags.Instance | BindingFlags.Static | BindingFlags.Public)
                 .FirstOrDefault(m => m.Name == methodName && m.GetParameters().Length == args.Length);
             if (method == null) throw new ArgumentException("no public " + className + "." + methodName + " with " + args.Length + " argument(s)");
@@ -130,6 +135,7 @@ namespace Host
         /// <summary>Ends the run as the phone does when the game is closed: the save is written.</summary>
         public void Close()
         {
+            Engine.ApplicationQuit();
             PlayerPrefs.Save();
         }
     }

@@ -136,7 +136,7 @@ public class CrossPromoPopUp : MonoBehaviour
                  !gameDataObj.adInfo.objects[i].GetPlatformSupport()) ||
                 (!gameDataObj.adInfo.objects[i].tenjinCodes.ContainsKey(Application.identifier) ||
                  string.IsNullOrEmpty(gameDataObj.adInfo.objects[i].tenjinCodes[Application.identifier])) ||
-                !gameDataObj.adInfo.objects[i].IsVideoAvailable())
+                (!string.IsNullOrEmpty(gameDataObj.adInfo.objects[i].videoClipName) && !gameDataObj.adInfo.objects[i].IsVideoAvailable()))
             {
                 gameDataObj.adInfo.RemoveAt(i);
                 size--;

@@ -1058,7 +1058,7 @@ public class GameManager : MonoBehaviour {
             return _coins.ToString();
 
         string currencyDivision = string.Empty;
-        if (numberOfZeros < currencyDivisions.Length)
+        if (numberOfZeros <= currencyDivisions.Length)
             currencyDivision = currencyDivisions[numberOfZeros - 1];
         else 
             currencyDivision = "c"; 

@@ -1,3 +1,11 @@
+/*
+ * The graveyard fight. Player.TriggerEntered starts it (StartMiniboss): the Miniboss rises at the
+ * graveyard kit's standing point and waves of boss kits (ObsKitSpawner.SpawnBossKit) send ghosts;
+ * once every ghost of a wave is dead EnemyManager calls FinishCurrentKit, which counts the wave.
+ * After wavesPerFight waves the boss dies and the run goes on (InGame, camera back, new obstacle
+ * kits); in the boss battle minigame the waves go on until the player dies. wavesPassed stays
+ * after a death for the round-over screen, the death marker and the minigame reward.
+ */
 using UnityEngine;
 
 public class MinibossManager : MonoBehaviour

@@ -84,7 +84,11 @@ namespace Tests
                     var f = Field(type, part, flags);
                     value = f != null ? f.GetValue(value) : type.GetProperty(part, flags).GetValue(value);
                 }
-                if (whole.Contains("[")) value = ((System.Collections.IList)value)[int.Parse(whole.Split('[')[1].TrimEnd(']'))];
+                if (whole.Contains("["))
+                {
+                    string key = whole.Split('[')[1].TrimEnd(']');
+                    value = value is System.Collections.IDictionary d ? d[key] : ((System.Collections.IList)value)[int.Parse(key)];
+                }
                 type = value?.GetType();
             }
             return value;
@@ -108,8 +112,13 @@ namespace Tests
             return screen;
         }
 
+        bool closed;
+
+        /// <summary>Closes the game as the phone does (the save is written).</summary>
         public void Dispose()
         {
+            if (closed) return;
+            closed = true;
             session.GetType().GetMethod("Close").Invoke(session, null);
             context.Unload();
         }

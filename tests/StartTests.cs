@@ -36,7 +36,7 @@ namespace Tests
             Assert.Contains("[MainMenu]", screen);
             Assert.Contains("Best: 420m", screen);
             Assert.Contains("Coins: 1234", screen);
-            Assert.Matches(new Regex(@"CoinsPerMinute: \d+/min"), screen);
+            Assert.Matches(new Regex(@"OfflineCoins ""\d+/min"""), screen);
         }
 
         [Fact]
@@ -46,7 +46,8 @@ namespace Tests
             using (var game = Game.Returning("\"BigIntCoins\": \"777\""))
             {
                 save = game.PrefsFile;
-                game.Run("tap LocNotifier.ChangeLanguage 3", "tap UI_Settings.ToggleMute", "tap UI_Settings.ToggleHaptics");
+                game.Run("tap UI_Splash.ProceedToGame", "tap PanelManager.SwitchToScreen MainMenu Settings",
+                    "tap LocNotifier.ChangeLanguage 3", "tap UI_Settings.ToggleMute", "tap UI_Settings.ToggleHaptics");
             }
             using (var again = new Game(save))
             {

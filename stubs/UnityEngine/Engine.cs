@@ -321,6 +321,13 @@ namespace UnityEngine
             Input.EndFrame();
         }
 
+        /// <summary>The application closes: every behaviour gets OnApplicationQuit, as in Unity.</summary>
+        public static void ApplicationQuit()
+        {
+            foreach (var mb in behaviours.ToArray())
+                if (!mb.destroyed) Send(mb, "OnApplicationQuit", null, false);
+        }
+
         static void RunStarts()
         {
             while (pendingStarts.Count > 0)
