@@ -11,17 +11,29 @@ namespace Host
 {
     static class Display
     {
+        static int leaderboardsSeen, sharesSeen, urlsSeen;
+
+        // What the phone showed over the game since the last screen: the leaderboard, the share
+        // sheet, a link opened in the browser or store.
+        static void Phone(StringBuilder sb)
+        {
+            if (UnityEngine.SocialPlatforms.Local.LeaderboardUIShownCount > leaderboardsSeen)
+                sb.AppendLine("[Leaderboard] " + string.Join(", ", UnityEngine.SocialPlatforms.Local.BestScores.Select(p => p.Key + ": best " + p.Value)));
+            foreach (var share in NativeShare.Shares.Skip(sharesSeen)) sb.AppendLine("[Share] " + share.body + " " + share.url + " " + share.filePath);
+            foreach (var url in Engine.OpenedUrls.Skip(urlsSeen)) sb.AppendLine("[Opened] " + url);
+            leaderboardsSeen = UnityEngine.SocialPlatforms.Local.LeaderboardUIShownCount;
+            sharesSeen = NativeShare.Shares.Count;
+            urlsSeen = Engine.OpenedUrls.Count;
+        }
+
         // A button's label, printed with the button.
         static Text shownLabel;
-        // How many of the links the game opened (a store or browser over the game) were shown.
-        static int urlsShown;
 
         public static string Print()
         {
             var sb = new StringBuilder();
             sb.AppendLine("== " + GameManager.currentGameState + "  t=" + Time.time.ToString("F1", CultureInfo.InvariantCulture) + "s");
             if (GameManager.IsCurrentGameState(GameState.InGame, GameState.MiniBoss, GameState.Paused, GameState.GameOver)) World(sb);
-            for (; urlsShown < Engine.OpenedUrls.Count; urlsShown++) sb.AppendLine("opened " + Engine.OpenedUrls[urlsShown]);
             var panels = PanelManager.Instance.panels;
             for (int i = 0; i < panels.Length; i++)
             {
@@ -30,6 +42,7 @@ namespace Host
                 Print(panels[i], sb, panels);
             }
             CrossPromo(sb, panels);
+            Phone(sb);
             return sb.ToString();
         }
 
@@ -53,7 +66,7 @@ namespace Host
                 var label = go.GetComponentsInChildren<Text>().FirstOrDefault(t => t.text.Length > 0);
                 sb.Append("  button " + go.name + (label == null ? "" : " \"" + label.text + "\""));
                 foreach (var call in button.onClick.m_PersistentCalls)
-                    sb.Append(" (tap " + (call.m_Target is Component c && Scene.Find(c.GetType().Name, call.m_MethodName) != c ? c.gameObject.name + "/" : "")
+                    sb.Append(" (tap " + (call.m_Target is GameObject g ? g.name + "/" : call.m_Target is Component c && Scene.Find(c.GetType().Name, call.m_MethodName) != c ? c.gameObject.name + "/" : "")
                         + call.m_Target.GetType().Name + "." + call.m_MethodName + (call.m_Argument == null ? "" : " " + call.m_Argument) + ")");
                 if (promo && button.onClick.m_PersistentCalls.Count == 0)
                     sb.Append(" (tap " + go.name + "/Button.Press)");
@@ -89,8 +102,8 @@ namespace Host
             var boss = UnityEngine.Object.FindObjectOfType<Miniboss>();
             if (boss) sb.Append(", miniboss " + Num(boss.transform.position.z - node.z) + "m ahead");
             if (GameManager.IsCurrentGameState(GameState.MiniBoss)) sb.Append(", waves passed " + MinibossManager.wavesPassed);
-            var marker = GameManager.Instance.currentDeathMarker;
-            if (marker) sb.Append(", marker \"" + marker.GetComponent<TMPro.TextMeshPro>().text + "\" " + Num(marker.transform.position.z - node.z) + "m ahead");
+            foreach (var (kind, marker) in new[] { ("death", GameManager.Instance.currentDeathMarker), ("highscore", (GameObject)SceneKit.Get(GameManager.Instance, "currentHighscoreMarker")) })
+                if (marker) sb.Append(", " + kind + " marker \"" + marker.GetComponent<TMPro.TextMeshPro>().text + "\" " + Num(marker.transform.position.z - node.z) + "m ahead");
             sb.AppendLine();
             foreach (var enemy in EnemyManager.Instance.activeEnemies.Where(e => e))
                 sb.AppendLine("  " + enemy.type + " " + Num(enemy.position.z - node.z) + "m ahead, " + Num(enemy.position.x - node.x) + "m across, "

@@ -269,7 +269,7 @@ namespace Host
 
             var fpp = Window(PopupWindowContainer.PopupIDs.FPP, false);
             Label(fpp.transform, "Title", Row.SpecialOffer);
-            Button(fpp.transform, "Buy", package, "PurchaseIAP", Row.Buy);
+            Button(fpp.transform, "Buy", package, "PurchaseIAP", Row.Buy).Wire(popups, "PopupConfirmed");
             Button(fpp.transform, "Close", popups, "PopupCancelled", Row.Close);
 
             var update = Window(PopupWindowContainer.PopupIDs.Update, false);

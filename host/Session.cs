@@ -21,8 +21,10 @@ namespace Host
         public bool Quit => Engine.QuitRequested;
 
         /// <param name="prefsFile">The PlayerPrefs file; null keeps PLAYERPREFS_FILE or the default.</param>
-        public Session(string prefsFile = null, int seed = 1)
+        /// <param name="remoteSettings">A remote settings file in place of the game's own.</param>
+        public Session(string prefsFile = null, int seed = 1, string remoteSettings = null)
         {
+            if (remoteSettings != null) Engine.RemoteSettingsFile = remoteSettings;
             if (prefsFile != null)
             {
                 Engine.PrefsPath = prefsFile;
@@ -102,13 +104,19 @@ namespace Host
             if (dot < 0) throw new ArgumentException("tap Class.Method [args]");
             string className = target.Substring(0, dot), methodName = target.Substring(dot + 1);
             int slash = className.IndexOf('/');
-            var component = slash < 0 ? Scene.Find(className, methodName) : Engine.Objects().Where(g => g.activeInHierarchy && g.name == className.Substring(0, slash))
-                .SelectMany(g => g.GetComponents<Component>()).FirstOrDefault(c => c.GetType().Name == className.Substring(slash + 1));
+            string objectName = slash < 0 ? null : className.Substring(0, slash), typeName = className.Substring(slash + 1);
+            UnityEngine.Object component = typeName == "GameObject" ? Engine.Objects().FirstOrDefault(g => g.name == objectName)
+                : slash < 0 ? Scene.Find(className, methodName) : Engine.Objects().Where(g => g.activeInHierarchy && g.name == objectName)
+                .SelectMany(g => g.GetComponents<Component>()).FirstOrDefault(c => c.GetType().Name == typeName);
             if (component == null) throw new ArgumentException("no " + className + " in the scene");
-            // A handler the scene's buttons call is reached through one of them: a hidden or disabled button can't be pressed.
+            // A handler the scene's buttons call is reached through one of them: the button is pressed
+            // (all it does happens); a hidden or disabled button can't be pressed.
+            string argument = args.Length == 0 ? null : string.Join(" ", args);
             var buttons = Engine.Objects().Select(g => g.GetComponent<UnityEngine.UI.Button>()).Where(b => b != null)
                 .Where(b => b.onClick.m_PersistentCalls.Any(c => c.m_Target == component && c.m_MethodName == methodName)).ToList();
-            if (buttons.Count > 0 && !buttons.Any(b => b.isActiveAndEnabled && b.interactable))
+            var button = buttons.FirstOrDefault(b => b.isActiveAndEnabled && b.interactable
+                && b.onClick.m_PersistentCalls.Any(c => c.m_Target == component && c.m_MethodName == methodName && c.m_Argument == argument));
+            if (buttons.Count > 0 && button == null)
                 return "no active button calls " + target + "\n";
             var method = component.GetType().GetMethods(BindingFlags.Instance | BindingFlags.Static | BindingFlags.Public)
                 .FirstOrDefault(m => m.Name == methodName && m.GetParameters().Length == args.Length);
@@ -116,7 +124,11 @@ namespace Host
             var values = method.GetParameters().Select((p, i) => Parse(args[i], p.ParameterType)).ToArray();
             Action press = () =>
             {
-                try { method.Invoke(method.IsStatic ? null : component, values); }
+                try
+                {
+                    if (button != null) button.Press();
+                    else method.Invoke(method.IsStatic ? null : component, values);
+                }
                 catch (TargetInvocationException ex) { Engine.Errors.Add(ex.InnerException); Debug.LogException(ex.InnerException); }
             };
             Engine.BeforeUpdate += press;

@@ -3,8 +3,9 @@
  * graveyard kit's standing point and waves of boss kits (ObsKitSpawner.SpawnBossKit) send ghosts;
  * once every ghost of a wave is dead EnemyManager calls FinishCurrentKit, which counts the wave.
  * After wavesPerFight waves the boss dies and the run goes on (InGame, camera back, new obstacle
- * kits); in the boss battle minigame the waves go on until the player dies. wavesPassed stays
- * after a death for the round-over screen, the death marker and the minigame reward.
+ * kits); in the boss battle minigame the waves go on until the player dies. wavesPassed outlasts
+ * the fight for the death marker, the reward and the round-over screen; ResetValues (a run's start,
+ * GameOverFinished once that screen is up) clears it.
  */
 using UnityEngine;
 

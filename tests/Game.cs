@@ -29,13 +29,13 @@ namespace Tests
         }
 
         /// <summary>Starts the game; with a prefs file, on that save (a later start of the same player).</summary>
-        public Game(string prefsFile = null)
+        public Game(string prefsFile = null, string remoteSettings = null)
         {
             PrefsFile = prefsFile ?? NewSave(null);
             context = new Context();
             var host = context.LoadFromAssemblyName(new AssemblyName("Host"));
             var type = host.GetType("Host.Session");
-            session = Activator.CreateInstance(type, PrefsFile, 1);
+            session = Activator.CreateInstance(type, PrefsFile, 1, remoteSettings);
             execute = type.GetMethod("Execute");
         }
 
@@ -72,9 +72,10 @@ namespace Tests
         public object Value(string path)
         {
             var parts = path.Split('.');
-            var type = context.Assemblies.Select(a => a.GetType(parts[0])).First(t => t != null);
+            int n = Enumerable.Range(1, parts.Length).First(i => context.Assemblies.Any(a => a.GetType(string.Join(".", parts.Take(i))) != null));
+            var type = context.Assemblies.Select(a => a.GetType(string.Join(".", parts.Take(n)))).First(t => t != null);
             object value = null;
-            foreach (var whole in parts.Skip(1))
+            foreach (var whole in parts.Skip(n))
             {
                 string part = whole.Split('[')[0];
                 var flags = (value == null ? BindingFlags.Static : BindingFlags.Instance) | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.FlattenHierarchy;

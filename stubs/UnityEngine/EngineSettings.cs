@@ -17,6 +17,8 @@ namespace UnityEngine
         public static string ResourcesPath = Path.Combine(AppContext.BaseDirectory, "Resources");
         /// <summary>What Resources.Load returns besides the data files: the host registers them.</summary>
         public static readonly Dictionary<string, Object> Assets = new Dictionary<string, Object>();
+        /// <summary>The remote settings the server sends: REMOTE_SETTINGS_FILE names a file; else the game's own.</summary>
+        public static string RemoteSettingsFile = Environment.GetEnvironmentVariable("REMOTE_SETTINGS_FILE");
         /// <summary>Links Application.OpenURL opened.</summary>
         public static readonly List<string> OpenedUrls = new List<string>();
         public static bool QuitRequested;

@@ -1,5 +1,6 @@
 // Stand-in for Unity's services: Remote Settings (the values of a settings file that ships with
-// the game, Resources/RemoteSettings.json, raised through Updated once they are read),
+// the game, Resources/RemoteSettings.json, or of the file Engine.RemoteSettingsFile names, as the
+// server would send them; raised through Updated once they are read),
 // Analytics (records and logs what it is sent), asset bundles (the host registers a bundle's
 // assets under its file path) and the bundle cache.
 using System;
@@ -24,9 +25,9 @@ namespace UnityEngine
         public static void ForceUpdate()
         {
             values = new Dictionary<string, JsonElement>();
-            var file = Resources.Load<TextAsset>("RemoteSettings");
-            if (file != null)
-                using (var doc = JsonDocument.Parse(file.text))
+            string text = Engine.RemoteSettingsFile != null ? System.IO.File.ReadAllText(Engine.RemoteSettingsFile) : Resources.Load<TextAsset>("RemoteSettings")?.text;
+            if (text != null)
+                using (var doc = JsonDocument.Parse(text))
                     foreach (var p in doc.RootElement.EnumerateObject()) values[p.Name] = p.Value.Clone();
             Updated?.Invoke();
         }

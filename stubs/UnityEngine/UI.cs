@@ -35,14 +35,12 @@ namespace UnityEngine.Events
             foreach (var call in m_PersistentCalls.ToArray())
             {
                 if (!call.m_Target) continue;
+                // The scene's arguments, space-separated (Unity's inspector gives one; the host's scene may give more).
+                var words = call.m_Argument == null ? new string[0] : call.m_Argument.Split(' ');
                 var m = call.m_Target.GetType().GetMethods(BindingFlags.Instance | BindingFlags.Public)
-                    .First(x => x.Name == call.m_MethodName && x.GetParameters().Length == (call.m_Argument == null ? 0 : 1));
-                object[] args = null;
-                if (call.m_Argument != null)
-                {
-                    var p = m.GetParameters()[0].ParameterType;
-                    args = new[] { p.IsEnum ? Enum.Parse(p, call.m_Argument) : Convert.ChangeType(call.m_Argument, p, System.Globalization.CultureInfo.InvariantCulture) };
-                }
+                    .First(x => x.Name == call.m_MethodName && x.GetParameters().Length == words.Length);
+                var args = m.GetParameters().Select((p, i) => p.ParameterType.IsEnum ? Enum.Parse(p.ParameterType, words[i])
+                    : Convert.ChangeType(words[i], p.ParameterType, System.Globalization.CultureInfo.InvariantCulture)).ToArray();
                 m.Invoke(call.m_Target, args);
             }
         }
