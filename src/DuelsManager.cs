@@ -141,6 +141,7 @@ public class DuelsManager : MonoBehaviour
 			}
 
 			GameObject item = Instantiate(tournamentListItemPrefab, tournamentListParent);
+			item.name = tournament.tournamentId;
 			item.GetComponent<TournamentListItem>().Init(this, tournament);
 
 			if (tournament.tournamentId == _selectTournamentId)
@@ -324,7 +325,7 @@ public class DuelsManager : MonoBehaviour
 
 	public string GetClaimOrCloseText(bool _hasPrize)
 	{
-		return _hasPrize ? "CLAIM" : "CLOSE";
+		return LocManager.instance.Get(_hasPrize ? 76 : 98);
 	}
 
 	//--- Featured tournaments and prizes

@@ -97,6 +97,41 @@ namespace Tests
         }
 
         [Fact]
+        public void BurningSpecialsPaysChestAndFairyCoinsAndGivesThePowerupForItsTime()
+        {
+            using var game = StartRun("\"DifficultyKit\": 2");
+            game.Run("key G");
+            bool powerup = false, fairy = false, chest = false;
+            int coins = 0;
+            for (int step = 0; step < 130 && !(powerup && fairy && chest); step++)
+            {
+                game.Run(step % 20 == 0 ? "touch down 540 700" : step % 20 == 17 ? "touch up" : "wait 0.5", "wait 0.5");
+                string screen = game.Screen();
+                powerup |= Regex.IsMatch(screen, @"powerup (CoinFrenzy|SuperCharge)") && Regex.IsMatch(screen, @"PowerupTime: [1-9]");
+                int now = int.Parse(Regex.Match(screen, @"Coins: (\d+)").Groups[1].Value);
+                fairy |= now - coins == 20;
+                chest |= now - coins == 100;
+                coins = now;
+            }
+            Assert.True(powerup && fairy && chest, "powerup " + powerup + ", fairy " + fairy + ", chest " + chest);
+        }
+
+        [Fact]
+        public void PassingAMilestoneUnlocksItsItemsRaisesDifficultyAndTheNextRunStartsThere()
+        {
+            using var game = StartRun("\"CurrentMilestoneValue\": 20, \"CurrentMilstone\": 0");
+            game.Run("key G", "wait 8");
+            string prefs = game.Prefs();
+            Assert.Contains("UnlockedCharacters = character_default;character_bat;", prefs);
+            Assert.Contains("CurrentMilstone = 1", prefs);
+            Assert.Contains("CurrentMilestoneValue = 1200", prefs);
+            Assert.Contains("DifficultyKit = 1", prefs);
+            Assert.Contains("nextCheckpointText: 1200m", game.Screen());
+            game.Run("tap UI_Distance.PauseGame", "tap UI_Pause.ReturnToMenu", "wait 1", "tap PopupWindowUI.PopupCancelled", "tap UI_MainMenu.StartGame", "wait 0.5");
+            Assert.InRange(Distance(game.Screen()), 500, 505);
+        }
+
+        [Fact]
         public void PauseStopsTimeResumeGoesOnAndMenuEndsTheRun()
         {
             using var game = StartRun();
