@@ -16,7 +16,6 @@ public static class AudioController
     /// <summary>Every Play, in order.</summary>
     public static readonly List<string> PlayHistory = new List<string>();
     /// <summary>The volumes set per category; a category not set plays at 1.</summary>
-    public static IReadOnlyDictionary<string, float> CategoryVolumes { get { return categoryVolumes; } }
     /// <summary>PauseAll was called and UnpauseAll not since.</summary>
     public static bool IsPaused { get; private set; }
 
@@ -48,9 +47,4 @@ public static class AudioController
         categoryVolumes[name] = Math.Max(0f, volume);
     }
 
-    public static float GetCategoryVolume(string name)
-    {
-        float v;
-        return name != null && categoryVolumes.TryGetValue(name, out v) ? v : 1f;
-    }
 }

@@ -3,8 +3,8 @@
 // on the caller's thread, shaped as DuelsManager's request/response classes. It serves the
 // tournaments of a data file (Tournaments.json beside it), keeps the scores submitted to it (best
 // per player per tournament) and ranks them with the data file's rival scores. Submitted scores,
-// open matches and the server's first start live in a state file, so tournaments keep running
-// across starts. Tournament times are offsets in hours from that first start; a tournament with
+// open matches and the server's first start live in a state file (duels_server.json beside the
+// save), so tournaments keep running across starts. Tournament times are offsets in hours from that first start; a tournament with
 // repeatEveryHours > 0 runs again every so many hours, each run with its own id "<id>#<run>".
 using System;
 using System.Collections.Generic;
@@ -17,22 +17,10 @@ namespace DuelsServer
 {
     public static class TournamentServer
     {
-        /// <summary>The tournaments data file; null means DuelsServer/Tournaments.json beside the program.</summary>
-        public static string DataFilePath;
-        /// <summary>The state file; null means duels_server.json in Application.persistentDataPath.</summary>
-        public static string StateFilePath;
-        /// <summary>The server's clock (UTC).</summary>
-        public static Func<DateTime> UtcNow = () => DateTime.UtcNow;
-
         static DataFile data;
         static ServerState state;
 
-        /// <summary>Forgets what was loaded, so the next call reads the data and state files again.</summary>
-        public static void Reload()
-        {
-            data = null;
-            state = null;
-        }
+        static DateTime UtcNow() { return DateTime.UtcNow; }
 
         // ---------------- API ----------------
 
@@ -290,7 +278,7 @@ namespace DuelsServer
         {
             if (data == null)
             {
-                string path = DataFilePath ?? Path.Combine(AppContext.BaseDirectory, "DuelsServer", "Tournaments.json");
+                string path = Path.Combine(AppContext.BaseDirectory, "DuelsServer", "Tournaments.json");
                 data = JsonUtility.FromJson<DataFile>(File.ReadAllText(path));
             }
             if (state == null)
@@ -315,9 +303,10 @@ namespace DuelsServer
             }
         }
 
+        // Beside the save: each player (and each test) has its own server.
         static string StatePath()
         {
-            return StateFilePath ?? Path.Combine(Application.persistentDataPath, "duels_server.json");
+            return Path.Combine(Application.persistentDataPath, "duels_server.json");
         }
 
         static void Save()

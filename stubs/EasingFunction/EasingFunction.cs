@@ -10,12 +10,6 @@ public static class EasingFunction
         return start + (end - start) * value;
     }
 
-    public static float EaseInBack(float start, float end, float value)
-    {
-        end -= start;
-        float s = BackOvershoot;
-        return end * value * value * ((s + 1f) * value - s) + start;
-    }
 
     public static float EaseOutBack(float start, float end, float value)
     {
@@ -25,18 +19,4 @@ public static class EasingFunction
         return end * (value * value * ((s + 1f) * value + s) + 1f) + start;
     }
 
-    public static float EaseInOutBack(float start, float end, float value)
-    {
-        float s = BackOvershoot;
-        end -= start;
-        value /= 0.5f;
-        if (value < 1f)
-        {
-            s *= 1.525f;
-            return end * 0.5f * (value * value * ((s + 1f) * value - s)) + start;
-        }
-        value -= 2f;
-        s *= 1.525f;
-        return end * 0.5f * (value * value * ((s + 1f) * value + s) + 2f) + start;
-    }
 }

@@ -12,7 +12,6 @@ namespace Facebook.Unity
     public static class FB
     {
         public static bool IsInitialized { get; private set; }
-        public static bool IsLoggedIn { get { return false; } }
         public static string AppId { get; private set; }
         /// <summary>How often the app-open event was sent.</summary>
         public static int ActivateAppCount { get; private set; }

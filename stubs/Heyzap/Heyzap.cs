@@ -17,11 +17,7 @@ namespace Heyzap
     {
         public delegate void NetworkCallbackListener(string network, string callback);
 
-        public const int FLAG_NO_OPTIONS = 0;
         public const int FLAG_DISABLE_AUTOMATIC_FETCHING = 1;
-        public const int FLAG_INSTALL_TRACKING_ONLY = 2;
-        public const int FLAG_AMAZON = 4;
-        public const int FLAG_DISABLE_MEDIATION = 8;
 
         /// <summary>The name the stand-in's ads report as their network.</summary>
         public const string StandInNetwork = "heyzap";
@@ -59,8 +55,6 @@ namespace Heyzap
             Debug.Log("Heyzap: mediation test suite shown");
         }
 
-        public static void ShowDebugLogs() { }
-        public static void HideDebugLogs() { }
 
         internal static void ReportNetwork(string callback)
         {

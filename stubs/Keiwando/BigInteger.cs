@@ -70,16 +70,12 @@ namespace Keiwando.BigInteger
 
         public static BigInteger Add(BigInteger a, BigInteger b) { return a + b; }
         public static BigInteger Subtract(BigInteger a, BigInteger b) { return a - b; }
-        public static BigInteger Multiply(BigInteger a, BigInteger b) { return a * b; }
         public static BigInteger Divide(BigInteger a, BigInteger b) { return a / b; }
-        public static BigInteger Modulus(BigInteger a, BigInteger b) { return a % b; }
-        public static BigInteger Negate(BigInteger a) { return -a; }
         public static BigInteger Abs(BigInteger a) { return new BigInteger(Num.Abs(a.value)); }
         public static BigInteger Pow(BigInteger b, BigInteger exponent) { return new BigInteger(Num.Pow(b.value, (int)exponent.value)); }
         public BigInteger Pow(BigInteger exponent) { return Pow(this, exponent); }
 
         public bool IsZero { get { return value.IsZero; } }
-        public bool IsNegative { get { return value.Sign < 0; } }
 
         // ---------------- Comparison ----------------
 

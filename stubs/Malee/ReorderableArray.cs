@@ -12,6 +12,7 @@ namespace Malee
     [Serializable]
     public abstract class ReorderableArray<T> : ICloneable, IList<T>, ICollection<T>, IEnumerable<T>
     {
+        public bool IsReadOnly { get { return false; } }
         [SerializeField]
         protected List<T> array = new List<T>();
 
@@ -26,7 +27,6 @@ namespace Malee
 
         public int Length { get { return array.Count; } }
         public int Count { get { return array.Count; } }
-        public bool IsReadOnly { get { return false; } }
 
         public object Clone() { return new List<T>(array); }
         public void CopyFrom(IEnumerable<T> value) { array.Clear(); array.AddRange(value); }
@@ -48,7 +48,6 @@ namespace Malee
     public class ReorderableAttribute : PropertyAttribute
     {
         public bool add, remove, draggable, singleLine, paginate, sortable, labels = true;
-        public int pageSize;
         public string elementNameProperty, elementNameOverride, elementIconPath;
 
         public ReorderableAttribute() : this(null) { }

@@ -26,13 +26,10 @@ public class MediaPlayerCtrl : MonoBehaviour
     public delegate void VideoFirstFrameReady();
 
     public string m_strFileName;
-    public GameObject[] m_TargetMaterial;
-    public bool m_bFullScreen;
     public bool m_bAutoPlay = true;
     public bool m_bLoop;
 
     public VideoReady OnReady;
-    public VideoEnd OnEnd;
     public VideoError OnVideoError;
     public VideoFirstFrameReady OnVideoFirstFrameReady;
 
@@ -53,11 +50,6 @@ public class MediaPlayerCtrl : MonoBehaviour
         Debug.Log("MediaPlayerCtrl: load " + strFileName);
     }
 
-    public void UnLoad()
-    {
-        loadPending = false;
-        state = MEDIAPLAYER_STATE.NOT_READY;
-    }
 
     public void Play()
     {
@@ -67,7 +59,6 @@ public class MediaPlayerCtrl : MonoBehaviour
 
     public void Pause() { if (state == MEDIAPLAYER_STATE.PLAYING) state = MEDIAPLAYER_STATE.PAUSED; }
     public void Stop() { if (state == MEDIAPLAYER_STATE.PLAYING || state == MEDIAPLAYER_STATE.PAUSED) state = MEDIAPLAYER_STATE.STOPPED; }
-    public MEDIAPLAYER_STATE GetCurrentState() { return state; }
 
     void Update()
     {

@@ -15,8 +15,6 @@ public static class NativeShare
 
     /// <summary>Every share, in order.</summary>
     public static IReadOnlyList<ShareRecord> Shares { get { return shares; } }
-    /// <summary>The latest share, or null.</summary>
-    public static ShareRecord LastShare { get { return shares.Count == 0 ? null : shares[shares.Count - 1]; } }
 
     public static void Share(string body, string filePathToShare = null, string url = null, string subject = "", string mimeType = "text/html", bool chooser = false, string chooserText = "Select sharing app")
     {

@@ -16,7 +16,6 @@ namespace MoreMountains.NiceVibrations
         public static int VibrateCount { get; private set; }
 
         public static void iOSInitializeHaptics() { iOSHapticsInitialized = true; }
-        public static void iOSReleaseHaptics() { iOSHapticsInitialized = false; }
 
         public static void Haptic(HapticTypes type)
         {

@@ -47,7 +47,6 @@ public abstract class BaseTenjin
     public int ConnectCount { get; private set; }
     /// <summary>Every event, in order ("name" or "name=value").</summary>
     public IReadOnlyList<string> Events { get { return events; } }
-    public IReadOnlyList<TransactionRecord> Transactions { get { return transactions; } }
 
     public virtual void Connect()
     {

@@ -36,8 +36,6 @@ namespace UnityEngine
         public bool IsName(string name) { return state == name || (state != null && name.EndsWith("." + state)); }
         public float normalizedTime { get { return clipLength > 0f ? time / clipLength : 0f; } }
         public float length { get { return clipLength; } }
-        public int shortNameHash { get { return Animator.StringToHash(state ?? ""); } }
-        public int fullPathHash { get { return Animator.StringToHash("Base Layer." + (state ?? "")); } }
         public bool loop { get { return false; } }
         public float speed { get { return 1f; } }
     }
@@ -58,11 +56,7 @@ namespace UnityEngine
         public RuntimeAnimatorController runtimeAnimatorController { get { return m_Controller; } set { m_Controller = value; } }
         public float speed { get { return m_Speed; } set { m_Speed = value; } }
         public AnimatorUpdateMode updateMode { get; set; }
-        public AnimatorCullingMode cullingMode { get; set; }
-        public bool applyRootMotion { get; set; }
         public bool keepAnimatorControllerStateOnDisable { get; set; }
-        public bool isInitialized { get { return m_Controller != null; } }
-        public int layerCount { get { return 1; } }
         /// <summary>The state the animator is in (for the host's screen).</summary>
         public string CurrentState { get { return currentState ?? (m_Controller == null ? null : m_Controller.defaultState); } }
 
@@ -90,7 +84,6 @@ namespace UnityEngine
         }
         public void ResetTrigger(string name) { triggers.Remove(StringToHash(name)); }
         public void ResetTrigger(int id) { triggers.Remove(id); }
-        public bool GetTrigger(string name) { return triggers.Contains(StringToHash(name)); }
 
         public void SetBool(string name, bool value) { m_Parameters[StringToHash(name)] = value; }
         public void SetBool(int id, bool value) { m_Parameters[id] = value; }
@@ -119,7 +112,6 @@ namespace UnityEngine
         }
         public void CrossFade(string stateName, float transitionDuration) { Play(stateName); }
         public void CrossFade(string stateName, float transitionDuration, int layer) { Play(stateName, layer); }
-        public void CrossFadeInFixedTime(string stateName, float transitionDuration) { Play(stateName); }
         public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layer)
         {
             return new AnimatorStateInfo { state = CurrentState, time = stateTime, clipLength = stateLength };
@@ -182,8 +174,6 @@ namespace UnityEngine
         public Keyframe[] keys { get { return m_Keys.ToArray(); } set { m_Keys = value.OrderBy(k => k.time).ToArray(); } }
         public int length { get { return m_Keys.Length; } }
         public Keyframe this[int i] { get { return m_Keys[i]; } }
-        public WrapMode preWrapMode { get; set; }
-        public WrapMode postWrapMode { get; set; }
         public int MoveKey(int index, Keyframe key)
         {
             var keys = m_Keys.ToList();
@@ -219,14 +209,6 @@ namespace UnityEngine
         {
             float tangent = (valueEnd - valueStart) / (timeEnd - timeStart);
             return new AnimationCurve(new Keyframe(timeStart, valueStart, 0f, tangent), new Keyframe(timeEnd, valueEnd, tangent, 0f));
-        }
-        public static AnimationCurve EaseInOut(float timeStart, float valueStart, float timeEnd, float valueEnd)
-        {
-            return new AnimationCurve(new Keyframe(timeStart, valueStart, 0f, 0f), new Keyframe(timeEnd, valueEnd, 0f, 0f));
-        }
-        public static AnimationCurve Constant(float timeStart, float timeEnd, float value)
-        {
-            return new AnimationCurve(new Keyframe(timeStart, value), new Keyframe(timeEnd, value));
         }
     }
 }

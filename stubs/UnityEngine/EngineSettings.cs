@@ -41,7 +41,5 @@ namespace UnityEngine
         public static void TouchMove(float x, float y) { Input.Move(x, y); }
         public static void TouchUp() { Input.Release(); }
         public static void KeyPress(KeyCode key) { Input.Key(key); }
-        /// <summary>The screen size, as the device reports it.</summary>
-        public static void SetScreen(int width, int height) { Screen.width = width; Screen.height = height; }
     }
 }

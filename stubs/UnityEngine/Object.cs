@@ -21,7 +21,6 @@ namespace UnityEngine
         public string m_Name = "";
 
         public virtual string name { get { return m_Name; } set { m_Name = value; } }
-        public HideFlags hideFlags { get; set; }
         public int GetInstanceID() { return instanceId; }
         public override string ToString() { return name + " (" + GetType().FullName + ")"; }
         public override bool Equals(object other) { return this == (other as Object); }
@@ -118,7 +117,6 @@ namespace UnityEngine
         // Active by its own flag and its parents', whether in the scene or in a prefab.
         internal bool ActiveChain { get { return m_IsActive && (transform.parent == null || transform.parent.gameObject.ActiveChain); } }
         internal bool IsAssetPart { get { return transform.root.gameObject.isAsset; } }
-        public bool isStatic { get; set; }
         public string tag { get { return m_Tag; } set { m_Tag = value; } }
         public int layer { get { return m_Layer; } set { m_Layer = value; } }
         public GameObject scene { get { return null; } }
@@ -245,8 +243,6 @@ namespace UnityEngine
         }
         public static GameObject FindWithTag(string tag) { return FindGameObjectWithTag(tag); }
         public static GameObject FindGameObjectWithTag(string tag) { return Engine.SceneObjects().FirstOrDefault(g => g.activeInHierarchy && g.m_Tag == tag); }
-        public static GameObject[] FindGameObjectsWithTag(string tag) { return Engine.SceneObjects().Where(g => g.activeInHierarchy && g.m_Tag == tag).ToArray(); }
-        public static GameObject CreatePrimitive(PrimitiveType type) { var g = new GameObject(type.ToString()); g.AddComponent<MeshRenderer>(); g.AddComponent<BoxCollider>(); return g; }
     }
 
     public enum PrimitiveType { Sphere, Capsule, Cylinder, Cube, Plane, Quad }
@@ -299,10 +295,8 @@ namespace UnityEngine
     public class MonoBehaviour : Behaviour
     {
         [NonSerialized] internal bool awoken, started, onEnableCalled, startQueued;
-        public bool useGUILayout { get; set; }
 
         public void Invoke(string methodName, float time) { Engine.AddInvoke(this, methodName, time, -1f); }
-        public void InvokeRepeating(string methodName, float time, float repeatRate) { Engine.AddInvoke(this, methodName, time, repeatRate); }
         public void CancelInvoke() { Engine.CancelInvoke(this, null); }
         public void CancelInvoke(string methodName) { Engine.CancelInvoke(this, methodName); }
         public bool IsInvoking() { return Engine.IsInvoking(this, null); }
@@ -373,8 +367,6 @@ namespace UnityEngine
     {
         public bool isDone { get; protected internal set; }
         public float progress { get { return isDone ? 1f : 0f; } }
-        public int priority { get; set; }
-        public bool allowSceneActivation { get; set; } = true;
         public event Action<AsyncOperation> completed;
         protected internal void Complete() { isDone = true; completed?.Invoke(this); }
     }

@@ -13,14 +13,10 @@ namespace UnityEngine
     {
         public static float timeScale = 1f;
         public static float fixedDeltaTime = 0.02f;
-        public static float maximumDeltaTime = 0.3333333f;
         public static float deltaTime { get; private set; }
         public static float unscaledDeltaTime { get; private set; }
-        public static float smoothDeltaTime { get { return deltaTime; } }
-        public static float fixedTime { get { return time; } }
         public static float time { get; private set; }
         public static float unscaledTime { get; private set; }
-        public static float timeSinceLevelLoad { get { return time; } }
         public static float realtimeSinceStartup { get; private set; }
         public static int frameCount { get; private set; }
 
@@ -48,7 +44,6 @@ namespace UnityEngine
         public int tapCount { get; set; }
         public TouchPhase phase { get; set; }
         public TouchType type { get; set; }
-        public float pressure { get; set; }
     }
 
     public enum KeyCode
@@ -69,9 +64,6 @@ namespace UnityEngine
         static Vector2 pendingPosition;
         static readonly HashSet<KeyCode> keysDown = new HashSet<KeyCode>(), keysPending = new HashSet<KeyCode>();
         static readonly HashSet<KeyCode> keysUp = new HashSet<KeyCode>();
-        public static bool multiTouchEnabled { get; set; }
-        public static bool touchSupported { get { return true; } }
-        public static bool mousePresent { get { return false; } }
         public static Vector3 mousePosition { get; private set; }
         public static int touchCount { get { return touch.HasValue ? 1 : 0; } }
         public static Touch[] touches { get { return touch.HasValue ? new[] { touch.Value } : new Touch[0]; } }
@@ -87,11 +79,6 @@ namespace UnityEngine
         public static bool GetKey(KeyCode k) { return keysDown.Contains(k); }
         public static bool GetKeyUp(KeyCode k) { return keysUp.Contains(k); }
         public static bool GetKeyDown(string k) { return Enum.TryParse(k, true, out KeyCode c) && GetKeyDown(c); }
-        public static float GetAxis(string axis) { return 0f; }
-        public static float GetAxisRaw(string axis) { return 0f; }
-        public static bool GetButtonDown(string b) { return false; }
-        public static bool anyKeyDown { get { return keysDown.Count > 0 || GetMouseButtonDown(0); } }
-        public static bool anyKey { get { return keysDown.Count > 0 || touch.HasValue; } }
 
         internal static void Press(float x, float y) { touchDownPending = true; pendingPosition = new Vector2(x, y); }
         internal static void Move(float x, float y) { pendingPosition = new Vector2(x, y); }
@@ -144,15 +131,12 @@ namespace UnityEngine
         public static int height { get; internal set; } = 1920;
         public static float dpi { get { return 420f; } }
         public static Resolution currentResolution { get { return new Resolution { width = width, height = height, refreshRate = 60 }; } }
-        public static Rect safeArea { get { return new Rect(0, 0, width, height); } }
         public static bool fullScreen { get; set; } = true;
-        public static int sleepTimeout { get; set; }
         public static ScreenOrientation orientation { get; set; } = ScreenOrientation.Portrait;
         public static void SetResolution(int w, int h, bool fullscreen) { width = w; height = h; fullScreen = fullscreen; }
         public static void SetResolution(int w, int h, bool fullscreen, int preferredRefreshRate) { SetResolution(w, h, fullscreen); }
     }
 
-    public static class SleepTimeout { public const int NeverSleep = -1; public const int SystemSetting = -2; }
 
     public enum RuntimePlatform { OSXEditor = 0, OSXPlayer = 1, WindowsPlayer = 2, WindowsEditor = 7, IPhonePlayer = 8, Android = 11, LinuxPlayer = 13, LinuxEditor = 16 }
     public enum SystemLanguage { English = 10, French = 14, German = 15, Italian = 21, Japanese = 22, Korean = 23, Portuguese = 28, Russian = 30, Spanish = 34, Thai = 36, Arabic = 1, ChineseSimplified = 40, ChineseTraditional = 41, Unknown = 42 }
@@ -164,20 +148,12 @@ namespace UnityEngine
         public static int targetFrameRate { get; set; } = -1;
         public static RuntimePlatform platform { get { return RuntimePlatform.Android; } }
         public static bool isEditor { get { return false; } }
-        public static bool isMobilePlatform { get { return true; } }
         public static bool isPlaying { get { return true; } }
         public static string identifier { get { return "com.example.nightpath"; } }
         public static string productName { get { return "Night Path"; } }
-        public static string companyName { get { return "Example"; } }
         public static string version { get { return "1.0"; } }
-        public static string unityVersion { get { return "2018.4"; } }
-        public static SystemLanguage systemLanguage { get { return SystemLanguage.English; } }
-        public static NetworkReachability internetReachability { get { return NetworkReachability.NotReachable; } }
         public static string persistentDataPath { get { Directory.CreateDirectory(Engine.DataPath); return Engine.DataPath; } }
-        public static string temporaryCachePath { get { return persistentDataPath; } }
-        public static string dataPath { get { return AppContext.BaseDirectory; } }
         public static string streamingAssetsPath { get { return Path.Combine(AppContext.BaseDirectory, "StreamingAssets"); } }
-        public static bool runInBackground { get; set; }
         public static void OpenURL(string url) { Engine.OpenedUrls.Add(url); Debug.Log("OpenURL: " + url); }
         public static void Quit() { Engine.QuitRequested = true; }
         public static bool RequestAdvertisingIdentifierAsync(AdvertisingIdentifierCallback callback)
@@ -189,16 +165,8 @@ namespace UnityEngine
 
     public static class SystemInfo
     {
-        public static string deviceModel { get { return "Host"; } }
-        public static string deviceName { get { return "Host"; } }
-        public static string deviceUniqueIdentifier { get { return "host-device"; } }
-        public static string operatingSystem { get { return "Android OS 9"; } }
-        public static int systemMemorySize { get { return 4096; } }
-        public static int graphicsMemorySize { get { return 1024; } }
-        public static int processorCount { get { return Environment.ProcessorCount; } }
     }
 
-    public static class Handheld { public static void Vibrate() { Debug.Log("Vibrate"); } }
 
     public enum LogType { Error, Assert, Warning, Log, Exception }
 
@@ -207,13 +175,10 @@ namespace UnityEngine
         public static bool isDebugBuild { get { return false; } }
         public static void Log(object message) { Engine.Write(LogType.Log, message); }
         public static void Log(object message, Object context) { Log(message); }
-        public static void LogFormat(string format, params object[] args) { Log(string.Format(format, args)); }
         public static void LogWarning(object message) { Engine.Write(LogType.Warning, message); }
         public static void LogWarning(object message, Object context) { LogWarning(message); }
-        public static void LogWarningFormat(string format, params object[] args) { LogWarning(string.Format(format, args)); }
         public static void LogError(object message) { Engine.Write(LogType.Error, message); }
         public static void LogError(object message, Object context) { LogError(message); }
-        public static void LogErrorFormat(string format, params object[] args) { LogError(string.Format(format, args)); }
         public static void LogException(Exception exception) { Engine.Write(LogType.Exception, exception); }
         public static void LogException(Exception exception, Object context) { LogException(exception); }
         public static void Assert(bool condition) { if (!condition) LogError("Assertion failed"); }
@@ -224,7 +189,6 @@ namespace UnityEngine
         public static void DrawRay(Vector3 a, Vector3 b) { }
         public static void DrawRay(Vector3 a, Vector3 b, Color c) { }
         public static void DrawRay(Vector3 a, Vector3 b, Color c, float d) { }
-        public static void Break() { }
     }
 
     public class UnityException : Exception
@@ -272,7 +236,6 @@ namespace UnityEngine
         public static string GetString(string key) { return GetString(key, ""); }
         public static string GetString(string key, string defaultValue) { return Values.TryGetValue(key, out var v) && v is string s ? s : defaultValue; }
         public static bool HasKey(string key) { return Values.ContainsKey(key); }
-        public static void DeleteKey(string key) { if (Values.Remove(key)) dirty = true; }
         public static void DeleteAll() { Values.Clear(); dirty = true; }
 
         public static void Save()

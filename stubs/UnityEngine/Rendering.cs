@@ -11,11 +11,6 @@ namespace UnityEngine
     {
         static readonly Dictionary<string, int> ids = new Dictionary<string, int>();
         public static Shader Find(string name) { return new Shader { name = name }; }
-        public static int PropertyToID(string name)
-        {
-            if (!ids.TryGetValue(name, out int id)) ids[name] = id = ids.Count + 1;
-            return id;
-        }
         internal static string NameOf(int id) { return ids.FirstOrDefault(p => p.Value == id).Key; }
     }
 
@@ -25,12 +20,8 @@ namespace UnityEngine
         public Material(Shader shader) { this.shader = shader; }
         public Material(Material source) { shader = source.shader; name = source.name; m_Properties = new Dictionary<string, object>(source.m_Properties); }
         public Shader shader { get; set; }
-        public int renderQueue { get; set; }
         public Color color { get { return GetColor("_Color"); } set { SetColor("_Color", value); } }
-        public Texture mainTexture { get { return GetTexture("_MainTex"); } set { SetTexture("_MainTex", value); } }
         public Vector2 mainTextureOffset { get { return GetTextureOffset("_MainTex"); } set { SetTextureOffset("_MainTex", value); } }
-        public Vector2 mainTextureScale { get { return m_Properties.TryGetValue("_MainTex_ST", out var v) ? (Vector2)v : Vector2.one; } set { m_Properties["_MainTex_ST"] = value; } }
-        public bool HasProperty(string name) { return true; }
         public void SetColor(string name, Color value) { m_Properties[name] = value; }
         public void SetColor(int id, Color value) { SetColor(Shader.NameOf(id), value); }
         public Color GetColor(string name) { return m_Properties.TryGetValue(name, out var v) && v is Color c ? c : Color.white; }
@@ -46,8 +37,6 @@ namespace UnityEngine
         public Texture GetTexture(string name) { return m_Properties.TryGetValue(name, out var v) ? v as Texture : null; }
         public void SetTextureOffset(string name, Vector2 value) { m_Properties[name + "_Offset"] = value; }
         public Vector2 GetTextureOffset(string name) { return m_Properties.TryGetValue(name + "_Offset", out var v) ? (Vector2)v : Vector2.zero; }
-        public void EnableKeyword(string keyword) { }
-        public void DisableKeyword(string keyword) { }
     }
 
     public class MaterialPropertyBlock
@@ -55,7 +44,6 @@ namespace UnityEngine
         readonly Dictionary<string, object> values = new Dictionary<string, object>();
         internal void CopyFrom(Dictionary<string, object> from) { values.Clear(); foreach (var p in from) values[p.Key] = p.Value; }
         internal Dictionary<string, object> Values { get { return values; } }
-        public bool isEmpty { get { return values.Count == 0; } }
         public void Clear() { values.Clear(); }
         public void SetColor(string name, Color value) { values[name] = value; }
         public void SetColor(int id, Color value) { SetColor(Shader.NameOf(id), value); }
@@ -103,9 +91,7 @@ namespace UnityEngine
             set { if (m_Materials.Length == 0) m_Materials = new Material[1]; m_Materials[0] = value; }
         }
         public Material sharedMaterial { get { return m_Materials.Length == 0 ? null : m_Materials[0]; } set { if (m_Materials.Length == 0) m_Materials = new Material[1]; m_Materials[0] = value; } }
-        public Material[] sharedMaterials { get { return m_Materials; } set { m_Materials = value; } }
         public int sortingOrder { get; set; }
-        public string sortingLayerName { get; set; }
         public Bounds bounds { get { return new Bounds(transform.position, transform.lossyScale); } }
         public void GetPropertyBlock(MaterialPropertyBlock block) { block.CopyFrom(m_PropertyBlock); }
         public void SetPropertyBlock(MaterialPropertyBlock block)
@@ -125,20 +111,14 @@ namespace UnityEngine
         public Color m_Color = Color.white;
         public Sprite sprite { get { return m_Sprite; } set { m_Sprite = value; } }
         public Color color { get { return m_Color; } set { m_Color = value; } }
-        public bool flipX { get; set; }
-        public bool flipY { get; set; }
     }
     public class LineRenderer : Renderer
     {
         public Vector3[] m_Positions = new Vector3[0];
         public bool loop { get; set; }
-        public bool useWorldSpace { get; set; } = true;
-        public float startWidth { get; set; }
-        public float endWidth { get; set; }
         public int positionCount { get { return m_Positions.Length; } set { Array.Resize(ref m_Positions, value); } }
         public void SetPosition(int index, Vector3 position) { m_Positions[index] = position; }
         public void SetPositions(Vector3[] positions) { m_Positions = positions.ToArray(); }
-        public Vector3 GetPosition(int index) { return m_Positions[index]; }
     }
     public class TrailRenderer : Renderer { public void Clear() { } }
 
@@ -155,11 +135,7 @@ namespace UnityEngine
         public Vector2[] uv { get; set; } = new Vector2[0];
         public int[] triangles { get; set; } = new int[0];
         public Color[] colors { get; set; } = new Color[0];
-        public Vector3[] normals { get; set; } = new Vector3[0];
-        public int vertexCount { get { return vertices.Length; } }
         public void Clear() { vertices = new Vector3[0]; uv = new Vector2[0]; triangles = new int[0]; }
-        public void RecalculateBounds() { }
-        public void RecalculateNormals() { }
     }
 
     public enum TextureFormat { Alpha8 = 1, ARGB4444 = 2, RGB24 = 3, RGBA32 = 4, ARGB32 = 5 }
@@ -171,8 +147,6 @@ namespace UnityEngine
         public int m_Width = 2, m_Height = 2;
         public virtual int width { get { return m_Width; } set { m_Width = value; } }
         public virtual int height { get { return m_Height; } set { m_Height = value; } }
-        public FilterMode filterMode { get; set; }
-        public TextureWrapMode wrapMode { get; set; }
     }
 
     public class Texture2D : Texture
@@ -184,10 +158,6 @@ namespace UnityEngine
             m_Width = width; m_Height = height; m_Pixels = new Color[width * height];
         }
         public TextureFormat format { get { return TextureFormat.RGBA32; } }
-        public void SetPixel(int x, int y, Color c) { m_Pixels[y * m_Width + x] = c; }
-        public Color GetPixel(int x, int y) { return m_Pixels[y * m_Width + x]; }
-        public Color[] GetPixels() { return m_Pixels.ToArray(); }
-        public void SetPixels(Color[] colors) { m_Pixels = colors.ToArray(); }
         public void Apply() { }
         public void Apply(bool updateMipmaps) { }
         /// <summary>Reads the active render texture's pixels; nothing is drawn here, so they stay clear.</summary>
@@ -197,7 +167,6 @@ namespace UnityEngine
         /// <summary>A real PNG of the texture's pixels.</summary>
         public byte[] EncodeToPNG() { return Png.Encode(m_Width, m_Height, m_Pixels); }
         public bool LoadImage(byte[] data) { return data != null && data.Length > 0; }
-        public static Texture2D whiteTexture { get { return new Texture2D(4, 4); } }
     }
 
     public class RenderTexture : Texture
@@ -237,19 +206,10 @@ namespace UnityEngine
         public float m_OrthographicSize = 5f;
         public Rect m_Rect = new Rect(0, 0, 1, 1);
         public float fieldOfView { get { return m_FieldOfView; } set { m_FieldOfView = value; } }
-        public float nearClipPlane { get { return m_Near; } set { m_Near = value; } }
-        public float farClipPlane { get { return m_Far; } set { m_Far = value; } }
-        public bool orthographic { get { return m_Orthographic; } set { m_Orthographic = value; } }
-        public float orthographicSize { get { return m_OrthographicSize; } set { m_OrthographicSize = value; } }
         public Rect rect { get { return m_Rect; } set { m_Rect = value; } }
         public Rect pixelRect { get { return new Rect(m_Rect.x * Screen.width, m_Rect.y * Screen.height, m_Rect.width * Screen.width, m_Rect.height * Screen.height); } }
-        public int pixelWidth { get { return (int)pixelRect.width; } }
-        public int pixelHeight { get { return (int)pixelRect.height; } }
         public float aspect { get { return pixelRect.height > 0 ? pixelRect.width / pixelRect.height : 1f; } }
         public RenderTexture targetTexture { get; set; }
-        public int cullingMask { get; set; } = -1;
-        public CameraClearFlags clearFlags { get; set; }
-        public Color backgroundColor { get; set; }
         public float depth { get; set; }
 
         /// <summary>The enabled camera tagged MainCamera.</summary>
@@ -261,7 +221,6 @@ namespace UnityEngine
                 return go == null ? null : go.GetComponent<Camera>();
             }
         }
-        public static Camera[] allCameras { get { return FindObjectsOfType<Camera>(); } }
 
         // Viewport coordinates: (0,0) bottom left, (1,1) top right; z is the distance along the view.
         public Vector3 WorldToViewportPoint(Vector3 world)
@@ -295,14 +254,12 @@ namespace UnityEngine
         }
         public Vector3 ScreenToViewportPoint(Vector3 p) { var r = pixelRect; return new Vector3((p.x - r.x) / r.width, (p.y - r.y) / r.height, p.z); }
         public Vector3 ViewportToScreenPoint(Vector3 v) { var r = pixelRect; return new Vector3(r.x + v.x * r.width, r.y + v.y * r.height, v.z); }
-        public Vector3 ScreenToWorldPoint(Vector3 p) { return ViewportToWorldPoint(ScreenToViewportPoint(p)); }
         public Ray ScreenPointToRay(Vector3 p)
         {
             var v = ScreenToViewportPoint(p);
             var far = ViewportToWorldPoint(new Vector3(v.x, v.y, 1f));
             return new Ray(transform.position, far - transform.position);
         }
-        public Ray ViewportPointToRay(Vector3 v) { return ScreenPointToRay(ViewportToScreenPoint(v)); }
         /// <summary>Draws nothing: there is no renderer here.</summary>
         public void Render() { }
     }
@@ -311,9 +268,7 @@ namespace UnityEngine
     public class Light : Behaviour
     {
         public Color color { get; set; } = Color.white;
-        public float intensity { get; set; } = 1f;
         public float range { get; set; } = 10f;
-        public float spotAngle { get; set; } = 30f;
         public LightType type { get; set; }
     }
 
@@ -322,18 +277,10 @@ namespace UnityEngine
     {
         public static Color fogColor { get; set; } = Color.grey;
         public static bool fog { get; set; } = true;
-        public static float fogDensity { get; set; } = 0.01f;
-        public static float fogStartDistance { get; set; }
-        public static float fogEndDistance { get; set; } = 300f;
-        public static FogMode fogMode { get; set; } = FogMode.Linear;
-        public static Color ambientLight { get; set; } = Color.grey;
     }
 
     public static class QualitySettings
     {
-        public static int vSyncCount { get; set; }
-        public static int antiAliasing { get; set; }
-        public static void SetQualityLevel(int index) { }
     }
 
     public static class ScreenCapture
@@ -345,7 +292,6 @@ namespace UnityEngine
             var path = System.IO.Path.IsPathRooted(filename) ? filename : System.IO.Path.Combine(Application.persistentDataPath, filename);
             System.IO.File.WriteAllBytes(path, new Texture2D(Screen.width / 8, Screen.height / 8).EncodeToPNG());
         }
-        public static Texture2D CaptureScreenshotAsTexture() { return new Texture2D(Screen.width, Screen.height); }
     }
 
     public class ParticleSystem : Component
@@ -360,9 +306,7 @@ namespace UnityEngine
         public bool isPlaying { get { return m_Playing; } }
         public bool isStopped { get { return !m_Playing; } }
         public bool isPaused { get { return false; } }
-        public bool isEmitting { get { return m_Playing; } }
         public float time { get { return m_Time; } set { m_Time = value; } }
-        public int particleCount { get { return m_Playing ? 1 : 0; } }
         public void Play() { Play(true); }
         public void Play(bool withChildren)
         {
@@ -375,24 +319,19 @@ namespace UnityEngine
         public void Pause() { m_Playing = false; }
         public void Clear() { }
         public void Clear(bool withChildren) { }
-        public void Emit(int count) { }
-        public void Simulate(float t) { m_Time += t; }
         public bool IsAlive() { return m_Playing; }
         public bool IsAlive(bool withChildren) { return m_Playing; }
 
         public MainModule main { get { return new MainModule(this); } }
-        public EmissionModule emission { get { return new EmissionModule(this); } }
 
         public struct MainModule
         {
             readonly ParticleSystem ps;
             internal MainModule(ParticleSystem ps) { this.ps = ps; }
-            public MinMaxGradient startColor { get { return new MinMaxGradient(ps.m_StartColor); } set { ps.m_StartColor = value.color; } }
             public float duration { get { return ps.m_Duration; } set { ps.m_Duration = value; } }
             public bool loop { get { return ps.m_Loop; } set { ps.m_Loop = value; } }
             public bool playOnAwake { get { return ps.m_PlayOnAwake; } set { ps.m_PlayOnAwake = value; } }
             public MinMaxCurve startLifetime { get { return new MinMaxCurve(ps.m_Duration); } set { } }
-            public float simulationSpeed { get; set; }
         }
         public struct EmissionModule
         {
@@ -425,16 +364,11 @@ namespace UnityEngine
         public bool isPlaying { get; private set; }
         public void Play() { isPlaying = true; }
         public void Stop() { isPlaying = false; }
-        public void PlayOneShot(AudioClip c) { }
     }
 
     public static class Gizmos
     {
         public static Color color { get; set; }
         public static void DrawLine(Vector3 a, Vector3 b) { }
-        public static void DrawWireSphere(Vector3 c, float r) { }
-        public static void DrawSphere(Vector3 c, float r) { }
-        public static void DrawWireCube(Vector3 c, Vector3 s) { }
-        public static void DrawCube(Vector3 c, Vector3 s) { }
     }
 }

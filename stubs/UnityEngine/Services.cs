@@ -50,7 +50,6 @@ namespace UnityEngine
             if (!Get(key, out var e)) return defaultValue;
             return e.ValueKind == JsonValueKind.True || (e.ValueKind != JsonValueKind.False && defaultValue);
         }
-        public static string[] GetKeys() { return values == null ? new string[0] : values.Keys.ToArray(); }
     }
 
     public class AssetBundle : Object
@@ -75,7 +74,6 @@ namespace UnityEngine
             return assets.TryGetValue(name, out var a) && type.IsInstanceOfType(a) ? a : null;
         }
         public bool Contains(string name) { return assets.ContainsKey(name); }
-        public string[] GetAllAssetNames() { return assets.Keys.ToArray(); }
         public void Unload(bool unloadAllLoadedObjects) { destroyed = true; }
     }
 

@@ -29,7 +29,6 @@ namespace UnityEngine.Events
         {
             m_PersistentCalls.Add(new PersistentCall { m_Target = target, m_MethodName = methodName, m_Argument = argument });
         }
-        public int GetPersistentEventCount() { return m_PersistentCalls.Count; }
         protected void InvokePersistent()
         {
             foreach (var call in m_PersistentCalls.ToArray())
@@ -145,9 +144,7 @@ namespace UnityEngine
     public class Canvas : Behaviour
     {
         public RenderMode renderMode { get; set; }
-        public Camera worldCamera { get; set; }
         public int sortingOrder { get; set; }
-        public float scaleFactor { get; set; } = 1f;
     }
 
     public class CanvasRenderer : Component
@@ -171,12 +168,10 @@ namespace UnityEngine.UI
         public bool raycastTarget { get { return m_RaycastTarget; } set { m_RaycastTarget = value; } }
         public virtual Material material { get { return m_Material; } set { m_Material = value; } }
         public RectTransform rectTransform { get { return transform as RectTransform; } }
-        public void SetAllDirty() { }
     }
 
     public class MaskableGraphic : Graphic { }
 
-    public enum FontStyle { Normal, Bold, Italic, BoldAndItalic }
 
     public class Text : MaskableGraphic
     {
@@ -214,7 +209,6 @@ namespace UnityEngine.UI
         public bool m_Interactable = true;
         public bool interactable { get { return m_Interactable; } set { m_Interactable = value; } }
         public Animator animator { get { return GetComponent<Animator>(); } }
-        public Graphic targetGraphic { get; set; }
     }
 
     public class Button : Selectable
@@ -231,7 +225,6 @@ namespace UnityEngine.UI
         [Serializable] public class SliderEvent : Events.UnityEvent<float> { }
         public float m_MinValue, m_MaxValue = 1f, m_Value;
         public SliderEvent m_OnValueChanged = new SliderEvent();
-        public float minValue { get { return m_MinValue; } set { m_MinValue = value; } }
         public float maxValue { get { return m_MaxValue; } set { m_MaxValue = value; } }
         public float value
         {
@@ -257,7 +250,6 @@ namespace UnityEngine.UI
         public RectTransform content { get { return m_Content; } set { m_Content = value; } }
         public RectTransform viewport { get { return m_Viewport; } set { m_Viewport = value; } }
         public bool horizontal { get { return m_Horizontal; } set { m_Horizontal = value; } }
-        public bool vertical { get { return m_Vertical; } set { m_Vertical = value; } }
         public Vector2 velocity { get; set; }
         public ScrollRectEvent onValueChanged { get { return m_OnValueChanged; } }
         public void StopMovement() { velocity = Vector2.zero; }

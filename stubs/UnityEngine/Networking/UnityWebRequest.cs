@@ -21,10 +21,6 @@ namespace UnityEngine.Networking
     public class UnityWebRequest : IDisposable
     {
         public const string kHttpVerbGET = "GET";
-        public const string kHttpVerbHEAD = "HEAD";
-        public const string kHttpVerbPOST = "POST";
-        public const string kHttpVerbPUT = "PUT";
-        public const string kHttpVerbDELETE = "DELETE";
 
         readonly Dictionary<string, string> requestHeaders = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
         UnityWebRequestAsyncOperation operation;
@@ -47,32 +43,13 @@ namespace UnityEngine.Networking
         public int timeout { get; set; }
         public DownloadHandler downloadHandler { get; set; }
         public bool disposeDownloadHandlerOnDispose { get; set; }
-        public int redirectLimit { get; set; } = 32;
-        public bool chunkedTransfer { get; set; }
-        public bool useHttpContinue { get; set; }
 
         public bool isDone { get { Poll(); return response != null; } }
         public string error { get { Poll(); return response == null ? null : response.error ?? (response.HttpError ? "HTTP/1.1 " + response.code + " " + response.reason : null); } }
         public bool isNetworkError { get { Poll(); return response != null && response.networkError; } }
         public bool isHttpError { get { Poll(); return response != null && response.HttpError; } }
-        public long responseCode { get { Poll(); return response == null ? 0 : response.code; } }
-        public float downloadProgress { get { return isDone ? 1f : (sent ? 0f : -1f); } }
         public float uploadProgress { get { return isDone ? 1f : (sent ? 0f : -1f); } }
-        public ulong downloadedBytes { get { Poll(); return response == null ? 0UL : (ulong)response.data.Length; } }
 
-        public void SetRequestHeader(string name, string value) { requestHeaders[name] = value; }
-        public string GetRequestHeader(string name) { string v; return requestHeaders.TryGetValue(name, out v) ? v : null; }
-        public string GetResponseHeader(string name)
-        {
-            Poll();
-            string v;
-            return response != null && response.headers.TryGetValue(name, out v) ? v : null;
-        }
-        public Dictionary<string, string> GetResponseHeaders()
-        {
-            Poll();
-            return response == null ? null : new Dictionary<string, string>(response.headers);
-        }
 
         public UnityWebRequestAsyncOperation SendWebRequest()
         {

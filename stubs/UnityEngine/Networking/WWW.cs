@@ -41,7 +41,6 @@ namespace UnityEngine
         }
 
         public byte[] bytes { get { return isDone ? response.data : new byte[0]; } }
-        public int bytesDownloaded { get { return bytes.Length; } }
         public string text { get { return new UTF8Encoding(false).GetString(bytes).TrimStart('\uFEFF'); } }
 
         public Dictionary<string, string> responseHeaders

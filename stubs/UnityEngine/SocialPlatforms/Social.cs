@@ -10,8 +10,6 @@ using System.Linq;
 namespace UnityEngine.SocialPlatforms
 {
     public enum UserState { Online, OnlineAndAway, OnlineAndBusy, Offline, Playing }
-    public enum UserScope { Global, FriendsOnly }
-    public enum TimeScope { Today, Week, AllTime }
 
     public struct Range
     {
@@ -80,7 +78,6 @@ namespace UnityEngine.SocialPlatforms
         /// <summary>The best score reported to each leaderboard.</summary>
         public static IReadOnlyDictionary<string, long> BestScores { get { return bestScores; } }
         /// <summary>The progress reported for each achievement (0 to 100).</summary>
-        public static IReadOnlyDictionary<string, double> AchievementProgress { get { return achievementProgress; } }
         /// <summary>How often the leaderboard screen was opened.</summary>
         public static int LeaderboardUIShownCount { get; private set; }
         /// <summary>How often the achievements screen was opened.</summary>

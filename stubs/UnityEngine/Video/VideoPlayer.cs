@@ -13,7 +13,6 @@ namespace UnityEngine.Video
 
     public class VideoClip : Object
     {
-        public string originalPath { get; set; }
         public double length { get; set; }
         public ulong frameCount { get; set; }
         public double frameRate { get; set; } = 30.0;
@@ -28,7 +27,6 @@ namespace UnityEngine.Video
 
         public event EventHandler prepareCompleted;
         public event EventHandler started;
-        public event EventHandler loopPointReached;
         public event ErrorEventHandler errorReceived;
 
         VideoClip m_Clip;
@@ -46,16 +44,8 @@ namespace UnityEngine.Video
             set { value = value ?? ""; if (m_Url != value) { m_Url = value; Unprepare(); } }
         }
         public bool playOnAwake { get; set; } = true;
-        public bool waitForFirstFrame { get; set; } = true;
-        public bool isLooping { get; set; }
-        public bool skipOnDrop { get; set; } = true;
-        public float playbackSpeed { get; set; } = 1f;
         public VideoRenderMode renderMode { get; set; }
         public RenderTexture targetTexture { get; set; }
-        public Camera targetCamera { get; set; }
-        public Renderer targetMaterialRenderer { get; set; }
-        public string targetMaterialProperty { get; set; } = "_MainTex";
-        public VideoAudioOutputMode audioOutputMode { get; set; }
         public VideoAspectRatio aspectRatio { get; set; }
         public double time { get; set; }
         public long frame { get; set; } = -1;
