@@ -4,8 +4,9 @@
 // tournaments of a data file (Tournaments.json beside it), keeps the scores submitted to it (best
 // per player per tournament) and ranks them with the data file's rival scores. Submitted scores,
 // open matches and the server's first start live in a state file (duels_server.json beside the
-// save), so tournaments keep running across starts. Tournament times are offsets in hours from that first start; a tournament with
-// repeatEveryHours > 0 runs again every so many hours, each run with its own id "<id>#<run>".
+// save), so tournaments keep running across starts. Tournament times are offsets in hours from
+// that first start; a tournament with repeatEveryHours > 0 runs again every so many hours, each
+// run with its own id "<id>#<run>".
 using System;
 using System.Collections.Generic;
 using System.Globalization;

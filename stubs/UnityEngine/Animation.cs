@@ -9,7 +9,6 @@ using System.Linq;
 namespace UnityEngine
 {
     public enum AnimatorUpdateMode { Normal, AnimatePhysics, UnscaledTime }
-    public enum AnimatorCullingMode { AlwaysAnimate, CullUpdateTransforms, CullCompletely }
 
     /// <summary>The controller asset: for a trigger or a state name, the state it leads to and the events its clip fires.</summary>
     public class RuntimeAnimatorController : Object
@@ -155,7 +154,6 @@ namespace UnityEngine
         }
     }
 
-    public enum WrapMode { Once = 1, Loop = 2, PingPong = 4, Default = 0, ClampForever = 8, Clamp = 1 }
 
     [Serializable]
     public struct Keyframe

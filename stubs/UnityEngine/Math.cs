@@ -377,10 +377,6 @@ namespace UnityEngine
         {
             return new Vector3(m00 * p.x + m01 * p.y + m02 * p.z + m03, m10 * p.x + m11 * p.y + m12 * p.z + m13, m20 * p.x + m21 * p.y + m22 * p.z + m23);
         }
-        public Vector3 MultiplyVector(Vector3 v)
-        {
-            return new Vector3(m00 * v.x + m01 * v.y + m02 * v.z, m10 * v.x + m11 * v.y + m12 * v.z, m20 * v.x + m21 * v.y + m22 * v.z);
-        }
         public Matrix4x4 inverse
         {
             get
@@ -569,12 +565,6 @@ namespace UnityEngine
             var lo = Vector3.Min(min, p); var hi = Vector3.Max(max, p);
             center = (lo + hi) * 0.5f; extents = (hi - lo) * 0.5f;
         }
-    }
-
-    public struct Ray
-    {
-        public Vector3 origin, direction;
-        public Ray(Vector3 origin, Vector3 direction) { this.origin = origin; this.direction = direction.normalized; }
     }
 
     /// <summary>Seedable: the host sets the seed, so a run can be repeated.</summary>

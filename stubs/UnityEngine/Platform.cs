@@ -84,7 +84,6 @@ namespace UnityEngine
         internal static void Move(float x, float y) { pendingPosition = new Vector2(x, y); }
         internal static void Release() { touchUpPending = true; }
         internal static void Key(KeyCode k) { keysPending.Add(k); }
-        internal static bool Touching { get { return touch.HasValue || touchDownPending; } }
 
         internal static void BeginFrame()
         {
@@ -139,8 +138,6 @@ namespace UnityEngine
 
 
     public enum RuntimePlatform { OSXEditor = 0, OSXPlayer = 1, WindowsPlayer = 2, WindowsEditor = 7, IPhonePlayer = 8, Android = 11, LinuxPlayer = 13, LinuxEditor = 16 }
-    public enum SystemLanguage { English = 10, French = 14, German = 15, Italian = 21, Japanese = 22, Korean = 23, Portuguese = 28, Russian = 30, Spanish = 34, Thai = 36, Arabic = 1, ChineseSimplified = 40, ChineseTraditional = 41, Unknown = 42 }
-    public enum NetworkReachability { NotReachable, ReachableViaCarrierDataNetwork, ReachableViaLocalAreaNetwork }
 
     public static class Application
     {

@@ -34,7 +34,6 @@ namespace UnityEngine
         public int GetInt(string name) { return (int)GetFloat(name); }
         public void SetVector(string name, Vector4 value) { m_Properties[name] = value; }
         public void SetTexture(string name, Texture value) { m_Properties[name] = value; }
-        public Texture GetTexture(string name) { return m_Properties.TryGetValue(name, out var v) ? v as Texture : null; }
         public void SetTextureOffset(string name, Vector2 value) { m_Properties[name + "_Offset"] = value; }
         public Vector2 GetTextureOffset(string name) { return m_Properties.TryGetValue(name + "_Offset", out var v) ? (Vector2)v : Vector2.zero; }
     }
@@ -134,13 +133,10 @@ namespace UnityEngine
         public Vector3[] vertices { get; set; } = new Vector3[0];
         public Vector2[] uv { get; set; } = new Vector2[0];
         public int[] triangles { get; set; } = new int[0];
-        public Color[] colors { get; set; } = new Color[0];
         public void Clear() { vertices = new Vector3[0]; uv = new Vector2[0]; triangles = new int[0]; }
     }
 
     public enum TextureFormat { Alpha8 = 1, ARGB4444 = 2, RGB24 = 3, RGBA32 = 4, ARGB32 = 5 }
-    public enum FilterMode { Point, Bilinear, Trilinear }
-    public enum TextureWrapMode { Repeat, Clamp }
 
     public class Texture : Object
     {
@@ -196,12 +192,10 @@ namespace UnityEngine
         public Font(string name) { this.name = name; }
     }
 
-    public enum CameraClearFlags { Skybox = 1, SolidColor = 2, Depth = 3, Nothing = 4 }
 
     public class Camera : Behaviour
     {
         public float m_FieldOfView = 60f;
-        public float m_Near = 0.3f, m_Far = 1000f;
         public bool m_Orthographic;
         public float m_OrthographicSize = 5f;
         public Rect m_Rect = new Rect(0, 0, 1, 1);
@@ -253,13 +247,6 @@ namespace UnityEngine
             return transform.position + transform.rotation * local;
         }
         public Vector3 ScreenToViewportPoint(Vector3 p) { var r = pixelRect; return new Vector3((p.x - r.x) / r.width, (p.y - r.y) / r.height, p.z); }
-        public Vector3 ViewportToScreenPoint(Vector3 v) { var r = pixelRect; return new Vector3(r.x + v.x * r.width, r.y + v.y * r.height, v.z); }
-        public Ray ScreenPointToRay(Vector3 p)
-        {
-            var v = ScreenToViewportPoint(p);
-            var far = ViewportToWorldPoint(new Vector3(v.x, v.y, 1f));
-            return new Ray(transform.position, far - transform.position);
-        }
         /// <summary>Draws nothing: there is no renderer here.</summary>
         public void Render() { }
     }
@@ -272,7 +259,6 @@ namespace UnityEngine
         public LightType type { get; set; }
     }
 
-    public enum FogMode { Linear = 1, Exponential, ExponentialSquared }
     public static class RenderSettings
     {
         public static Color fogColor { get; set; } = Color.grey;
@@ -300,7 +286,6 @@ namespace UnityEngine
         public bool m_PlayOnAwake = true;
         public float m_Duration = 1f;
         public bool m_Loop;
-        public Color m_StartColor = Color.white;
         public float m_Time;
 
         public bool isPlaying { get { return m_Playing; } }

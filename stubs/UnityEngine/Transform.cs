@@ -154,8 +154,6 @@ namespace UnityEngine
         public Vector2 m_Pivot = new Vector2(0.5f, 0.5f);
         public Vector2 m_SizeDelta = new Vector2(100f, 100f);
 
-        public enum Axis { Horizontal, Vertical }
-        public enum Edge { Left, Right, Top, Bottom }
 
         // The parent's rectangle; a root canvas covers the screen.
         Rect ParentRect

@@ -8,7 +8,6 @@ namespace UnityEngine.Video
 {
     public enum VideoSource { VideoClip, Url }
     public enum VideoRenderMode { CameraFarPlane, CameraNearPlane, RenderTexture, MaterialOverride, APIOnly }
-    public enum VideoAudioOutputMode { None, AudioSource, Direct, APIOnly }
     public enum VideoAspectRatio { NoScaling, FitVertically, FitHorizontally, FitInside, FitOutside, Stretch }
 
     public class VideoClip : Object
