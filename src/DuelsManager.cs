@@ -62,7 +62,6 @@ public class DuelsManager : MonoBehaviour
 	private MinigameData hordeGame;
 
 	private const string PLAYER_ID_KEY = "DuelsPlayerId";
-	private const string PLAYER_NAME_KEY = "DuelsPlayerName";
 
 	// The match being played, and the tournament of the last score sent.
 	private static string matchTournamentId;
@@ -88,10 +87,9 @@ public class DuelsManager : MonoBehaviour
 		}
 	}
 
-	public static string PlayerName
+	private static string PlayerName
 	{
-		get { return PlayerPrefs.GetString(PLAYER_NAME_KEY, "Player " + PlayerId.Substring(0, 4).ToUpperInvariant()); }
-		set { PlayerPrefs.SetString(PLAYER_NAME_KEY, value); }
+		get { return "Player " + PlayerId.Substring(0, Mathf.Min(4, PlayerId.Length)).ToUpperInvariant(); }
 	}
 
 	private void OnEnable()
@@ -108,17 +106,15 @@ public class DuelsManager : MonoBehaviour
 		}
 		lastSubmittedTournamentId = null;
 
-		if (leaderboardPanel != null)
-		{
-			leaderboardPanel.SetActive(false);
-		}
-		if (tournamentDetails != null)
-		{
-			tournamentDetails.gameObject.SetActive(false);
-		}
-
 		RefreshTournamentList(reopenTournamentId);
 		ShowNextRecentTournament();
+	}
+
+	// The details (a panel of their own) and the leaderboard close with this panel, as when a
+	// match starts.
+	private void OnDisable()
+	{
+		CloseTournamentDetails();
 	}
 
 	private void RefreshTournamentList(string _selectTournamentId)
