@@ -5,6 +5,7 @@
 // first, then the player (whose Start makes the upgrade system GameManager.Start reads), then
 // GameManager, then the UI.
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using static Host.SceneKit;
@@ -44,9 +45,15 @@ namespace Host
         public static Component Find(string className, string method = null)
         {
             var all = Engine.Objects().SelectMany(g => g.GetComponents<Component>()).Where(c => c.GetType().Name == className).ToList();
-            var pressed = Engine.Objects().Where(g => g.activeInHierarchy).Select(g => g.GetComponent<UnityEngine.UI.Button>()).Where(b => b != null && b.interactable)
-                .SelectMany(b => b.onClick.m_PersistentCalls).Where(c => c.m_MethodName == method).Select(c => c.m_Target as Component);
+            var pressed = new HashSet<UnityEngine.Object>(Buttons().Where(b => b.isActiveAndEnabled && b.interactable)
+                .SelectMany(b => b.onClick.m_PersistentCalls).Where(c => c.m_MethodName == method).Select(c => c.m_Target));
             return all.FirstOrDefault(c => pressed.Contains(c)) ?? all.FirstOrDefault(c => c.gameObject.activeInHierarchy) ?? all.FirstOrDefault();
+        }
+
+        /// <summary>Every button of the scene, shown or not.</summary>
+        public static IEnumerable<UnityEngine.UI.Button> Buttons()
+        {
+            return Engine.Objects().Select(g => g.GetComponent<UnityEngine.UI.Button>()).Where(b => b != null);
         }
 
         // ---------------- Assets (Resources) ----------------

@@ -112,8 +112,7 @@ namespace Host
             // A handler the scene's buttons call is reached through one of them: the button is pressed
             // (all it does happens); a hidden or disabled button can't be pressed.
             string argument = args.Length == 0 ? null : string.Join(" ", args);
-            var buttons = Engine.Objects().Select(g => g.GetComponent<UnityEngine.UI.Button>()).Where(b => b != null)
-                .Where(b => b.onClick.m_PersistentCalls.Any(c => c.m_Target == component && c.m_MethodName == methodName)).ToList();
+            var buttons = Scene.Buttons().Where(b => b.onClick.m_PersistentCalls.Any(c => c.m_Target == component && c.m_MethodName == methodName)).ToList();
             var button = buttons.FirstOrDefault(b => b.isActiveAndEnabled && b.interactable
                 && b.onClick.m_PersistentCalls.Any(c => c.m_Target == component && c.m_MethodName == methodName && c.m_Argument == argument));
             if (buttons.Count > 0 && button == null)
