@@ -394,7 +394,7 @@ public class GameManager : MonoBehaviour {
         int gamesPlayed = SaveData.GetGamesPlayed();
         SaveData.SetGamesPlayed(gamesPlayed + 1);
         
-        MinibossManager.Instance.PlayerDied(); // wavesPassed stays for a duel's score (OpenMenuAfterEOR)
+        MinibossManager.Instance.ResetValues();
 
         StopCoroutine("ChangeFogColour");
 

@@ -4,8 +4,8 @@
  * once every ghost of a wave is dead EnemyManager calls FinishCurrentKit, which counts the wave.
  * After wavesPerFight waves the boss dies and the run goes on (InGame, camera back, new obstacle
  * kits); in the boss battle minigame the waves go on until the player dies. wavesPassed outlasts
- * the fight for the death marker, the reward, the round-over screen and a duel's score; ResetValues
- * (a run's start) clears it.
+ * the fight for the death marker, the reward, the round-over screen and a duel's score; a new fight
+ * (StartMiniboss) clears it.
  */
 using UnityEngine;
 
@@ -190,12 +190,10 @@ public class MinibossManager : MonoBehaviour
         StopFight();
     }
 
-    //Run start
+    //Run start and game over: stops the fight; a new fight (StartMiniboss) zeroes wavesPassed
     public void ResetValues()
     {
         StopFight();
-
-        wavesPassed = 0;
     }
 
     void StopFight()
