@@ -50,7 +50,7 @@ namespace Host
                     "DuelsTournament_BossRush", "DuelsTournament_HordeDash", "DuelsTournament_BossBlitz" }.Select(n => (Texture)new Texture2D(4, 4) { name = n }).ToArray()));
             Button(leaderboard.transform, "Close", duels, "CloseLeaderboard", Row.Close);
             Button(d, "Close", duels, "CloseTournamentDetails", Row.Close);
-            Button(panel.transform, "Back", duels, "ReturnToMenu", Row.Back);
+            Button(panel.transform, "Back", duels, "ReturnToMenu", Row.Back).gameObject.Add<AndroidBack>();
         }
 
         // A real-world prize, with a link to its store page.

@@ -122,10 +122,11 @@ namespace Host
         static void BuildStore(GameObject panel, PanelManager panelManager)
         {
             var scroll = Ui("Scroll", panel.transform);
+            ((RectTransform)scroll.transform).sizeDelta = new Vector2(1080f, 600f); // the screen's width: a swipe across it scrolls
             var viewport = Ui("Viewport", scroll.transform);
             var content = Ui("Content", viewport.transform);
             scroll.Add<ScrollRect>(("m_Content", content.transform), ("m_Viewport", viewport.transform));
-            var snap = scroll.Add<HorizontalScrollSnap>(("itemSpacing", 300f));
+            var snap = scroll.Add<HorizontalScrollSnap>(("itemSpacing", 540f)); // an item to half the screen: a half-screen swipe moves one
             scroll.Add<ScrollShrink>();
             var store = panel.Add<UI_Store>(("charactersParent", content.transform), ("scrollSnap", snap));
             Set(store, "charactersButton", Button(panel.transform, "Characters", store, "SwitchStoreState", Row.Characters, "0"));
@@ -139,7 +140,7 @@ namespace Host
             Set(store, "vipButton", Button(panel.transform, "Vip", store, "BuySubscripton", Row.Vip));
             Set(store, "unlockAtButton", Button(panel.transform, "UnlockAt", null, null));
             Set(store, "unlockAtText", Label(((Button)Get(store, "unlockAtButton")).transform, "Text"));
-            Button(panel.transform, "Back", panelManager, "SwitchToScreen", Row.Back, "Store MainMenu");
+            Button(panel.transform, "Back", panelManager, "SwitchToScreen", Row.Back, "Store MainMenu").gameObject.Add<AndroidBack>();
         }
 
         // A store tile: the item's art under its art parent; each tile shrinks with its distance from the centre.
@@ -170,7 +171,7 @@ namespace Host
             panel.Add<UI_Achievements>(("achievementPrefab", item), ("claimPFX", Pfx("ClaimPFX")),
                 ("readyToClaimParent", Ui("Ready", panel.transform).transform), ("completedParent", Ui("Completed", panel.transform).transform), ("progressParent", Ui("InProgress", panel.transform).transform));
             Label(panel.transform, "Title", Row.Achievements);
-            Button(panel.transform, "Back", PanelManagerOf(panel), "SwitchToScreen", Row.Back, "Achievements MainMenu");
+            Button(panel.transform, "Back", PanelManagerOf(panel), "SwitchToScreen", Row.Back, "Achievements MainMenu").gameObject.Add<AndroidBack>();
 
             var unlock = unlockPanel.Add<AchievementUnlock>(("achievementNameText", Label(unlockPanel.transform, "Achievement")), ("rewardText", Label(unlockPanel.transform, "Reward")));
             unlock.controller = unlockPanel.Add<Animator>();
@@ -192,7 +193,7 @@ namespace Host
             Button(language.transform, "Next", loc, "ChangeToNextLanguage", Row.Next);
             Button(panel.transform, "RestorePurchases", settings, "RestorePurchases", Row.RestorePurchases);
             Button(panel.transform, "ResetData", settings, "ResetDataPopup", Row.ResetData);
-            Button(panel.transform, "Back", panelManager, "SwitchToScreen", Row.Back, "Settings MainMenu");
+            Button(panel.transform, "Back", panelManager, "SwitchToScreen", Row.Back, "Settings MainMenu").gameObject.Add<AndroidBack>();
         }
 
         static void BuildFtue(GameObject panel, PanelManager panelManager)

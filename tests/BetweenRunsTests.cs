@@ -15,6 +15,12 @@ namespace Tests
             return game;
         }
 
+        // A finger dragged across the store's list: right to left shows the next item, left to right the previous.
+        static void Swipe(Game game, bool toNext = true)
+        {
+            game.Run(toNext ? "touch down 800 960" : "touch down 300 960", toNext ? "touch move 300 960" : "touch move 800 960", "touch up", "wait 0.5");
+        }
+
         [Fact]
         public void BuyingAnUpgradeTakesItsCostRaisesLevelAndCostAndStrengthensTheNextRun()
         {
@@ -62,14 +68,20 @@ namespace Tests
             using var game = Menu("\"UnlockedTorches\": \"torch_default;torch_candle;\"");
             game.Run("tap UI_MainMenu.OpenStore", "wait 0.5");
             Assert.Contains("characterNameText: EXPLORER", game.Screen());
-            game.Run("tap UI_Store.SwitchStoreState 1", "wait 0.5", "tap HorizontalScrollSnap.SetToTargetPos 1", "wait 0.5");
+            game.Run("tap UI_Store.SwitchStoreState 1", "wait 0.5");
+            Swipe(game);
             Assert.Contains("characterNameText: CANDLE", game.Screen());
             game.Run("tap UI_Store.SelectCharacter");
             Assert.Contains("CurrentTorch = torch_candle", game.Prefs());
 
-            game.Run("tap HorizontalScrollSnap.SetToTargetPos 2", "wait 0.5");
+            Swipe(game);
             Assert.Contains("UNLOCK AT 3000m", game.Screen());
-            game.Run("tap HorizontalScrollSnap.SetToTargetPos 4", "wait 0.5", "tap UI_Store.PurchaseIAP", "wait 0.5");
+            Swipe(game, false);
+            Assert.Contains("characterNameText: CANDLE", game.Screen());
+            Swipe(game);
+            Swipe(game);
+            Swipe(game);
+            game.Run("tap UI_Store.PurchaseIAP", "wait 0.5");
             Assert.Contains("PURCHASE FAILED", game.Screen());
             Assert.Contains("UnlockedTorches = torch_default;torch_candle;\n", game.Prefs());
             Assert.Equal(false, game.Value("GameManager.IsSubscriptionActive"));
@@ -83,7 +95,13 @@ namespace Tests
         {
             using (var game = Menu())
             {
-                game.Run("tap UI_MainMenu.OpenStore", "wait 0.5", "tap HorizontalScrollSnap.SetToTargetPos 1", "wait 0.5", "tap UI_Store.ShowRentAd");
+                game.Run("tap UI_MainMenu.OpenStore", "wait 0.5");
+                Swipe(game);
+                Assert.Contains("characterNameText: BAT", game.Screen());
+                Swipe(game, false);
+                Assert.Contains("characterNameText: EXPLORER", game.Screen());
+                Swipe(game);
+                game.Run("tap UI_Store.ShowRentAd");
                 Assert.Contains("Watch an ad to use this character for 10:00?", game.Screen());
                 game.Run("tap PopupWindowUI.PopupConfirmed", "wait 0.5");
                 Assert.Contains("Time Remaining: 09:5", game.Screen());

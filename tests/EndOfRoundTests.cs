@@ -88,6 +88,18 @@ namespace Tests
         }
 
         [Fact]
+        public void TheJackpotFillsARoundAStartOverRestartsOfTheGame()
+        {
+            string save = Game.NewSave("\"ftueComplete\": 1, \"FirstPlayPopup\": 1, \"upgradesFTUEComplete\": 1");
+            foreach (string progress in new[] { "0.2", "0.4", "0.6" })
+                using (var game = new Game(save))
+                {
+                    game.Run("tap UI_Splash.ProceedToGame", "tap UI_MainMenu.StartGame");
+                    Assert.Contains("JackpotProgress: " + progress + " of 1", game.WaitFor(s => s.Contains("JackpotProgress: " + progress), 30));
+                }
+        }
+
+        [Fact]
         public void SharingHandsTheScreenshotToTheShareSheetAndPaysOnceUntilTheNextShareTime()
         {
             using var game = Menu();

@@ -73,6 +73,22 @@ namespace Tests
         }
 
         [Fact]
+        public void BackOnSettingsTheStoreAndAchievementsReturnsToTheMenuWithoutAskingToQuit()
+        {
+            using var game = Game.Returning();
+            game.Run("tap UI_Splash.ProceedToGame");
+            foreach (string open in new[] { "tap PanelManager.SwitchToScreen MainMenu Settings", "tap UI_MainMenu.OpenStore", "tap UI_MainMenu.OpenAchievements" })
+            {
+                game.Run(open, "wait 0.5");
+                Assert.DoesNotContain("[MainMenu]", game.Screen());
+                game.Run("key Escape", "wait 0.5");
+                string screen = game.Screen();
+                Assert.Contains("[MainMenu]", screen);
+                Assert.DoesNotContain("QUIT", screen);
+            }
+        }
+
+        [Fact]
         public void SettingsMuteHapticsAndLanguageChangeWhatTheyShow()
         {
             using var game = Game.Returning();

@@ -3,6 +3,7 @@
 // Resources (data files and the assets the host registers), TextAsset and SystemInfo.
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Text.Json;
@@ -61,7 +62,7 @@ namespace UnityEngine
     {
         static Touch? touch;
         static bool touchDownPending, touchUpPending;
-        static Vector2 pendingPosition;
+        static Vector2 pendingPosition, pressPosition;
         static readonly HashSet<KeyCode> keysDown = new HashSet<KeyCode>(), keysPending = new HashSet<KeyCode>();
         static readonly HashSet<KeyCode> keysUp = new HashSet<KeyCode>();
         public static Vector3 mousePosition { get; private set; }
@@ -80,7 +81,8 @@ namespace UnityEngine
         public static bool GetKeyUp(KeyCode k) { return keysUp.Contains(k); }
         public static bool GetKeyDown(string k) { return Enum.TryParse(k, true, out KeyCode c) && GetKeyDown(c); }
 
-        internal static void Press(float x, float y) { touchDownPending = true; pendingPosition = new Vector2(x, y); }
+        // The touch begins where the finger went down, though it moves before the next frame.
+        internal static void Press(float x, float y) { touchDownPending = true; pendingPosition = pressPosition = new Vector2(x, y); }
         internal static void Move(float x, float y) { pendingPosition = new Vector2(x, y); }
         internal static void Release() { touchUpPending = true; }
         internal static void Key(KeyCode k) { keysPending.Add(k); }
@@ -96,7 +98,7 @@ namespace UnityEngine
             if (touchDownPending)
             {
                 touchDownPending = false;
-                touch = new Touch { fingerId = 0, position = pendingPosition, rawPosition = pendingPosition, phase = TouchPhase.Began, tapCount = 1 };
+                touch = new Touch { fingerId = 0, position = pressPosition, rawPosition = pressPosition, phase = TouchPhase.Began, tapCount = 1 };
             }
             else if (touch.HasValue)
             {
@@ -194,7 +196,8 @@ namespace UnityEngine
         public UnityException(string message) : base(message) { }
     }
 
-    /// <summary>Kept in a JSON file (Engine.PrefsPath), so progress lasts from one start to the next.</summary>
+    /// <summary>Kept in a JSON file (Engine.PrefsPath), so progress lasts from one start to the next; a float is
+    /// written with a point, so it reads back as a float.</summary>
     public static class PlayerPrefs
     {
         static Dictionary<string, object> values;
@@ -248,7 +251,7 @@ namespace UnityEngine
                 foreach (var p in Values.OrderBy(p => p.Key, StringComparer.Ordinal))
                 {
                     if (p.Value is int i) w.WriteNumber(p.Key, i);
-                    else if (p.Value is float f) w.WriteNumber(p.Key, Math.Round(f, 6));
+                    else if (p.Value is float f) { w.WritePropertyName(p.Key); w.WriteRawValue(Math.Round(f, 6).ToString("0.0#####", CultureInfo.InvariantCulture)); }
                     else w.WriteString(p.Key, (string)p.Value);
                 }
                 w.WriteEndObject();

@@ -1,6 +1,6 @@
 // Stand-in for Unity's UI (UnityEngine.UI, UnityEngine.Events, UnityEngine.EventSystems and
 // the Canvas types): components that keep the texts, images, values and listeners the game
-// sets; the host reads them to print the screen and presses buttons through onClick.
+// sets; the host reads them to print the screen and presses buttons through onClick; a scroll rect follows a finger dragged across it.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -253,6 +253,22 @@ namespace UnityEngine.UI
         public Vector2 velocity { get; set; }
         public ScrollRectEvent onValueChanged { get { return m_OnValueChanged; } }
         public void StopMovement() { velocity = Vector2.zero; }
+
+        // A finger that goes down over the scroll rect drags the content along by its horizontal travel while held.
+        bool dragging;
+        void Update()
+        {
+            if (Input.touchCount == 0) { dragging = false; return; }
+            var touch = Input.GetTouch(0);
+            if (touch.phase == TouchPhase.Began) dragging = EventSystem.ScreenRect((RectTransform)transform).Contains(touch.position);
+            else if (dragging && m_Horizontal && m_Content != null && touch.deltaPosition.x != 0f)
+            {
+                // Screen pixels are the root canvas's world units; the content moves in its parent's space.
+                var space = m_Content.parent;
+                var travel = space.InverseTransformPoint(new Vector3(touch.deltaPosition.x, 0f, 0f)) - space.InverseTransformPoint(Vector3.zero);
+                m_Content.anchoredPosition += new Vector2(travel.x, 0f);
+            }
+        }
     }
 
     public class InputField : Selectable
