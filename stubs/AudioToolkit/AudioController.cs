@@ -1,7 +1,7 @@
 // Stand-in for ClockStone's Audio Toolkit (the global AudioController): no sound is made, but the
 // state a player would hear is kept for the host to read: the sounds playing (Play adds an audio
-// ID, Stop removes it; a one-shot stays "playing" until it is stopped), every Play in order, the
-// global and per-category volumes, and whether everything is paused.
+// ID, Stop removes it; a one-shot stays "playing" until it is stopped), the global and
+// per-category volumes, and whether everything is paused.
 using System;
 using System.Collections.Generic;
 
@@ -13,8 +13,6 @@ public static class AudioController
 
     /// <summary>The audio IDs playing now.</summary>
     public static IReadOnlyCollection<string> Playing { get { return playing; } }
-    /// <summary>Every Play, in order.</summary>
-    public static readonly List<string> PlayHistory = new List<string>();
     /// <summary>The volumes set per category; a category not set plays at 1.</summary>
     /// <summary>PauseAll was called and UnpauseAll not since.</summary>
     public static bool IsPaused { get; private set; }
@@ -23,7 +21,6 @@ public static class AudioController
     {
         if (string.IsNullOrEmpty(audioID)) return;
         playing.Add(audioID);
-        PlayHistory.Add(audioID);
     }
 
     public static bool Stop(string audioID) { return Stop(audioID, 0f); }

@@ -1,5 +1,5 @@
 // Stand-in for the Facebook SDK's entry point (Facebook.Unity.FB): Init succeeds at once and
-// calls back; ActivateApp (the app-open event) is counted. Both are logged.
+// calls back; ActivateApp (the app-open event) is recorded. Both are logged.
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -13,8 +13,6 @@ namespace Facebook.Unity
     {
         public static bool IsInitialized { get; private set; }
         public static string AppId { get; private set; }
-        /// <summary>How often the app-open event was sent.</summary>
-        public static int ActivateAppCount { get; private set; }
         /// <summary>Every call, in order: "Init", "ActivateApp".</summary>
         public static readonly List<string> Calls = new List<string>();
 
@@ -44,7 +42,6 @@ namespace Facebook.Unity
             // As the SDK: no Facebook object before Init.
             if (!IsInitialized) throw new NullReferenceException("Facebook object is not yet loaded.  Did you call FB.Init()?");
             Calls.Add("ActivateApp");
-            ActivateAppCount++;
             Debug.Log("Facebook: ActivateApp");
         }
     }

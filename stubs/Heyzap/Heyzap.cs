@@ -1,7 +1,6 @@
 // Stand-in for the Heyzap ads SDK (mediation of ad networks). No network is asked: Fetch makes
-// an ad available at once (unless the host sets HeyzapAds.FillAvailable = false, the "no fill"
-// case), and Show plays it to the end at once, telling the display listener what the SDK tells
-// it for an ad watched through:
+// an ad available at once, and Show plays it to the end at once, telling the display listener
+// what the SDK tells it for an ad watched through:
 //   interstitial: "show", then "hide";
 //   incentivized: "show", then "incentivized_result_complete", then "hide".
 // A shown ad is used up: it is not available until it is fetched again. As in the SDK, unless
@@ -24,16 +23,12 @@ namespace Heyzap
 
         static NetworkCallbackListener networkListener;
 
-        /// <summary>False: every fetch fails as with no ad to fill it ("fetch_failed").</summary>
-        public static bool FillAvailable = true;
         /// <summary>Start was called.</summary>
         public static bool IsStarted { get; private set; }
         public static string PublisherId { get; private set; }
         public static int StartOptions { get; private set; }
         /// <summary>Every ad shown, in order: "interstitial:tag" or "incentivized:tag".</summary>
         public static readonly List<string> Shown = new List<string>();
-        /// <summary>How often the mediation test suite was opened.</summary>
-        public static int TestSuiteShownCount { get; private set; }
 
         public static void Start(string publisherId, int options)
         {
@@ -51,7 +46,6 @@ namespace Heyzap
 
         public static void ShowMediationTestSuite()
         {
-            TestSuiteShownCount++;
             Debug.Log("Heyzap: mediation test suite shown");
         }
 
@@ -82,12 +76,6 @@ namespace Heyzap
             public void Fetch(string tag, System.Action<string, string> notify)
             {
                 tag = Tag(tag);
-                if (!FillAvailable)
-                {
-                    Debug.Log("Heyzap: no " + kind + " ad to fetch (" + tag + ")");
-                    notify("fetch_failed", tag);
-                    return;
-                }
                 if (available.Add(tag)) notify("available", tag);
             }
 

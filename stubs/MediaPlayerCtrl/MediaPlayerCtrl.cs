@@ -37,16 +37,12 @@ public class MediaPlayerCtrl : MonoBehaviour
     bool loadPending;
     int loadFrame;
 
-    /// <summary>How many files were loaded.</summary>
-    public int LoadCount { get; private set; }
-
     public void Load(string strFileName)
     {
         m_strFileName = strFileName;
         state = MEDIAPLAYER_STATE.NOT_READY;
         loadPending = true;
         loadFrame = Time.frameCount;
-        LoadCount++;
         Debug.Log("MediaPlayerCtrl: load " + strFileName);
     }
 

@@ -13,7 +13,6 @@ namespace MoreMountains.NiceVibrations
         public static bool iOSHapticsInitialized { get; private set; }
         /// <summary>Every haptic played, in order.</summary>
         public static readonly List<HapticTypes> Played = new List<HapticTypes>();
-        public static int VibrateCount { get; private set; }
 
         public static void iOSInitializeHaptics() { iOSHapticsInitialized = true; }
 
@@ -25,7 +24,6 @@ namespace MoreMountains.NiceVibrations
 
         public static void Vibrate()
         {
-            VibrateCount++;
             Debug.Log("Haptic: vibrate");
         }
     }

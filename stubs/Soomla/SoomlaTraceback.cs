@@ -9,7 +9,6 @@ namespace Soomla.Traceback
         public static bool IsInitialized { get; private set; }
         public static string AppKey { get; private set; }
         public static string UserId { get; private set; }
-        public static int InitializeCount { get; private set; }
 
         public static void InitializeWithAutoUserId(string appKey) { Initialize(appKey, null); }
 
@@ -18,7 +17,6 @@ namespace Soomla.Traceback
             IsInitialized = true;
             AppKey = appKey;
             UserId = userId;
-            InitializeCount++;
             Debug.Log("Soomla Traceback: initialized (" + appKey + (userId == null ? ", auto user id" : ", user " + userId) + ")");
         }
     }

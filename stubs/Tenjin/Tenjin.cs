@@ -1,6 +1,6 @@
 // Stand-in for the Tenjin attribution SDK: Tenjin.getInstance(apiKey) gives one BaseTenjin per
-// key, which records and logs its connects, events and purchase transactions. Nothing leaves
-// the device.
+// key, which logs its connects and records and logs its events and purchase transactions.
+// Nothing leaves the device.
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -44,13 +44,11 @@ public abstract class BaseTenjin
     protected BaseTenjin(string apiKey) { this.apiKey = apiKey; }
 
     public string apiKey { get; private set; }
-    public int ConnectCount { get; private set; }
     /// <summary>Every event, in order ("name" or "name=value").</summary>
     public IReadOnlyList<string> Events { get { return events; } }
 
     public virtual void Connect()
     {
-        ConnectCount++;
         Debug.Log("Tenjin: connect");
     }
 

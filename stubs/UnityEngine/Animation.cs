@@ -8,8 +8,6 @@ using System.Linq;
 
 namespace UnityEngine
 {
-    public enum AnimatorUpdateMode { Normal, AnimatePhysics, UnscaledTime }
-
     /// <summary>The controller asset: for a trigger or a state name, the state it leads to and the events its clip fires.</summary>
     public class RuntimeAnimatorController : Object
     {
@@ -54,8 +52,6 @@ namespace UnityEngine
 
         public RuntimeAnimatorController runtimeAnimatorController { get { return m_Controller; } set { m_Controller = value; } }
         public float speed { get { return m_Speed; } set { m_Speed = value; } }
-        public AnimatorUpdateMode updateMode { get; set; }
-        public bool keepAnimatorControllerStateOnDisable { get; set; }
         /// <summary>The state the animator is in (for the host's screen).</summary>
         public string CurrentState { get { return currentState ?? (m_Controller == null ? null : m_Controller.defaultState); } }
 
@@ -81,8 +77,6 @@ namespace UnityEngine
                 if (key != null && Enter(key)) triggers.Remove(id);
             }
         }
-        public void ResetTrigger(string name) { triggers.Remove(StringToHash(name)); }
-        public void ResetTrigger(int id) { triggers.Remove(id); }
 
         public void SetBool(string name, bool value) { m_Parameters[StringToHash(name)] = value; }
         public void SetBool(int id, bool value) { m_Parameters[id] = value; }
@@ -95,8 +89,6 @@ namespace UnityEngine
         public float GetFloat(int id) { return m_Parameters.TryGetValue(id, out var v) && v is float f ? f : 0f; }
         public void SetInteger(string name, int value) { m_Parameters[StringToHash(name)] = value; }
         public void SetInteger(int id, int value) { m_Parameters[id] = value; }
-        public int GetInteger(string name) { return GetInteger(StringToHash(name)); }
-        public int GetInteger(int id) { return m_Parameters.TryGetValue(id, out var v) && v is int i ? i : 0; }
 
         public void Play(string stateName) { Play(stateName, -1, 0f); }
         public void Play(string stateName, int layer) { Play(stateName, layer, 0f); }
@@ -109,8 +101,6 @@ namespace UnityEngine
             var key = m_Controller?.rules.Keys.FirstOrDefault(k => StringToHash(k) == stateNameHash);
             if (key != null) Play(key, layer, normalizedTime);
         }
-        public void CrossFade(string stateName, float transitionDuration) { Play(stateName); }
-        public void CrossFade(string stateName, float transitionDuration, int layer) { Play(stateName, layer); }
         public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layer)
         {
             return new AnimatorStateInfo { state = CurrentState, time = stateTime, clipLength = stateLength };
@@ -141,15 +131,15 @@ namespace UnityEngine
             }
         }
 
-        internal static void StepAll(float deltaTime, float unscaledDeltaTime)
+        internal static void StepAll(float deltaTime)
         {
             all.RemoveAll(a => a.destroyed);
             foreach (var a in all.ToArray())
             {
-                if (a.gameObject == null || !a.enabled || !a.gameObject.activeInHierarchy) { if (a.gameObject != null && !a.gameObject.activeInHierarchy && !a.keepAnimatorControllerStateOnDisable) a.Rebind(); continue; }
+                if (a.gameObject == null || !a.enabled || !a.gameObject.activeInHierarchy) { if (a.gameObject != null && !a.gameObject.activeInHierarchy) a.Rebind(); continue; }
                 // Enabled again (or first enabled): the controller's default state plays.
                 if (a.currentState == null && a.m_Controller != null && !a.Enter(a.m_Controller.defaultState)) a.currentState = a.m_Controller.defaultState;
-                a.Advance(a.updateMode == AnimatorUpdateMode.UnscaledTime ? unscaledDeltaTime : deltaTime);
+                a.Advance(deltaTime);
             }
         }
     }
@@ -180,8 +170,6 @@ namespace UnityEngine
             m_Keys = keys.OrderBy(k => k.time).ToArray();
             return Array.IndexOf(m_Keys, key);
         }
-        public int AddKey(float time, float value) { return AddKey(new Keyframe(time, value)); }
-        public int AddKey(Keyframe key) { m_Keys = m_Keys.Concat(new[] { key }).OrderBy(k => k.time).ToArray(); return Array.IndexOf(m_Keys, key); }
 
         public float Evaluate(float t)
         {

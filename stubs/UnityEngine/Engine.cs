@@ -313,7 +313,7 @@ namespace UnityEngine
             Call("Update");
             RunInvokes();
             RunCoroutines(false, false);
-            Animator.StepAll(Time.deltaTime, Time.unscaledDeltaTime);
+            Animator.StepAll(Time.deltaTime);
             Call("LateUpdate");
             RunCoroutines(true, false);
             RunDestroys();

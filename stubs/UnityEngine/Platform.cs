@@ -1,6 +1,6 @@
 // Stand-in for Unity's platform services: Time (following the host's frame step), Input
 // (touches and keys the host feeds), Screen, Application, Debug, PlayerPrefs (kept in a file),
-// Resources (data files and the assets the host registers), TextAsset and SystemInfo.
+// Resources (data files and the assets the host registers) and TextAsset.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -66,7 +66,6 @@ namespace UnityEngine
         static readonly HashSet<KeyCode> keysUp = new HashSet<KeyCode>();
         public static Vector3 mousePosition { get; private set; }
         public static int touchCount { get { return touch.HasValue ? 1 : 0; } }
-        public static Touch[] touches { get { return touch.HasValue ? new[] { touch.Value } : new Touch[0]; } }
         public static Touch GetTouch(int index)
         {
             if (!touch.HasValue || index != 0) throw new ArgumentException("Index out of bounds.");
@@ -160,11 +159,6 @@ namespace UnityEngine
         }
     }
 
-    public static class SystemInfo
-    {
-    }
-
-
     public enum LogType { Error, Assert, Warning, Log, Exception }
 
     public static class Debug
@@ -178,8 +172,6 @@ namespace UnityEngine
         public static void LogError(object message, Object context) { LogError(message); }
         public static void LogException(Exception exception) { Engine.Write(LogType.Exception, exception); }
         public static void LogException(Exception exception, Object context) { LogException(exception); }
-        public static void Assert(bool condition) { if (!condition) LogError("Assertion failed"); }
-        public static void Assert(bool condition, object message) { if (!condition) LogError(message); }
         public static void DrawLine(Vector3 a, Vector3 b) { }
         public static void DrawLine(Vector3 a, Vector3 b, Color c) { }
         public static void DrawLine(Vector3 a, Vector3 b, Color c, float d) { }

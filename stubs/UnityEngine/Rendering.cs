@@ -234,19 +234,6 @@ namespace UnityEngine
             var r = pixelRect;
             return new Vector3(r.x + v.x * r.width, r.y + v.y * r.height, v.z);
         }
-        public Vector3 ViewportToWorldPoint(Vector3 v)
-        {
-            Vector3 local;
-            if (m_Orthographic)
-                local = new Vector3((v.x - 0.5f) * 2f * m_OrthographicSize * aspect, (v.y - 0.5f) * 2f * m_OrthographicSize, v.z);
-            else
-            {
-                float tan = Mathf.Tan(m_FieldOfView * 0.5f * Mathf.Deg2Rad);
-                local = new Vector3((v.x - 0.5f) * 2f * v.z * tan * aspect, (v.y - 0.5f) * 2f * v.z * tan, v.z);
-            }
-            return transform.position + transform.rotation * local;
-        }
-        public Vector3 ScreenToViewportPoint(Vector3 p) { var r = pixelRect; return new Vector3((p.x - r.x) / r.width, (p.y - r.y) / r.height, p.z); }
         /// <summary>Draws nothing: there is no renderer here.</summary>
         public void Render() { }
     }
@@ -262,11 +249,6 @@ namespace UnityEngine
     public static class RenderSettings
     {
         public static Color fogColor { get; set; } = Color.grey;
-        public static bool fog { get; set; } = true;
-    }
-
-    public static class QualitySettings
-    {
     }
 
     public static class ScreenCapture

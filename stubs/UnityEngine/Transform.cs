@@ -189,11 +189,6 @@ namespace UnityEngine
             get { return (Vector2)m_LocalPosition - AnchorReference; }
             set { var r = AnchorReference; localPosition = new Vector3(r.x + value.x, r.y + value.y, m_LocalPosition.z); }
         }
-        public Vector3 anchoredPosition3D
-        {
-            get { var a = anchoredPosition; return new Vector3(a.x, a.y, m_LocalPosition.z); }
-            set { anchoredPosition = value; m_LocalPosition.z = value.z; }
-        }
         // Changing anchors or pivot keeps the anchored position, as Unity's setters do.
         public Vector2 anchorMin { get { return m_AnchorMin; } set { var a = anchoredPosition; m_AnchorMin = value; anchoredPosition = a; } }
         public Vector2 anchorMax { get { return m_AnchorMax; } set { var a = anchoredPosition; m_AnchorMax = value; anchoredPosition = a; } }

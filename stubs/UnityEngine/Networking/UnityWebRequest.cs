@@ -61,7 +61,6 @@ namespace UnityEngine.Networking
             var bundle = downloadHandler as DownloadHandlerAssetBundle;
             if (bundle != null && url != null && AssetBundle.Registered.ContainsKey(url))
             {
-                Engine.WebRequestsSent.Add(url);
                 task = Task.FromResult(new WebResponse { code = 200, reason = "OK" });
             }
             else

@@ -18,10 +18,6 @@ namespace UnityEngine
     {
         /// <summary>The longest a web request may take before it fails with "Request timeout".</summary>
         public static float WebTimeoutSeconds = 5f;
-        /// <summary>True: every http(s) request fails at once, as with no connection, without asking the network.</summary>
-        public static bool NetworkOffline;
-        /// <summary>The URL of every web request started (UnityWebRequest and WWW), in order.</summary>
-        public static readonly List<string> WebRequestsSent = new List<string>();
     }
 }
 
@@ -55,7 +51,6 @@ namespace UnityEngine.Networking
         /// <summary>Starts fetching a URL. Called on the game's thread; the task runs elsewhere.</summary>
         public static Task<WebResponse> Start(string url, int timeoutSeconds, IDictionary<string, string> requestHeaders, CancellationToken abort)
         {
-            Engine.WebRequestsSent.Add(url);
             Uri uri;
             if (string.IsNullOrEmpty(url) || !Uri.TryCreate(url, UriKind.Absolute, out uri))
                 return Task.FromResult(WebResponse.Fail("Malformed URL"));
@@ -66,8 +61,6 @@ namespace UnityEngine.Networking
             }
             if (uri.Scheme != Uri.UriSchemeHttp && uri.Scheme != Uri.UriSchemeHttps)
                 return Task.FromResult(WebResponse.Fail("Unsupported Protocol"));
-            if (Engine.NetworkOffline)
-                return Task.FromResult(WebResponse.Fail("Cannot resolve destination host"));
             float limit = Engine.WebTimeoutSeconds;
             if (timeoutSeconds > 0 && timeoutSeconds < limit) limit = timeoutSeconds;
             var headers = requestHeaders == null ? null : requestHeaders.ToArray();

@@ -1,8 +1,7 @@
 // Stand-in for Unity's Social API (UnityEngine.Social and UnityEngine.SocialPlatforms) with a local
 // leaderboard service in place of Google Play Games: the local user signs in at once, each
 // leaderboard keeps the best score reported to it (in memory), and showing the leaderboard screen
-// is counted. The host reads what happened from Local: BestScores, LeaderboardUIShownCount,
-// AchievementsUIShownCount.
+// is counted. The host reads what happened from Local: BestScores, LeaderboardUIShownCount.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -80,8 +79,6 @@ namespace UnityEngine.SocialPlatforms
         /// <summary>The progress reported for each achievement (0 to 100).</summary>
         /// <summary>How often the leaderboard screen was opened.</summary>
         public static int LeaderboardUIShownCount { get; private set; }
-        /// <summary>How often the achievements screen was opened.</summary>
-        public static int AchievementsUIShownCount { get; private set; }
 
         public ILocalUser localUser { get { return user; } }
 
@@ -128,7 +125,6 @@ namespace UnityEngine.SocialPlatforms
 
         public void ShowAchievementsUI()
         {
-            AchievementsUIShownCount++;
             Debug.Log("Social: achievements screen shown");
         }
 
