@@ -186,7 +186,6 @@ namespace Host
             if (!Hookable.Contains(type) || f.GetCustomAttribute<HideInInspector>() != null || Empty.Contains(owner.GetType().Name + "." + f.Name)) return null;
             if (f.Name.IndexOf("prefab", StringComparison.OrdinalIgnoreCase) >= 0 || f.Name.IndexOf("pfx", StringComparison.OrdinalIgnoreCase) >= 0)
             {
-                Missing.Add(owner.GetType().Name + "." + f.Name);
                 return null;
             }
             bool ui = owner.transform is RectTransform;
@@ -201,9 +200,6 @@ namespace Host
 
         // Public fields the game fills at run time, which the scene leaves empty.
         static readonly HashSet<string> Empty = new HashSet<string> { "ObsKitSpawner.debugKit", "UICharacterSpawner.currentCharacter", "OBSKit.kitAnchorPoint" };
-
-        /// <summary>Prefab-like fields the scene left empty (the host reports them when asked).</summary>
-        public static readonly List<string> Missing = new List<string>();
 
         static bool IsSerializableClass(Type t)
         {

@@ -105,8 +105,7 @@ namespace Host
             string className = target.Substring(0, dot), methodName = target.Substring(dot + 1);
             int slash = className.IndexOf('/');
             string objectName = slash < 0 ? null : className.Substring(0, slash), typeName = className.Substring(slash + 1);
-            UnityEngine.Object component = typeName == "GameObject" ? Engine.Objects().FirstOrDefault(g => g.name == objectName)
-                : slash < 0 ? Scene.Find(className, methodName) : Engine.Objects().Where(g => g.activeInHierarchy && g.name == objectName)
+            UnityEngine.Object component = slash < 0 ? Scene.Find(className, methodName) : Engine.Objects().Where(g => g.activeInHierarchy && g.name == objectName)
                 .SelectMany(g => g.GetComponents<Component>()).FirstOrDefault(c => c.GetType().Name == typeName);
             if (component == null) throw new ArgumentException("no " + className + " in the scene");
             // A handler the scene's buttons call is reached through one of them: the button is pressed

@@ -8,16 +8,15 @@
  *    from its authored scale, so the beam reaches further.
  *  - SetTorchFloatAmount passes the battery level (0-1) to the beam and torch materials.
  *  - SetTorchColours tints the beam ("_Tint", as the store tiles do) and the glow sprites; the torch
- *    overload also swaps in the torch's override materials and mesh, or restores the authored ones.
- *  - PlayPowerupPFX/StopPFX play the active powerup's effect on the character: the effect wired here
- *    for that powerup, else DesignManager's character PFX for it, spawned through PFXManager.
+ *    overload also swaps in the torch's override materials and mesh.
+ *  - PlayPowerupPFX/StopPFX play the active powerup's effect on the character: DesignManager's
+ *    character PFX for it, spawned through PFXManager.
  * The beam starts off.
  */
 using UnityEngine;
 
 public class CharacterArt : MonoBehaviour
 {
-    private const string FLASHLIGHT_TAG = "FlashLight";
     private const string TINT_PROPERTY = "_Tint";
 
     [Header("Rotation Node")]
@@ -43,34 +42,13 @@ public class CharacterArt : MonoBehaviour
     [SerializeField]
     private SpriteRenderer[] glowRenderers;
 
-    [Header("Battery Level Material Property")]
-    [SerializeField]
-    private string batteryAmountProperty = "_FloatAmount";
-
     [Header("Character Highlight")]
     public GameObject characterHighlight;
 
-    [Header("Powerup PFX")]
-    [SerializeField]
-    private Transform pfxPivot;
-
-    [SerializeField]
-    private ParticleSystem coinFrenzyPFX;
-
-    [SerializeField]
-    private ParticleSystem superChargePFX;
-
-    [SerializeField]
-    private ParticleSystem superScorePFX;
-
     private bool torchOn;
     private Vector3 beamBaseScale = Vector3.one;
-    private Material[] defaultBeamMaterials;
-    private Material[] defaultGlowMaterials;
-    private Mesh defaultTorchMesh;
     private MaterialPropertyBlock propertyBlock;
     private ParticleSystem activePowerupPFX;
-    private bool initialised;
 
     public bool TorchOn
     {
@@ -79,33 +57,7 @@ public class CharacterArt : MonoBehaviour
 
     private void Awake()
     {
-        Init();
-        ToggleBeamState(false);
-    }
-
-    private void Init()
-    {
-        if (initialised)
-        {
-            return;
-        }
-
-        initialised = true;
         propertyBlock = new MaterialPropertyBlock();
-
-        if (torchBeam == null)
-        {
-            Collider[] colliders = GetComponentsInChildren<Collider>(true);
-
-            for (int i = 0; i < colliders.Length; i++)
-            {
-                if (colliders[i].CompareTag(FLASHLIGHT_TAG))
-                {
-                    torchBeam = colliders[i].transform;
-                    break;
-                }
-            }
-        }
 
         if (torchBeam != null)
         {
@@ -122,28 +74,7 @@ public class CharacterArt : MonoBehaviour
             glowRenderers = new SpriteRenderer[0];
         }
 
-        defaultBeamMaterials = new Material[beamRenderers.Length];
-        for (int i = 0; i < beamRenderers.Length; i++)
-        {
-            if (beamRenderers[i] != null)
-            {
-                defaultBeamMaterials[i] = beamRenderers[i].sharedMaterial;
-            }
-        }
-
-        defaultGlowMaterials = new Material[glowRenderers.Length];
-        for (int i = 0; i < glowRenderers.Length; i++)
-        {
-            if (glowRenderers[i] != null)
-            {
-                defaultGlowMaterials[i] = glowRenderers[i].sharedMaterial;
-            }
-        }
-
-        if (torchMesh != null)
-        {
-            defaultTorchMesh = torchMesh.sharedMesh;
-        }
+        ToggleBeamState(false);
     }
 
     #region Animation
@@ -183,8 +114,6 @@ public class CharacterArt : MonoBehaviour
 
     public void ToggleBeamState(bool _state)
     {
-        Init();
-
         torchOn = _state;
 
         if (torchBeam != null)
@@ -200,8 +129,6 @@ public class CharacterArt : MonoBehaviour
 
     public void SetTorchBeamScale(float _scale)
     {
-        Init();
-
         if (torchBeam == null)
         {
             return;
@@ -212,8 +139,6 @@ public class CharacterArt : MonoBehaviour
 
     public void SetTorchFloatAmount(float _amount)
     {
-        Init();
-
         float amount = Mathf.Clamp01(_amount);
 
         for (int i = 0; i < beamRenderers.Length; i++)
@@ -235,14 +160,12 @@ public class CharacterArt : MonoBehaviour
         }
 
         _renderer.GetPropertyBlock(propertyBlock);
-        propertyBlock.SetFloat(batteryAmountProperty, _value);
+        propertyBlock.SetFloat("_FloatAmount", _value);
         _renderer.SetPropertyBlock(propertyBlock);
     }
 
     public void SetTorchColours(Color _colour)
     {
-        Init();
-
         for (int i = 0; i < beamRenderers.Length; i++)
         {
             if (beamRenderers[i] == null)
@@ -271,27 +194,25 @@ public class CharacterArt : MonoBehaviour
             return;
         }
 
-        Init();
-
         for (int i = 0; i < beamRenderers.Length; i++)
         {
-            if (beamRenderers[i] != null)
+            if (beamRenderers[i] != null && _torchData.beamOverrideMat != null)
             {
-                beamRenderers[i].sharedMaterial = _torchData.beamOverrideMat != null ? _torchData.beamOverrideMat : defaultBeamMaterials[i];
+                beamRenderers[i].sharedMaterial = _torchData.beamOverrideMat;
             }
         }
 
         for (int i = 0; i < glowRenderers.Length; i++)
         {
-            if (glowRenderers[i] != null)
+            if (glowRenderers[i] != null && _torchData.glowOverrideMat != null)
             {
-                glowRenderers[i].sharedMaterial = _torchData.glowOverrideMat != null ? _torchData.glowOverrideMat : defaultGlowMaterials[i];
+                glowRenderers[i].sharedMaterial = _torchData.glowOverrideMat;
             }
         }
 
-        if (torchMesh != null)
+        if (torchMesh != null && _torchData.meshOverride != null)
         {
-            torchMesh.sharedMesh = _torchData.meshOverride != null ? _torchData.meshOverride : defaultTorchMesh;
+            torchMesh.sharedMesh = _torchData.meshOverride;
         }
 
         SetTorchColours(_torchData.torchColour);
@@ -310,31 +231,16 @@ public class CharacterArt : MonoBehaviour
             return;
         }
 
-        ParticleSystem system = GetPowerupPFX(_type);
-
-        if (system != null)
-        {
-            system.gameObject.SetActive(true);
-            system.Play(true);
-            activePowerupPFX = system;
-            return;
-        }
-
         GameObject prefab = GetDesignPowerupPFX(_type);
 
         if (prefab != null && PFXManager.Instance != null)
         {
-            Transform pivot = pfxPivot != null ? pfxPivot : transform;
-            activePowerupPFX = PFXManager.PlayPFX(prefab, pivot.position, pivot);
+            activePowerupPFX = PFXManager.PlayPFX(prefab, transform.position, transform);
         }
     }
 
     public void StopPFX()
     {
-        StopSystem(coinFrenzyPFX);
-        StopSystem(superChargePFX);
-        StopSystem(superScorePFX);
-
         // A pooled effect goes back to its pool once stopped (DestroyAfterPFX); once pooled it may
         // be in use elsewhere, so it is only stopped while it is still on this character
         if (activePowerupPFX != null && activePowerupPFX.transform.IsChildOf(transform))
@@ -350,21 +256,6 @@ public class CharacterArt : MonoBehaviour
         if (_system != null)
         {
             _system.Stop(true);
-        }
-    }
-
-    private ParticleSystem GetPowerupPFX(PowerUpType _type)
-    {
-        switch (_type)
-        {
-            case PowerUpType.CoinFrenzy:
-                return coinFrenzyPFX;
-            case PowerUpType.SuperCharge:
-                return superChargePFX;
-            case PowerUpType.SuperScore:
-                return superScorePFX;
-            default:
-                return null;
         }
     }
 

@@ -218,7 +218,7 @@ public class DuelsManager : MonoBehaviour
 		request.score = _score;
 		matchId = null;
 
-		if (Call<GetSubmitScoreResponse>(DuelsServer.TournamentServer.SubmitScore, request) != null)
+		if (Call<GetCommonResponse>(DuelsServer.TournamentServer.SubmitScore, request) != null)
 		{
 			lastSubmittedTournamentId = matchTournamentId;
 		}
@@ -395,10 +395,6 @@ public class DuelsManager : MonoBehaviour
 				texture = images[i];
 			}
 		}
-		if (texture == null && !string.IsNullOrEmpty(_name))
-		{
-			texture = Resources.Load<Texture>(_name);
-		}
 		_image.texture = texture;
 	}
 
@@ -562,7 +558,6 @@ public class DuelsManager : MonoBehaviour
 	[Serializable]
 	public class GetTournamentListResponse : GetCommonResponse
 	{
-		public string serverTime;
 		public GetTournamentListResponse_Tournament[] tournaments = new GetTournamentListResponse_Tournament[0];
 		public GetCommonResponse_Prize[] prizes = new GetCommonResponse_Prize[0];
 	}
@@ -586,7 +581,6 @@ public class DuelsManager : MonoBehaviour
 		public GetTournamentListResponse_PrizeBundle[] prizeBundles = new GetTournamentListResponse_PrizeBundle[0];
 		// 0 until the player has a score here.
 		public int playerRank;
-		public int playerScore;
 
 		public DateTime GetStartDate()
 		{
@@ -613,16 +607,8 @@ public class DuelsManager : MonoBehaviour
 	}
 
 	[Serializable]
-	public class GetSubmitScoreResponse : GetCommonResponse
-	{
-		public int bestScore;
-		public int rank;
-	}
-
-	[Serializable]
 	public class GetMatchLeaderboardResponse : GetCommonResponse
 	{
-		public string tournamentId;
 		public GetMatchLeaderboardResponse_LeaderboardItem[] leaderboard = new GetMatchLeaderboardResponse_LeaderboardItem[0];
 	}
 
@@ -648,7 +634,6 @@ public class DuelsManager : MonoBehaviour
 		public string matchId;
 		public GetMatchDetailsResponse_TournamentDetails tournament;
 		public int playerRank;
-		public int playerScore;
 		// Without a prize the bundle comes as an empty object.
 		public bool wonPrize;
 		public GetCommonResponse_PrizeBundle prizeBundle;
@@ -669,7 +654,6 @@ public class DuelsManager : MonoBehaviour
 	[Serializable]
 	public class GetClaimPrizeResponse : GetCommonResponse
 	{
-		public string[] prizeIds;
 		public int coins;
 	}
 

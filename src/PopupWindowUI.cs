@@ -16,8 +16,6 @@ public class PopupWindowUI : MonoBehaviour
 
     private PopupMessageBase.PopupInfo currentPopup;
 
-    public PopupMessageBase.PopupInfo CurrentPopup => currentPopup;
-
     void Awake()
     {
         instance = this;

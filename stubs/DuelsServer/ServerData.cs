@@ -87,7 +87,6 @@ namespace DuelsServer
         public string submittedUtc = "";
         /// <summary>Claimed or closed after the end: no longer listed as finished.</summary>
         public bool resolved;
-        public string claimedPrizeId = "";
     }
 
     /// <summary>A match started and not yet given a score.</summary>
@@ -96,8 +95,6 @@ namespace DuelsServer
     {
         public string matchId = "";
         public string tournamentId = "";
-        public string playerId = "";
-        public string startedUtc = "";
     }
 
     // ---------------- Requests and answers ----------------
@@ -110,7 +107,6 @@ namespace DuelsServer
         public string tournamentId = "";
         public string matchId = "";
         public int score;
-        public string prizeId = "";
     }
 
     [Serializable]
@@ -123,7 +119,6 @@ namespace DuelsServer
     [Serializable]
     public class TournamentListResponse : Response
     {
-        public string serverTime = "";
         public List<Tournament> tournaments = new List<Tournament>();
         public Prize[] prizes = new Prize[0];
     }
@@ -143,7 +138,6 @@ namespace DuelsServer
         public PrizeBundle[] prizeBundles = new PrizeBundle[0];
         /// <summary>0 when the player has no score yet.</summary>
         public int playerRank;
-        public int playerScore;
     }
 
     [Serializable]
@@ -154,16 +148,8 @@ namespace DuelsServer
     }
 
     [Serializable]
-    public class SubmitScoreResponse : Response
-    {
-        public int bestScore;
-        public int rank;
-    }
-
-    [Serializable]
     public class LeaderboardResponse : Response
     {
-        public string tournamentId = "";
         public List<LeaderboardItem> leaderboard = new List<LeaderboardItem>();
     }
 
@@ -189,7 +175,6 @@ namespace DuelsServer
         public string matchId = "";
         public TournamentDetails tournament = new TournamentDetails();
         public int playerRank;
-        public int playerScore;
         /// <summary>False: prizeBundle is empty (JSON has no null objects).</summary>
         public bool wonPrize;
         public PrizeBundle prizeBundle;
@@ -210,7 +195,6 @@ namespace DuelsServer
     [Serializable]
     public class ClaimResponse : Response
     {
-        public string[] prizeIds = new string[0];
         public int coins;
     }
 }

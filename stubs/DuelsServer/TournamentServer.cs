@@ -25,13 +25,13 @@ namespace DuelsServer
 
         // ---------------- API ----------------
 
-        /// <summary>{playerId} → {success, error, serverTime, tournaments[], prizes[]}: the tournaments open now.</summary>
+        /// <summary>{playerId} → {success, error, tournaments[], prizes[]}: the tournaments open now.</summary>
         public static string GetTournamentList(string _requestJson)
         {
             Request request = Parse(_requestJson);
             Load();
             DateTime now = UtcNow();
-            TournamentListResponse response = new TournamentListResponse { success = true, serverTime = Format(now), prizes = data.prizes.ToArray() };
+            TournamentListResponse response = new TournamentListResponse { success = true, prizes = data.prizes.ToArray() };
             foreach (TournamentDef def in data.tournaments)
             {
                 Run run = OpenRun(def, now);
@@ -46,45 +46,40 @@ namespace DuelsServer
                     tournamentId = run.id, title = def.title, subtitle = def.subtitle, imageUrl = def.imageUrl,
                     gameType = def.gameType, featured = def.featured, startDate = Format(run.start), endDate = Format(run.end),
                     prizeBundles = def.prizeBundles.ToArray(),
-                    playerRank = own != null ? own.rank : 0, playerScore = own != null ? own.score : 0,
+                    playerRank = own != null ? own.rank : 0,
                 });
             }
             return JsonUtility.ToJson(response);
         }
 
-        /// <summary>{playerId, tournamentId} → {success, error, matchId, tournamentId}: opens a match in a running tournament.</summary>
+        /// <summary>{tournamentId} → {success, error, matchId, tournamentId}: opens a match in a running tournament.</summary>
         public static string StartMatch(string _requestJson)
         {
             Request request = Parse(_requestJson);
             Load();
             DateTime now = UtcNow();
             Run run = FindRun(request.tournamentId);
-            if (string.IsNullOrEmpty(request.playerId) || run == null || now < run.start || now >= run.end)
+            if (now >= run.end)
             {
                 return Error(new StartMatchResponse(), "tournament not open");
             }
-            MatchState match = new MatchState { matchId = Guid.NewGuid().ToString("N"), tournamentId = run.id, playerId = request.playerId, startedUtc = Format(now) };
+            MatchState match = new MatchState { matchId = Guid.NewGuid().ToString("N"), tournamentId = run.id };
             state.matches.Add(match);
             Save();
             return JsonUtility.ToJson(new StartMatchResponse { success = true, matchId = match.matchId, tournamentId = run.id });
         }
 
-        /// <summary>{playerId, playerName, tournamentId, matchId, score} → {success, error, bestScore, rank}: ends a match with its score.</summary>
+        /// <summary>{playerId, playerName, matchId, score} → {success, error}: ends a match with its score.</summary>
         public static string SubmitScore(string _requestJson)
         {
             Request request = Parse(_requestJson);
             Load();
-            MatchState match = state.matches.FirstOrDefault(m => m.matchId == request.matchId && m.playerId == request.playerId && m.tournamentId == request.tournamentId);
-            Run run = match != null ? FindRun(match.tournamentId) : null;
-            if (run == null)
-            {
-                return Error(new SubmitScoreResponse(), "unknown match");
-            }
+            MatchState match = state.matches.First(m => m.matchId == request.matchId);
             state.matches.Remove(match);
-            EntryState entry = FindEntry(request.playerId, run.id);
+            EntryState entry = FindEntry(request.playerId, match.tournamentId);
             if (entry == null)
             {
-                entry = new EntryState { tournamentId = run.id, playerId = request.playerId, score = int.MinValue };
+                entry = new EntryState { tournamentId = match.tournamentId, playerId = request.playerId, score = int.MinValue };
                 state.entries.Add(entry);
             }
             entry.playerName = request.playerName;
@@ -95,22 +90,16 @@ namespace DuelsServer
                 entry.submittedUtc = Format(UtcNow());
             }
             Save();
-            Ranked own = Rank(run).First(r => r.playerId == request.playerId);
-            return JsonUtility.ToJson(new SubmitScoreResponse { success = true, bestScore = own.score, rank = own.rank });
+            return JsonUtility.ToJson(new Response { success = true });
         }
 
-        /// <summary>{playerId, tournamentId} → {success, error, tournamentId, leaderboard[]}: every score, ranked.</summary>
+        /// <summary>{tournamentId} → {success, error, leaderboard[]}: every score, ranked.</summary>
         public static string GetLeaderboard(string _requestJson)
         {
             Request request = Parse(_requestJson);
             Load();
-            Run run = FindRun(request.tournamentId);
-            if (run == null)
-            {
-                return Error(new LeaderboardResponse(), "unknown tournament");
-            }
-            LeaderboardResponse response = new LeaderboardResponse { success = true, tournamentId = run.id };
-            foreach (Ranked r in Rank(run))
+            LeaderboardResponse response = new LeaderboardResponse { success = true };
+            foreach (Ranked r in Rank(FindRun(request.tournamentId)))
             {
                 response.leaderboard.Add(new LeaderboardItem { playerId = r.playerId, playerName = r.playerName, rank = r.rank, score = r.score });
             }
@@ -135,7 +124,7 @@ namespace DuelsServer
                 PrizeBundle bundle = BundleForRank(run.def, rank);
                 found.Add(new KeyValuePair<DateTime, MatchDetails>(run.end, new MatchDetails
                 {
-                    matchId = entry.matchId, playerRank = rank, playerScore = entry.score,
+                    matchId = entry.matchId, playerRank = rank,
                     tournament = new TournamentDetails { tournamentId = run.id, title = run.def.title, subtitle = run.def.subtitle, imageUrl = run.def.imageUrl, gameType = run.def.gameType, featured = run.def.featured },
                     wonPrize = bundle != null, prizeBundle = bundle,
                     awardedPrizeId = bundle != null && bundle.prizeIds != null && bundle.prizeIds.Length > 0 ? bundle.prizeIds[0] : "",
@@ -146,7 +135,7 @@ namespace DuelsServer
             return JsonUtility.ToJson(response);
         }
 
-        /// <summary>{playerId, tournamentId, matchId, prizeId} → {success, error, prizeIds[], coins}: claims the prize the player's rank earned.</summary>
+        /// <summary>{playerId, tournamentId} → {success, error, coins}: claims the prize the player's rank earned, once.</summary>
         public static string ClaimPrize(string _requestJson)
         {
             Request request = Parse(_requestJson);
@@ -159,19 +148,14 @@ namespace DuelsServer
             }
             Run run = FindRun(entry.tournamentId);
             PrizeBundle bundle = BundleForRank(run.def, Rank(run).First(r => r.playerId == entry.playerId).rank);
-            string[] prizeIds = bundle != null && bundle.prizeIds != null ? bundle.prizeIds : new string[0];
-            if (bundle == null || (!string.IsNullOrEmpty(request.prizeId) && !prizeIds.Contains(request.prizeId)))
-            {
-                return Error(new ClaimResponse(), "no such prize for this rank");
-            }
+            string[] prizeIds = bundle.prizeIds != null ? bundle.prizeIds : new string[0];
             entry.resolved = true;
-            entry.claimedPrizeId = string.IsNullOrEmpty(request.prizeId) ? string.Join(",", prizeIds) : request.prizeId;
             Save();
             int coins = data.prizes.Where(p => prizeIds.Contains(p.prizeId) && p.kind == "coins").Sum(p => p.coins);
-            return JsonUtility.ToJson(new ClaimResponse { success = true, prizeIds = prizeIds, coins = coins });
+            return JsonUtility.ToJson(new ClaimResponse { success = true, coins = coins });
         }
 
-        /// <summary>{playerId, tournamentId, matchId} → {success, error}: the ended tournament is not shown again.</summary>
+        /// <summary>{playerId, tournamentId} → {success, error}: the ended tournament is not shown again.</summary>
         public static string CloseTournament(string _requestJson)
         {
             Request request = Parse(_requestJson);
@@ -266,10 +250,7 @@ namespace DuelsServer
         static EntryState FinishedEntry(Request _request, out string _error)
         {
             EntryState entry = FindEntry(_request.playerId, _request.tournamentId);
-            Run run = entry != null ? FindRun(entry.tournamentId) : null;
-            _error = entry == null || run == null || entry.matchId != _request.matchId ? "unknown match"
-                : UtcNow() < run.end ? "tournament not finished"
-                : entry.resolved ? "already closed" : null;
+            _error = entry.resolved ? "already closed" : null;
             return _error == null ? entry : null;
         }
 

@@ -2,13 +2,11 @@
 // UnityEngine.Purchasing.Security), only the members the game calls.
 // The store here answers UNPAID: Initialize succeeds with a local price per product type (no network),
 // every purchase ends in OnPurchaseFailed(PaymentDeclined), a restore finds nothing, no product has a
-// receipt, so no subscription is active. Only tests may set UnityPurchasing.TestPaid to let a purchase
-// go through; nothing in the game or the host sets it.
+// receipt, so no subscription is active.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
-using System.Text.Json;
 
 namespace UnityEngine.Purchasing
 {
@@ -53,8 +51,8 @@ namespace UnityEngine.Purchasing
         }
         public ProductDefinition definition { get; }
         public ProductMetadata metadata { get; }
-        public string receipt { get; internal set; }
-        public string transactionID { get; internal set; }
+        public string receipt { get; }
+        public string transactionID { get; }
         public bool hasReceipt { get { return !string.IsNullOrEmpty(receipt); } }
     }
 
@@ -63,7 +61,6 @@ namespace UnityEngine.Purchasing
         readonly Dictionary<string, Product> byId = new Dictionary<string, Product>();
         internal ProductCollection(IEnumerable<Product> products) { foreach (var p in products) byId[p.definition.id] = p; }
         public Product WithID(string id) { return id != null && byId.TryGetValue(id, out var p) ? p : null; }
-        public Product[] all { get { return byId.Values.ToArray(); } }
     }
 
     public class PurchaseEventArgs
@@ -133,13 +130,6 @@ namespace UnityEngine.Purchasing
 
     public abstract class UnityPurchasing
     {
-        /// <summary>
-        /// FOR TESTS ONLY. Null (always, outside tests): every purchase is declined. When set and it
-        /// returns true for a product id, InitiatePurchase of that product succeeds: the product gets a
-        /// receipt and goes to IStoreListener.ProcessPurchase.
-        /// </summary>
-        public static Func<string, bool> TestPaid;
-
         public static void Initialize(IStoreListener listener, ConfigurationBuilder builder)
         {
             if (builder.products.Count == 0)
@@ -153,7 +143,7 @@ namespace UnityEngine.Purchasing
         }
     }
 
-    /// <summary>The store on this machine: prices from a table, payments declined unless a test says paid.</summary>
+    /// <summary>The store on this machine: prices from a table, payments declined.</summary>
     sealed class LocalStore : IStoreController, IExtensionProvider, IAppleExtensions, IGooglePlayStoreExtensions
     {
         const string CurrencyCode = "USD";
@@ -183,18 +173,8 @@ namespace UnityEngine.Purchasing
                 return;
             }
 
-            Func<string, bool> paid = UnityPurchasing.TestPaid;
-            if (paid == null || !paid(product.definition.id))
-            {
-                Debug.Log("UnityIAP: purchase of " + product.definition.id + " declined");
-                listener.OnPurchaseFailed(product, PurchaseFailureReason.PaymentDeclined);
-                return;
-            }
-
-            product.transactionID = "GPA." + Guid.NewGuid().ToString("N");
-            product.receipt = MakeReceipt(product);
-            Debug.Log("UnityIAP: purchase of " + product.definition.id + " paid (test)");
-            listener.ProcessPurchase(new PurchaseEventArgs(product));
+            Debug.Log("UnityIAP: purchase of " + product.definition.id + " declined");
+            listener.OnPurchaseFailed(product, PurchaseFailureReason.PaymentDeclined);
         }
 
         public T GetExtension<T>() where T : IStoreExtension
@@ -202,41 +182,10 @@ namespace UnityEngine.Purchasing
             return this is T extension ? extension : default(T);
         }
 
-        // Gives back to the listener what is owned: products bought (in a test) that are not consumed.
+        // Nothing was bought, so a restore finds nothing.
         public void RestoreTransactions(Action<bool> callback)
         {
-            foreach (Product product in products.all)
-            {
-                if (product.hasReceipt && product.definition.type != ProductType.Consumable)
-                    listener.ProcessPurchase(new PurchaseEventArgs(product));
-            }
-
             callback?.Invoke(true);
-        }
-
-        // Unity's unified receipt, with a Google Play payload ({json, signature}) as on Android.
-        static string MakeReceipt(Product product)
-        {
-            string json = JsonSerializer.Serialize(new Dictionary<string, object>
-            {
-                { "orderId", product.transactionID },
-                { "packageName", Application.identifier },
-                { "productId", product.definition.id },
-                { "purchaseTime", DateTimeOffset.UtcNow.ToUnixTimeMilliseconds() },
-                { "purchaseState", 0 },
-                { "purchaseToken", Guid.NewGuid().ToString("N") },
-            });
-            string payload = JsonSerializer.Serialize(new Dictionary<string, string>
-            {
-                { "json", json },
-                { "signature", string.Empty },
-            });
-            return JsonSerializer.Serialize(new Dictionary<string, string>
-            {
-                { "Store", "GooglePlay" },
-                { "TransactionID", product.transactionID },
-                { "Payload", payload },
-            });
         }
     }
 }
