@@ -96,8 +96,9 @@ namespace Host
         }
 
         // What a button wired in the scene does: the public handler on the scene's component
-        // of that class (or, as Name/Class.Method, on the one of the active object so named),
-        // called inside a frame as the event system would.
+        // of that class (or, as Name/Class.Method, on the one of the active object so named;
+        // Name/GameObject.Method on the object so named, hidden or not), called inside a frame
+        // as the event system would.
         string Tap(string target, string[] args)
         {
             int dot = target.LastIndexOf('.');
@@ -105,7 +106,8 @@ namespace Host
             string className = target.Substring(0, dot), methodName = target.Substring(dot + 1);
             int slash = className.IndexOf('/');
             string objectName = slash < 0 ? null : className.Substring(0, slash), typeName = className.Substring(slash + 1);
-            UnityEngine.Object component = slash < 0 ? Scene.Find(className, methodName) : Engine.Objects().Where(g => g.activeInHierarchy && g.name == objectName)
+            UnityEngine.Object component = typeName == "GameObject" ? Engine.Objects().FirstOrDefault(g => g.name == objectName)
+                : slash < 0 ? Scene.Find(className, methodName) : Engine.Objects().Where(g => g.activeInHierarchy && g.name == objectName)
                 .SelectMany(g => g.GetComponents<Component>()).FirstOrDefault(c => c.GetType().Name == typeName);
             if (component == null) throw new ArgumentException("no " + className + " in the scene");
             // A handler the scene's buttons call is reached through one of them: the button is pressed

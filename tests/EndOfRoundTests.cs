@@ -1,5 +1,6 @@
 // After the run: the end-of-round screen, coins, restart, highscore and leaderboard, jackpot,
 // share, unlocks offered, rate-me, the first purchase offer and the update popup.
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Text.Json.Nodes;
@@ -145,9 +146,21 @@ namespace Tests
                 Assert.DoesNotContain("[Popups]", game.Screen());
                 Assert.Contains("RateMeLater = 1", game.Prefs());
             }
-            using var later = Menu(unlockAt20 + ", \"RateMeLater\": 1, \"GamesPlayed\": 1, \"FirstCharacterUnlocked\": 1");
-            UnlockRound(later);
-            Assert.DoesNotContain("ENJOYING", later.Screen());
+            using (var later = Menu(unlockAt20 + ", \"RateMeLater\": 1, \"GamesPlayed\": 1, \"FirstCharacterUnlocked\": 1"))
+            {
+                UnlockRound(later);
+                Assert.DoesNotContain("ENJOYING", later.Screen());
+            }
+            // Its rounds passed, the popup asks again; NO leads to the feedback buttons, which send it and close.
+            using var again = Menu(unlockAt20 + ", \"RateMeLater\": 1, \"GamesPlayed\": 10, \"FirstCharacterUnlocked\": 1");
+            UnlockRound(again);
+            Assert.Contains("(tap Dislike/GameObject.SetActive True)", again.Screen());
+            again.Run("tap Dislike/GameObject.SetActive True");
+            Assert.Contains("TOO MANY ADS", again.Screen());
+            again.Run("tap RateMePopup.SendFeedback 1");
+            Assert.DoesNotContain("[Popups]", again.Screen());
+            var sent = (List<KeyValuePair<string, IDictionary<string, object>>>)again.Value("UnityEngine.Analytics.Analytics.Sent");
+            Assert.Contains(sent, e => e.Key == "Feedback Given" && (string)e.Value["Feedback:"] == "Too_Many_Ads");
         }
 
         [Fact]
