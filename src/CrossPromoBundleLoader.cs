@@ -49,8 +49,8 @@ public class CrossPromoBundleLoader : MonoBehaviour
     public static string pluginVersion = "2017.4b";
 
     /// <summary>
-    /// PlayerPrefs keys: the bundle version read before cloud loads, and the plugin version written
-    /// when the cache is cleared.
+    /// PlayerPrefs keys: the bundle version read before cloud loads and written after a successful
+    /// one, and the plugin version written when the cache is cleared.
     /// </summary>
     public static string lastSuccessfulBundleVersionKey = "CrossPromoVersion";
     public static string lastSuccessfulPluginVersionKey = "CrossPromoPluginVersion";
@@ -322,7 +322,7 @@ public class CrossPromoBundleLoader : MonoBehaviour
         logging.Log("[CROSSPROMO] ...no other active popup / download, waiting for Caching.ready...");
 
         // wait until Caching ready before sending web-request for AssetBundle
-        while (!Caching.ready)
+        while (!Caching.ready || isBusyUpdatingAssetBundle)
             yield return delay;
 
         logging.Log("[CROSSPROMO] ...Caching is ready, sending web request.");
@@ -361,6 +361,7 @@ public class CrossPromoBundleLoader : MonoBehaviour
                     logging.Log("[CROSSPROMO] ...opened old version ok, using that one.");
 
                     loadedAssetBundle = DownloadHandlerAssetBundle.GetContent(oldBundle);
+                    oldBundle.Dispose();
 
                     customEventDict.Add("Error", "Not downloaded (bundle possibly not uploaded / mirrored?), using previously downloaded bundle");
                     customEventDict.Add("ErrorMessage", www.error);
@@ -380,6 +381,7 @@ public class CrossPromoBundleLoader : MonoBehaviour
                     customEventDict.Add("OldBundleErrorMessage", oldBundle.error);
 
                     Analytics.CustomEvent("CrossPromoFailure", customEventDict);
+                    oldBundle.Dispose();
 
                     isBusyUpdatingAssetBundle = false;
 
@@ -398,6 +400,8 @@ public class CrossPromoBundleLoader : MonoBehaviour
                 customEventDict.Add("Success", "Using Cached version");
 
                 Analytics.CustomEvent("CrossPromoSuccess", customEventDict);
+
+                PlayerPrefs.SetInt(lastSuccessfulBundleVersionKey, _version);
 
                 logging.Log("[CROSSPROMO] Opened bundle ok, checking lastSuccessfulVersion '" + lastSuccessfulVersion + "' against remote version '" + remoteVersion + "'");
             }

@@ -317,6 +317,8 @@ public class CrossPromoPopUp : MonoBehaviour
                 iconWindow.SetActive(false);
             }
 
+            ClosePopup();
+
             if (onIconRemove != null)
             {
                 onIconRemove();
@@ -334,6 +336,7 @@ public class CrossPromoPopUp : MonoBehaviour
         animatedImage.Image.texture = null;
 
         videoPlayer.Stop();
+        mediaPlayerCtrl.Stop();
 
         do
         {
@@ -521,19 +524,22 @@ public class CrossPromoPopUp : MonoBehaviour
         string advId = null;
         string err = null;
 
+        // The id comes back later, so the link is opened from the callback.
         bool success = Application.RequestAdvertisingIdentifierAsync((string advertisingId, bool trackingEnabled, string error) =>
         {
             advId = advertisingId;
             err = error;
+
+            url = url + "?advertisting_id=" + advId;
+            Debug.Log("Opening cross promo URL: " + url);
+            Application.OpenURL(url);
         });
 
-        if (success)
+        if (!success)
         {
-            url = url + "?advertisting_id=" + advId;
+            Debug.Log("Opening cross promo URL: " + url);
+
+            Application.OpenURL(url);
         }
-
-        Debug.Log("Opening cross promo URL: " + url);
-
-        Application.OpenURL(url);
     }
 }

@@ -45,9 +45,9 @@ public class CrossPromoiPhoneXAdjustment : MonoBehaviour {
             Vector2 canvasRef = canvasScaler.referenceResolution;
                         
             // With anchors stretched over the parent, height shrinks by 130 split 65 top and 65
-            // bottom, and the −15 shift turns that into 50 at the top and 80 at the bottom.
+            // bottom, and the +15 shift turns that into 50 at the top and 80 at the bottom.
             trans.sizeDelta = new Vector2(0, -(underpixelPaddingBottom + pagePaddingVertical));
-            trans.anchoredPosition = new Vector3(0, (pagePaddingVertical - underpixelPaddingBottom) * 0.5f, 0);
+            trans.anchoredPosition = new Vector3(0, (underpixelPaddingBottom - pagePaddingVertical) * 0.5f, 0);
 
             // 1:THIS ADJUSTMENT DOESN'T AFFECT ANY OTHER BACKGROUND LAYERS, ONLY HAS AN EFFECT ON THIS EXACT RECT
             // 2:THIS ADJUSTMENT IS DONE AT RUNTIME, THUS IT NEVER EFFECTS ANYTHING AT EDIT TIME

@@ -41,9 +41,10 @@ namespace Tests
             using var game = new Game(save);
             string promo = Regex.Match(game.Screen(), @"Promo: (\w+)_Panel").Groups[1].Value;
             Assert.NotEqual("", promo);
-            game.Run("tap Promo/Button.Press");
+            game.Run("tap Promo/Button.Press", "wait 0.1");
             string code = "np2" + string.Concat(promo.Where(char.IsUpper)).ToLowerInvariant();
-            Assert.Contains("[Opened] https://track.tenjin.io/v0/click/" + code + "?", game.Screen());
+            // The advertising id comes back after the tap; the link carries it.
+            Assert.Contains("[Opened] https://track.tenjin.io/v0/click/" + code + "?advertisting_id=00000000-0000-0000-0000-000000000000\n", game.Screen());
             game.Run("tap CrossPromoPopUp.ClosePopup", "wait 2");
             Assert.DoesNotContain("[CrossPromo]", game.Screen());
         }

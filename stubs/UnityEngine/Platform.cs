@@ -154,9 +154,12 @@ namespace UnityEngine
         public static string streamingAssetsPath { get { return Path.Combine(AppContext.BaseDirectory, "StreamingAssets"); } }
         public static void OpenURL(string url) { Engine.OpenedUrls.Add(url); Debug.Log("OpenURL: " + url); }
         public static void Quit() { Engine.QuitRequested = true; }
+        // As on a phone, the id comes back later: at the next frame.
         public static bool RequestAdvertisingIdentifierAsync(AdvertisingIdentifierCallback callback)
         {
-            callback?.Invoke("00000000-0000-0000-0000-000000000000", false, "");
+            Action answer = null;
+            answer = () => { Engine.BeforeUpdate -= answer; callback?.Invoke("00000000-0000-0000-0000-000000000000", false, ""); };
+            Engine.BeforeUpdate += answer;
             return true;
         }
     }
