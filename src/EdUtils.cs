@@ -38,7 +38,7 @@ public static class EdUtils
     public static bool IsPointOnScreen(this Camera c, Vector3 point)
     {
         var viewport = c.WorldToViewportPoint(point);
-        return viewport.x >= 0 && viewport.x <= 1 && viewport.y >= 0 && viewport.y <= 1;
+        return viewport.z > 0 && viewport.x >= 0 && viewport.x <= 1 && viewport.y >= 0 && viewport.y <= 1;
     }
 
     #endregion
@@ -129,7 +129,7 @@ public static class EdUtils
         List<T> aCopy = new List<T>(a);
         for (int i = 0; i < aCopy.Count; i++)
         {
-            int ranIndex = UnityEngine.Random.Range(0, aCopy.Count);
+            int ranIndex = UnityEngine.Random.Range(i, aCopy.Count);
             T t = aCopy[ranIndex];
             aCopy[ranIndex] = aCopy[i];
             aCopy[i] = t;
@@ -144,7 +144,7 @@ public static class EdUtils
 
         for (int i = 0; i < aCopy.Length; i++)
         {
-            int ranIndex = UnityEngine.Random.Range(0, aCopy.Length);
+            int ranIndex = UnityEngine.Random.Range(i, aCopy.Length);
             T t = aCopy[ranIndex];
             aCopy[ranIndex] = aCopy[i];
             aCopy[i] = t;
@@ -555,11 +555,11 @@ public static class EdUtils
 
     public static Vector3 ToScreen(this Vector3 v)
     {
-        return new Vector3(v.x * Screen.currentResolution.width, v.y * Screen.currentResolution.height, v.z);
+        return new Vector3(v.x * Screen.width, v.y * Screen.height, v.z);
     }
     public static Vector3 ToWorld(this Vector3 v)
     {
-        return new Vector3(v.x / Screen.currentResolution.width, v.y / Screen.currentResolution.height, v.z);
+        return new Vector3(v.x / Screen.width, v.y / Screen.height, v.z);
     }
 
     public static Vector3 Scale(this Vector3 v, Vector3 s)
@@ -596,12 +596,12 @@ public static class EdUtils
 
     public static Vector2 PixelToScreenSpace(this Vector2 v)
     {
-        return new Vector2(v.x / Screen.height, v.y / Screen.width);
+        return new Vector2(v.x / Screen.width, v.y / Screen.height);
     }
 
     public static Vector2 PixelToScreenZeroCenter(this Vector2 v)
     {
-        return new Vector2((v.x / Screen.height).NormToOneRange(), (v.y / Screen.width).NormToOneRange());
+        return new Vector2((v.x / Screen.width).NormToOneRange(), (v.y / Screen.height).NormToOneRange());
     }
     #endregion
 
@@ -1058,12 +1058,12 @@ public static class EdUtils
                 action(child);
                 if(!onlyFirst)
                 {
-                    RecursiveDo(child, condition, action);
+                    RecursiveDo(child, condition, action, onlyFirst);
                 }
             }
             else
             {
-                RecursiveDo(child, condition, action);
+                RecursiveDo(child, condition, action, onlyFirst);
             }
         }
     }

@@ -91,56 +91,56 @@ public static class IcyUtils
 		}
 	}
 
-	public static void SetX(this Vector2 vec, float x)
+	public static void SetX(ref this Vector2 vec, float x)
 	{
 		vec.x = x;
 	}
 
-	public static void SetY(this Vector2 vec, float y)
+	public static void SetY(ref this Vector2 vec, float y)
 	{
 		vec.y = y;
 	}
 	
-	public static void SetXY(this Vector2 vec, float x, float y)
+	public static void SetXY(ref this Vector2 vec, float x, float y)
 	{
 		vec.x = x;
 		vec.y = y;
 	}
 
-	public static void SetX(this Vector3 vec, float x)
+	public static void SetX(ref this Vector3 vec, float x)
 	{
 		vec.x = x;
 	}
 
-	public static void SetY(this Vector3 vec, float y)
+	public static void SetY(ref this Vector3 vec, float y)
 	{
 		vec.y = y;
 	}
 
-	public static void SetZ(this Vector3 vec, float z)
+	public static void SetZ(ref this Vector3 vec, float z)
 	{
 		vec.z = z;
 	}
 
-	public static void SetXY(this Vector3 vec, float x, float y)
+	public static void SetXY(ref this Vector3 vec, float x, float y)
 	{
 		vec.x = x;
 		vec.y = y;
 	}
 
-	public static void SetXY(this Vector3 vec, Vector2 newPos)
+	public static void SetXY(ref this Vector3 vec, Vector2 newPos)
 	{
 		vec.x = newPos.x;
 		vec.y = newPos.y;
 	}
 
-	public static void SetXZ(this Vector3 vec, float x, float z)
+	public static void SetXZ(ref this Vector3 vec, float x, float z)
 	{
 		vec.x = x;
 		vec.z = z;
 	}
 
-	public static void SetYZ(this Vector3 vec, float y, float z)
+	public static void SetYZ(ref this Vector3 vec, float y, float z)
 	{
 		vec.y = y;
 		vec.z = z;

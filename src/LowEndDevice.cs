@@ -20,6 +20,8 @@ public class LowEndDevice : MonoBehaviour
 
 	public static void DownRes()
 	{
+		// Screen.dpi is 0 where the platform cannot tell it.
+		if (Screen.dpi <= 0f) return;
 
 		Vector2 resolution = DpiToResolution((Screen.dpi < 300f ? 140f : 280f));
 

@@ -76,7 +76,7 @@ public class ProbabilitySet<T>
 
 		for (int i = 0; i < this.count; i++)
 		{
-			float adjustedWeight = this.weightings[i] / sum;
+			float adjustedWeight = sum > 0 ? this.weightings[i] / sum : 1f / this.count;
 			adjustedWeight = balance * adjustedWeight;
 
 			this.weightings[i] += adjustedWeight;
