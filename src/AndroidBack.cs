@@ -27,9 +27,16 @@ public class AndroidBack : MonoBehaviour
     // Update is called once per frame
     void Update()
     {
-        if (Input.GetKeyDown(KeyCode.Escape) && myButton != null)
+        // One Back press presses one back button, even when several screens have one.
+        if (Input.GetKeyDown(KeyCode.Escape) && myButton != null && !called)
         {
+            called = true;
             myButton.onClick.Invoke();
         }
+    }
+
+    void LateUpdate()
+    {
+        called = false;
     }
 }

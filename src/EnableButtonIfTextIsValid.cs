@@ -17,9 +17,8 @@ public class EnableButtonIfTextIsValid : MonoBehaviour
 
 	private void OnEnable()
 	{
-		// Assuming the button is active on enable makes the first Update with an empty label
-		// switch it off.
-		isActive = true;
+		// Starting from the button's own state makes the first Update apply the label's state.
+		isActive = button.interactable;
 	}
 
 	private void Update()

@@ -20,6 +20,7 @@ public class InvisibleButton : MonoBehaviour
 		if (image == null || button == null)
 		{
 			base.enabled = false;
+			return;
 		}
 		image.enabled = false;
 	}

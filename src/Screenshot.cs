@@ -24,7 +24,8 @@ public class Screenshot : MonoBehaviour
 
 	private void OnEnable()
 	{
-		base.enabled = false;
+		// A keyboard tool: it runs in the editor only.
+		base.enabled = Application.isEditor;
 	}
 
 	private void Update()

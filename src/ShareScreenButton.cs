@@ -28,7 +28,9 @@ public class ShareScreenButton : MonoBehaviour
 		{
 			File.Delete(screenShotPath);
 		}
-		byte[] bytes = ShareScreenSet.Inst.TakeScreenShot().EncodeToPNG();
+		Texture2D screenshot = ShareScreenSet.Inst.TakeScreenShot();
+		byte[] bytes = screenshot.EncodeToPNG();
+		Destroy(screenshot);
 		File.WriteAllBytes(screenShotPath, bytes);
 
 		StartCoroutine(DelayedShare(screenShotPath, text));
@@ -43,7 +45,9 @@ public class ShareScreenButton : MonoBehaviour
 		if (permissionWasGranted == "true")
 		{
 			if (File.Exists(screenShotPath)) File.Delete(screenShotPath);
-			byte[] bytes = ShareScreenSet.Inst.TakeScreenShot().EncodeToPNG();
+			Texture2D screenshot = ShareScreenSet.Inst.TakeScreenShot();
+			byte[] bytes = screenshot.EncodeToPNG();
+			Destroy(screenshot);
 			File.WriteAllBytes(screenShotPath, bytes);
 
 			StartCoroutine(DelayedShare(screenShotPath, text));

@@ -35,6 +35,7 @@ public class UI_OfflineCoins : MonoBehaviour
         CheckForRewardedAd();
         coinsCollected = false;
 
+        CheckForSubscription();
         SetCoinValues();
 
         if (GameManager.IsCurrentGameState(GameState.Menu))
@@ -46,8 +47,6 @@ public class UI_OfflineCoins : MonoBehaviour
             }
             PanelManager.Instance.EnableScreen(PanelID.MainMenu);
         }
-
-        CheckForSubscription();
 
         if (RemoteSettingsHandler.GetBool("Halloween", false))
         {
@@ -62,6 +61,7 @@ public class UI_OfflineCoins : MonoBehaviour
 
     private void OnDisable()
     {
+        CancelInvoke("CheckForRewardedAd");
         GameManager.Instance.ShowUpgradesFTUEIfNeccessary();
     }
 

@@ -438,6 +438,9 @@ public class UI_Store : MonoBehaviour {
 
     void PurchaseIAPSuccess(string _messgae)
     {
+        PanelManager.Instance.DisableScreen(PanelID.Loading);
+        UIManager.Instance.Toggle3DCamera(true);
+
         Debug.Log("IAP Purchase Successful: " + _messgae);
     }
 
