@@ -73,6 +73,13 @@ public class AchievementManager
             }
         }
 
+        // The ordered ones first, then any the order leaves out.
+        for (int i = 0; i < order.Count; i++)
+        {
+            if (AchievementDatabase.ContainsKey(order[i]))
+                allIds.Add(AchievementDatabase[order[i]]);
+        }
+
         for (AchievementType type = AchievementType.DefeatEnemy; type < AchievementType.MAX; type++)
         {
             if (!allAchievementArrays.ContainsKey(type))
@@ -81,7 +88,7 @@ public class AchievementManager
             for (int i = 0; i < allAchievementArrays[type].Length; i++)
             {
                 Achievement ach = allAchievementArrays[type][i];
-                if (ach != null)
+                if (ach != null && !allIds.Contains(ach))
                 {
                     // Add to order.
                     allIds.Add(ach);

@@ -27,6 +27,7 @@ public class AppsflyerManager : MonoBehaviour
         else
         {
             Destroy(this);
+            return;
         }
 
         AppsFlyer.setAppsFlyerKey("YOUR_APPSFLYER_DEV_KEY");
@@ -36,6 +37,12 @@ public class AppsflyerManager : MonoBehaviour
 
         GameManager.GameOverEvent += MetreMilstones;
         GameManager.GameOverEvent += DeathMilstones;
+    }
+
+    void OnDestroy()
+    {
+        GameManager.GameOverEvent -= MetreMilstones;
+        GameManager.GameOverEvent -= DeathMilstones;
     }
 
     public void ValidateRecipt(PurchaseEventArgs args, string currencyCode, string costWithoutCurrency)

@@ -29,9 +29,9 @@ public class CurrencyManager : MonoBehaviour {
 		HandleExistingUser();
 	}
 
-	//We need to convert their coins to a BigInt
+	//We need to convert their coins to a BigInt, once
 	private void HandleExistingUser() {
-		if (GetCurrentCoins() > 0) {
+		if (PlayerPrefs.HasKey("BigIntCoins")) {
 			return;
 		}
 

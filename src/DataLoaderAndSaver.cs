@@ -58,18 +58,18 @@ public class DataManager : MonoBehaviour {
 	private void LoadCharacterData() {
 		allCharacterData = Resources.Load("CharacterList") as CharacterLoadOrderScriptable;
 		for (int i = 0; i < allCharacterData.charList.Count; i++) {
-			characterData.Add(allCharacterData.charList[i].store_id, allCharacterData.charList[i]);
-			characterStrings.Add(i, allCharacterData.charList[i].store_id);
-			characterIDs.Add(allCharacterData.charList[i].store_id, i);
+			characterData[allCharacterData.charList[i].store_id] = allCharacterData.charList[i];
+			characterStrings[i] = allCharacterData.charList[i].store_id;
+			characterIDs[allCharacterData.charList[i].store_id] = i;
 		}
 	}
 
 	private void LoadTorchData() {
 		allTorchData = Resources.Load("TorchList") as TorchLoadOrderScriptable;
 		for (int i = 0; i < allTorchData.torchList.Count; i++) {
-			torchData.Add(allTorchData.torchList[i].store_id, allTorchData.torchList[i]);
-			torchStrings.Add(i, allTorchData.torchList[i].store_id);
-			torchIDs.Add(allTorchData.torchList[i].store_id, i);
+			torchData[allTorchData.torchList[i].store_id] = allTorchData.torchList[i];
+			torchStrings[i] = allTorchData.torchList[i].store_id;
+			torchIDs[allTorchData.torchList[i].store_id] = i;
 		}
 	}
 
@@ -80,9 +80,9 @@ public class DataManager : MonoBehaviour {
 
 		for (int i = 0; i < listCount; i++) {
 			MilestoneData toAdd = new MilestoneData(data[i]);
-			allMilestoneData.Add(i, toAdd);
+			allMilestoneData[i] = toAdd;
 			for (int uID = 0; uID < toAdd.unlockIDs.Length; uID++) {
-				charMilestones.Add(toAdd.unlockIDs[uID], toAdd.milestoneTarget);
+				charMilestones[toAdd.unlockIDs[uID]] = toAdd.milestoneTarget;
 			}
 		}
 	}

@@ -82,7 +82,7 @@ public class SaveData : MonoBehaviour
 
 	public static void SetCoins(int _coins)
 	{
-		PlayerPrefs.SetInt(COINS_STRING, _coins);
+		PlayerPrefs.SetString(COINS_STRING, _coins.ToString());
 		PlayerPrefs.Save();
 	}
 
@@ -554,13 +554,13 @@ public class SaveData : MonoBehaviour
 		}
 		else
 		{
-			return System.Convert.ToDateTime(timeString);
+			return System.Convert.ToDateTime(timeString, CultureInfo.InvariantCulture);
 		}
 	}
 
 	public static void SetIncentiveShareTime()
 	{
-		PlayerPrefs.SetString(SHARE_REWARD, DateTime.Now.AddDays(1).ToString());
+		PlayerPrefs.SetString(SHARE_REWARD, DateTime.Now.AddDays(1).ToString(CultureInfo.InvariantCulture));
 		PlayerPrefs.Save();
 	}
 	

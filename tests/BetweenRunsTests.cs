@@ -52,7 +52,7 @@ namespace Tests
         }
 
         [Fact]
-        public void CoinsKeepSmallAmountsWholeAndGiveLargeOnesTheirSuffix()
+        public void CoinsKeepSmallAmountsWholeGiveLargeOnesTheirSuffixAndComeFromAnOldSaveOnce()
         {
             using (var small = Menu("\"BigIntCoins\": \"99999\""))
                 Assert.Contains("Coins: 99999", small.Screen());
@@ -60,6 +60,11 @@ namespace Tests
                 Assert.Contains("Coins: 123.45M", millions.Screen());
             using (var last = Menu("\"BigIntCoins\": \"2500000000000\""))
                 Assert.Contains("Coins: 2.50T", last.Screen());
+            // The coins of an older save are taken over once; spent down to nothing, they stay spent.
+            using (var old = Menu("\"Coins\": \"500\""))
+                Assert.Contains("Coins: 500", old.Screen());
+            using (var spent = Menu("\"Coins\": \"500\", \"BigIntCoins\": \"0\""))
+                Assert.Contains("Coins: 0\n", spent.Screen());
         }
 
         [Fact]

@@ -1,6 +1,7 @@
 // After the run: the end-of-round screen, coins, restart, highscore and leaderboard, jackpot,
 // share, unlocks offered, rate-me, the first purchase offer and the update popup.
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Text.Json.Nodes;
@@ -17,9 +18,9 @@ namespace Tests
             return game.WaitFor(s => s.Contains("[EOR]"), 30);
         }
 
-        static Game Menu(string prefs = null, string remote = null)
+        static Game Menu(string prefs = null, string remote = null, string save = null)
         {
-            var game = new Game(Game.NewSave("\"ftueComplete\": 1, \"FirstPlayPopup\": 1, \"upgradesFTUEComplete\": 1" + (prefs == null ? "" : ", " + prefs)), remote);
+            var game = new Game(save ?? Game.NewSave("\"ftueComplete\": 1, \"FirstPlayPopup\": 1, \"upgradesFTUEComplete\": 1" + (prefs == null ? "" : ", " + prefs)), remote);
             game.Run("tap UI_Splash.ProceedToGame");
             return game;
         }
@@ -113,6 +114,23 @@ namespace Tests
             Assert.True(paid > 0);
             game.Run("tap ShareScreenButton.ShareScreenshot", "wait 0.5");
             Assert.Contains("BigIntCoins = " + paid, game.Prefs());
+
+            // The next share time still reads on a phone whose region has changed since.
+            game.Dispose();
+            var culture = CultureInfo.CurrentCulture;
+            CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+            try
+            {
+                using var later = Menu(null, null, game.PrefsFile);
+                later.Run("tap UI_MainMenu.StartGame");
+                string shown = "";
+                for (int i = 0; i < 60 && !shown.Contains("[EOR]"); i++) shown = later.Run("wait 0.5", "screen");
+                Assert.Contains("[EOR]", shown);
+                Assert.DoesNotContain("exception", shown);
+                later.Run("tap ShareScreenButton.ShareScreenshot", "wait 0.5");
+                Assert.Contains("BigIntCoins = " + paid + "\n", later.Prefs());
+            }
+            finally { CultureInfo.CurrentCulture = culture; }
         }
 
         [Fact]
