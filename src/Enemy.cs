@@ -175,8 +175,9 @@ public class Enemy : MonoBehaviour
     public void ChangeState(EnemyState _state)
     {
         OnStateLeft(currentEnemyState);
-        OnStateEntered(_state);
+        // Set before the entry handler, so a state it changes to (Dying on a critical hit) stays.
         currentEnemyState = _state;
+        OnStateEntered(_state);
     }
 
 
@@ -632,6 +633,7 @@ public class Enemy : MonoBehaviour
 
     public void DeathForBoss()
     {
+        Player.TorchTurnedOff -= ExitTrigger;
         PFXManager.PlayPFX(deathPFX, pfxPivot.position, PFXManager.Instance.transform);
 
         UIManager.UI_HUD.activeIndicators.Remove(currentIndicator);

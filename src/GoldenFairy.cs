@@ -28,11 +28,13 @@ public class GoldenFairy : Enemy
     }
 
 
+    float speedVelocity;
+
     protected override void CalculateMovementSpeed(float _deltaTime)
     {
         if (!overrideSpeed)
         {
-            currentSpeed = Mathf.SmoothDamp(currentSpeed, enemyStats.movementSpeed, ref velocity, 0.5f);
+            currentSpeed = Mathf.SmoothDamp(currentSpeed, enemyStats.movementSpeed, ref speedVelocity, 0.5f);
         }
 
         speedMultipler = Mathf.SmoothDamp(speedMultipler, EnemyManager.currentMulitpler, ref velocity, 2f);

@@ -151,7 +151,7 @@ public class ObsKitSpawner : BaseKitSpawner
         {
             if(EnvKitSpawner.Instance.ActiveKits.Count > 4)
             {
-                temp.transform.localPosition = EnvKitSpawner.Instance.ActiveKits[4].transform.position;
+                temp.transform.position = EnvKitSpawner.Instance.ActiveKits[4].transform.position;
             }
             else
             {
@@ -162,7 +162,7 @@ public class ObsKitSpawner : BaseKitSpawner
             }
         }
 
-        temp.name = _kitToSpawn.name;
+        temp.name = debugKit != null ? debugKit.name : _kitToSpawn.name;
         activeKits.Add(temp);
 
         kitSpawnedSinceCheckpoint++;
@@ -230,7 +230,7 @@ public class ObsKitSpawner : BaseKitSpawner
         newKit.transform.position = pos;
 
 
-        newKit.name = temp.name;
+        newKit.name = debugKit != null ? debugKit.name : temp.name;
         activeKits.Add(newKit);
 
         OBSKit kit = newKit.GetComponent<OBSKit>();

@@ -69,6 +69,8 @@ public class Player : MonoBehaviour
 
     float subscriptionMultipier;
 
+    float velocity = 0.0f;
+
     private void Awake()
     {
         if (Instance == null)
@@ -89,6 +91,13 @@ public class Player : MonoBehaviour
         godMode = false;
 
         CheckForSubscription();
+    }
+
+    private void OnDestroy()
+    {
+        JoyStick.OnAxisChange -= ChangeRotation;
+        CustomSlider.OnTouchDown -= TurnTorchOn;
+        CustomSlider.OnTouchRelease -= TurnTorchOff;
     }
 
     public void CheckForSubscription()
@@ -122,8 +131,6 @@ public class Player : MonoBehaviour
 
     private void LateUpdate()
     {
-        float velocity = 0.0f;
-
         if (artParent)
         {
             Vector3 rot = artParent.rotationNode.transform.localRotation.eulerAngles;

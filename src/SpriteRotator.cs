@@ -21,7 +21,7 @@ public class SpriteRotator : MonoBehaviour
 
 		if (randomOffset)
 		{
-			myTrans.Rotate(rotateSpeed * Random.Range(0, 360));
+			myTrans.Rotate(rotateSpeed * Random.Range(0f, 360f));
 		}
 	}
 

@@ -42,9 +42,10 @@ public class StraightLine : MonoBehaviour
 			lineRenderer = GetComponent<LineRenderer>();
 		}
 		// The result also includes pointContainer itself at index 0, which is skipped, so a
-		// container with three active children gives three points, or four with loop.
+		// container with three active children gives three points, or four with loop; one with
+		// none leaves the line as it is.
 		Transform[] componentsInChildren = pointContainer.GetComponentsInChildren<Transform>();
-		if (componentsInChildren.Length <= 0)
+		if (componentsInChildren.Length <= 1)
 		{
 			return;
 		}
