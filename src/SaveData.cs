@@ -82,7 +82,7 @@ public class SaveData : MonoBehaviour
 
 	public static void SetCoins(int _coins)
 	{
-		PlayerPrefs.SetString(COINS_STRING, _coins.ToString());
+		SetCoins((long)_coins);
 		PlayerPrefs.Save();
 	}
 

@@ -18,9 +18,9 @@ namespace Tests
             return game.WaitFor(s => s.Contains("[EOR]"), 30);
         }
 
-        static Game Menu(string prefs = null, string remote = null, string save = null)
+        static Game Menu(string prefs = null, string remote = null)
         {
-            var game = new Game(save ?? Game.NewSave("\"ftueComplete\": 1, \"FirstPlayPopup\": 1, \"upgradesFTUEComplete\": 1" + (prefs == null ? "" : ", " + prefs)), remote);
+            var game = new Game(Game.NewSave("\"ftueComplete\": 1, \"FirstPlayPopup\": 1, \"upgradesFTUEComplete\": 1" + (prefs == null ? "" : ", " + prefs)), remote);
             game.Run("tap UI_Splash.ProceedToGame");
             return game;
         }
@@ -121,8 +121,8 @@ namespace Tests
             CultureInfo.CurrentCulture = new CultureInfo("de-DE");
             try
             {
-                using var later = Menu(null, null, game.PrefsFile);
-                later.Run("tap UI_MainMenu.StartGame");
+                using var later = new Game(game.PrefsFile);
+                later.Run("tap UI_Splash.ProceedToGame", "tap UI_MainMenu.StartGame");
                 string shown = "";
                 for (int i = 0; i < 60 && !shown.Contains("[EOR]"); i++) shown = later.Run("wait 0.5", "screen");
                 Assert.Contains("[EOR]", shown);
