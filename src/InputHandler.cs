@@ -41,14 +41,11 @@ public class InputHandler : MonoBehaviour
 
 	private void Update()
 	{
-		bool flag = Input.touchCount > 0;
-		if (flag)
+		if (Input.touchCount > 0)
 		{
-			bool flag2 = Input.GetTouch(Input.touchCount - 1).phase == TouchPhase.Began;
-			if (flag2)
+			if (Input.GetTouch(Input.touchCount - 1).phase == TouchPhase.Began)
 			{
-				bool flag3 = InputHandler.onTouchNDown.ContainsKey(Input.touchCount);
-				if (flag3)
+				if (InputHandler.onTouchNDown.ContainsKey(Input.touchCount))
 				{
 					InputHandler.onTouchNDown[Input.touchCount]();
 				}
@@ -58,33 +55,26 @@ public class InputHandler : MonoBehaviour
 		for (int i = 0; i < Input.touchCount; i++)
 		{
 			this.testTouch = Input.GetTouch(i);
-			bool flag4 = this.testTouch.fingerId == 0;
-			if (flag4)
+			if (this.testTouch.fingerId == 0)
 			{
 				InputHandler.touchZero = this.testTouch;
 				InputHandler.found = true;
 				break;
 			}
 		}
-		bool flag5 = !InputHandler.found;
-		if (!flag5)
+		if (InputHandler.found)
 		{
-			Touch touchZero = InputHandler.touchZero;
-			bool flag6 = touchZero.phase == TouchPhase.Began;
-			if (flag6)
+			if (InputHandler.touchZero.phase == TouchPhase.Began)
 			{
-				bool flag7 = InputHandler.onTouchDown != null;
-				if (flag7)
+				if (InputHandler.onTouchDown != null)
 				{
 					InputHandler.onTouchDown();
 				}
 				this.lastTouchStart = this.currentTouchStart;
 				this.currentTouchStart = Time.time;
-				bool flag8 = this.currentTouchStart - this.lastTouchStart < this.doubleTapTime;
-				if (flag8)
+				if (this.currentTouchStart - this.lastTouchStart < this.doubleTapTime)
 				{
-					bool flag9 = InputHandler.onDoubleTap != null;
-					if (flag9)
+					if (InputHandler.onDoubleTap != null)
 					{
 						InputHandler.onDoubleTap();
 					}
@@ -93,33 +83,27 @@ public class InputHandler : MonoBehaviour
 			}
 			else
 			{
-				bool flag10 = touchZero.phase == TouchPhase.Ended || touchZero.phase == TouchPhase.Canceled;
-				if (flag10)
+				if (InputHandler.touchZero.phase == TouchPhase.Ended || InputHandler.touchZero.phase == TouchPhase.Canceled)
 				{
-					bool flag11 = InputHandler.onTouchUp != null;
-					if (flag11)
+					if (InputHandler.onTouchUp != null)
 					{
 						InputHandler.onTouchUp();
 					}
 				}
 				else
 				{
-					bool flag12 = touchZero.phase == TouchPhase.Moved;
-					if (flag12)
+					if (InputHandler.touchZero.phase == TouchPhase.Moved)
 					{
-						bool flag13 = InputHandler.onTouchMove != null;
-						if (flag13)
+						if (InputHandler.onTouchMove != null)
 						{
 							InputHandler.onTouchMove(InputHandler.touchStart, InputHandler.touchZero.position);
 						}
-						bool flag14 = InputHandler.onTouchMoveDelta != null;
-						if (flag14)
+						if (InputHandler.onTouchMoveDelta != null)
 						{
 							InputHandler.onTouchMoveDelta(InputHandler.touchZero.deltaPosition);
 						}
 					}
-					bool flag15 = InputHandler.onTouchPersist != null;
-					if (flag15)
+					if (InputHandler.onTouchPersist != null)
 					{
 						InputHandler.onTouchPersist();
 					}
@@ -145,8 +129,7 @@ public class InputHandler : MonoBehaviour
 
 	public static void OnTouchNDown(int n, Action func)
 	{
-		bool flag = !InputHandler.onTouchNDown.ContainsKey(n);
-		if (flag)
+		if (!InputHandler.onTouchNDown.ContainsKey(n))
 		{
 			InputHandler.onTouchNDown.Add(n, func);
 		}
