@@ -135,7 +135,7 @@ public class InputHandler : MonoBehaviour
 		}
 		else
 		{
-			InputHandler.onTouchNDown[n] = (Action)Delegate.Combine(InputHandler.onTouchNDown[n], func);
+			InputHandler.onTouchNDown[n] += func;
 		}
 	}
 }

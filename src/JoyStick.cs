@@ -42,9 +42,9 @@ public class JoyStick : MonoBehaviour
 		this.m_trans = base.GetComponent<RectTransform>();
 		this.screenRes.x = (float)Screen.width;
 		this.screenRes.y = (float)Screen.height;
-		InputHandler.onTouchMove = (Action<Vector2, Vector2>)Delegate.Combine(InputHandler.onTouchMove, new Action<Vector2, Vector2>(this.UpdateJoystick));
-		InputHandler.onTouchUp = (Action)Delegate.Combine(InputHandler.onTouchUp, new Action(this.DisableThumbstick));
-		InputHandler.onTouchDown = (Action)Delegate.Combine(InputHandler.onTouchDown, new Action(this.EnableThumbstick));
+		InputHandler.onTouchMove += this.UpdateJoystick;
+		InputHandler.onTouchUp += this.DisableThumbstick;
+		InputHandler.onTouchDown += this.EnableThumbstick;
 		base.gameObject.SetActive(false);
 		this.movementRect = this.foregroundJoystick.parent.GetComponent<RectTransform>().rect.size * 0.5f;
 	}
