@@ -58,8 +58,7 @@ public class JoyStick : MonoBehaviour
 	{
 		this.thumbstickAnchor.x = this.touchStart.x / this.screenRes.x;
 		this.thumbstickAnchor.y = this.touchStart.y / this.screenRes.y;
-		bool flag = this.thumbstickAnchor.y > 1f - this.maxScreenPos;
-		if (flag)
+		if (this.thumbstickAnchor.y > 1f - this.maxScreenPos)
 		{
 			base.gameObject.SetActive(false);
 		}
@@ -75,8 +74,7 @@ public class JoyStick : MonoBehaviour
 			this.m_trans.anchorMax = this.thumbstickAnchor;
 			this.foregroundJoystick.anchorMin = this.foreGroundThumbstickAnchor;
 			this.foregroundJoystick.anchorMax = this.foreGroundThumbstickAnchor;
-			bool flag2 = JoyStick.OnAxisChange != null;
-			if (flag2)
+			if (JoyStick.OnAxisChange != null)
 			{
 				JoyStick.OnAxisChange(this.realAxis);
 			}
@@ -88,8 +86,7 @@ public class JoyStick : MonoBehaviour
 		base.gameObject.SetActive(false);
 		this.realAxis.x = 0f;
 		this.realAxis.y = 0f;
-		bool flag = JoyStick.OnAxisChange != null;
-		if (flag)
+		if (JoyStick.OnAxisChange != null)
 		{
 			JoyStick.OnAxisChange(this.realAxis);
 		}
