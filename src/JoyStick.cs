@@ -40,8 +40,8 @@ public class JoyStick : MonoBehaviour
 	private void Start()
 	{
 		this.m_trans = base.GetComponent<RectTransform>();
-		this.screenRes.x = (float)Screen.width;
-		this.screenRes.y = (float)Screen.height;
+		this.screenRes.x = Screen.width;
+		this.screenRes.y = Screen.height;
 		InputHandler.onTouchMove += this.UpdateJoystick;
 		InputHandler.onTouchUp += this.DisableThumbstick;
 		InputHandler.onTouchDown += this.EnableThumbstick;
