@@ -50,11 +50,9 @@ public class EnemySpawner : MonoBehaviour
 		this.startPosition = base.transform.localPosition;
 		this.myKit = base.GetComponentInParent<OBSKit>();
 		this.isBossBattle = this.myKit.isBossBattle;
-		bool flag = !this.isBossBattle;
-		if (flag)
+		if (!this.isBossBattle)
 		{
-			bool flag2 = this.spawnFromGround;
-			if (flag2)
+			if (this.spawnFromGround)
 			{
 				this.spawnRadius = 10f;
 				this.SetAdjustedSpawnDistance();
@@ -74,21 +72,16 @@ public class EnemySpawner : MonoBehaviour
 
 	private void LateUpdate()
 	{
-		bool lockKitForBoss = this.parentKit.lockKitForBoss;
-		if (!lockKitForBoss)
+		if (!this.parentKit.lockKitForBoss)
 		{
-			bool flag = !this.isSelectedForSpawn;
-			if (!flag)
+			if (this.isSelectedForSpawn)
 			{
-				bool flag2 = this.hasSpawned;
-				if (!flag2)
+				if (!this.hasSpawned)
 				{
-					bool flag3 = GameManager.IsCurrentGameState(GameState.MiniBoss) && this.isBossBattle;
-					if (flag3)
+					if (GameManager.IsCurrentGameState(GameState.MiniBoss) && this.isBossBattle)
 					{
 						this.timer -= Time.deltaTime;
-						bool flag4 = this.timer <= 0f;
-						if (flag4)
+						if (this.timer <= 0f)
 						{
 							this.SpawnRequestedEnemy(false);
 							this.hasSpawned = true;
@@ -96,8 +89,7 @@ public class EnemySpawner : MonoBehaviour
 					}
 					else
 					{
-						bool flag5 = this.spawnFromGround && !this.hasSpawned && !this.spawningSpecial;
-						if (flag5)
+						if (this.spawnFromGround && !this.hasSpawned && !this.spawningSpecial)
 						{
 							this.moveSpeedScalar = Mathf.Lerp(this.moveSpeedScalar, 1f, 4f * Time.deltaTime);
 							Vector3 position = base.transform.position;
@@ -114,20 +106,17 @@ public class EnemySpawner : MonoBehaviour
 
 	private void CheckForSpawn()
 	{
-		bool flag = !GameManager.IsCurrentGameState(GameState.InGame);
-		if (!flag)
+		if (GameManager.IsCurrentGameState(GameState.InGame))
 		{
 			Vector3 nodePositon = Player.Instance.GetNodePositon();
 			float num = Vector3.Distance(nodePositon, base.transform.position);
-			bool flag2 = num <= this.spawnRadius && !this.spawningSpecial;
-			if (flag2)
+			if (num <= this.spawnRadius && !this.spawningSpecial)
 			{
 				this.SpawnRequestedEnemy(false);
 			}
 			else
 			{
-				bool flag3 = num <= this.spawnRadius && this.spawningSpecial && this.isSelectedForSpawn;
-				if (flag3)
+				if (num <= this.spawnRadius && this.spawningSpecial && this.isSelectedForSpawn)
 				{
 					this.SpawnRequestedItem(this.typeToSpawn);
 				}
@@ -164,8 +153,7 @@ public class EnemySpawner : MonoBehaviour
 
 	private void SpawnRequestedEnemy(bool _overrideAllowed = false)
 	{
-		bool flag = !this.hasSpawned;
-		if (flag)
+		if (!this.hasSpawned)
 		{
 			GameObject enemyToSpawn = EnemyManager.Instance.GetEnemyToSpawn(this.enemyToSpawn);
 			enemyToSpawn.transform.SetParent(EnemyManager.Instance.transform);
@@ -177,21 +165,18 @@ public class EnemySpawner : MonoBehaviour
 			component.Init();
 			component.position = position;
 			component.rotation = enemyToSpawn.transform.rotation;
-			bool flag2 = this.isBossBattle;
-			if (flag2)
+			if (this.isBossBattle)
 			{
 				PFXManager.PlayPFX(component.minibossSpawnedPFX, component.transform.position, component.transform);
 			}
 			EnemyManager.Instance.activeEnemies.Add(component);
-			bool flag3 = this.spawnFromGround;
-			if (flag3)
+			if (this.spawnFromGround)
 			{
 				component.ChangeState(EnemyState.Spawning);
 			}
 			else
 			{
-				bool flag4 = this.isChasing;
-				if (flag4)
+				if (this.isChasing)
 				{
 					component.ChangeState(EnemyState.Chasing);
 					component.PlayAnimation("Movement");
@@ -204,14 +189,12 @@ public class EnemySpawner : MonoBehaviour
 			}
 			component.kitSpawnedIn = this.parentKit;
 			component.ToggleStunnedState(false, true);
-			bool flag5 = this.enemyToSpawn == EnemyType.Fairy;
-			if (flag5)
+			if (this.enemyToSpawn == EnemyType.Fairy)
 			{
 				AudioController.Play("Fairy_Jingle");
 			}
 			this.hasSpawned = true;
-			bool flag6 = this.myKit.isBossBattle && MinibossManager.spawningKit;
-			if (flag6)
+			if (this.myKit.isBossBattle && MinibossManager.spawningKit)
 			{
 				MinibossManager.spawningKit = false;
 			}
@@ -242,8 +225,7 @@ public class EnemySpawner : MonoBehaviour
 
 	public void OnDrawGizmos()
 	{
-		bool flag = !base.GetComponentInParent<OBSKit>();
-		if (!flag)
+		if (base.GetComponentInParent<OBSKit>())
 		{
 			Vector3 position = base.transform.position;
 			Vector3 vector = base.transform.position + base.transform.forward * 1.5f;
@@ -254,8 +236,7 @@ public class EnemySpawner : MonoBehaviour
 			vector2 = vector + -base.transform.forward * 0.5f;
 			vector2 -= base.transform.right * 0.5f;
 			Gizmos.DrawLine(vector, vector2);
-			bool flag2 = EnemyManager.enemyPrefabs.ContainsKey(this.enemyToSpawn);
-			if (flag2)
+			if (EnemyManager.enemyPrefabs.ContainsKey(this.enemyToSpawn))
 			{
 				Enemy component = EnemyManager.enemyPrefabs[this.enemyToSpawn][0].GetComponent<Enemy>();
 				ObsKitDifficulty difficulty = base.GetComponentInParent<OBSKit>().difficulty;
