@@ -108,15 +108,15 @@ public class EnemySpawner : MonoBehaviour
 	{
 		if (GameManager.IsCurrentGameState(GameState.InGame))
 		{
-			Vector3 nodePositon = Player.Instance.GetNodePositon();
-			float num = Vector3.Distance(nodePositon, base.transform.position);
-			if (num <= this.spawnRadius && !this.spawningSpecial)
+			Vector3 playerPosition = Player.Instance.GetNodePositon();
+			float distance = Vector3.Distance(playerPosition, base.transform.position);
+			if (distance <= this.spawnRadius && !this.spawningSpecial)
 			{
 				this.SpawnRequestedEnemy(false);
 			}
 			else
 			{
-				if (num <= this.spawnRadius && this.spawningSpecial && this.isSelectedForSpawn)
+				if (distance <= this.spawnRadius && this.spawningSpecial && this.isSelectedForSpawn)
 				{
 					this.SpawnRequestedItem(this.typeToSpawn);
 				}
@@ -155,40 +155,40 @@ public class EnemySpawner : MonoBehaviour
 	{
 		if (!this.hasSpawned)
 		{
-			GameObject enemyToSpawn = EnemyManager.Instance.GetEnemyToSpawn(this.enemyToSpawn);
-			enemyToSpawn.transform.SetParent(EnemyManager.Instance.transform);
+			GameObject enemyObject = EnemyManager.Instance.GetEnemyToSpawn(this.enemyToSpawn);
+			enemyObject.transform.SetParent(EnemyManager.Instance.transform);
 			Vector3 position = base.transform.position;
 			Vector3 forward = base.transform.forward;
-			enemyToSpawn.transform.position = position;
-			enemyToSpawn.transform.forward = forward;
-			Enemy component = enemyToSpawn.GetComponent<Enemy>();
-			component.Init();
-			component.position = position;
-			component.rotation = enemyToSpawn.transform.rotation;
+			enemyObject.transform.position = position;
+			enemyObject.transform.forward = forward;
+			Enemy enemy = enemyObject.GetComponent<Enemy>();
+			enemy.Init();
+			enemy.position = position;
+			enemy.rotation = enemyObject.transform.rotation;
 			if (this.isBossBattle)
 			{
-				PFXManager.PlayPFX(component.minibossSpawnedPFX, component.transform.position, component.transform);
+				PFXManager.PlayPFX(enemy.minibossSpawnedPFX, enemy.transform.position, enemy.transform);
 			}
-			EnemyManager.Instance.activeEnemies.Add(component);
+			EnemyManager.Instance.activeEnemies.Add(enemy);
 			if (this.spawnFromGround)
 			{
-				component.ChangeState(EnemyState.Spawning);
+				enemy.ChangeState(EnemyState.Spawning);
 			}
 			else
 			{
 				if (this.isChasing)
 				{
-					component.ChangeState(EnemyState.Chasing);
-					component.PlayAnimation("Movement");
+					enemy.ChangeState(EnemyState.Chasing);
+					enemy.PlayAnimation("Movement");
 				}
 				else
 				{
-					component.ChangeState(EnemyState.Roaming);
-					component.PlayAnimation("Movement");
+					enemy.ChangeState(EnemyState.Roaming);
+					enemy.PlayAnimation("Movement");
 				}
 			}
-			component.kitSpawnedIn = this.parentKit;
-			component.ToggleStunnedState(false, true);
+			enemy.kitSpawnedIn = this.parentKit;
+			enemy.ToggleStunnedState(false, true);
 			if (this.enemyToSpawn == EnemyType.Fairy)
 			{
 				AudioController.Play("Fairy_Jingle");
@@ -203,11 +203,11 @@ public class EnemySpawner : MonoBehaviour
 
 	private void SpawnRequestedItem(SpecialType _itemToSpawn)
 	{
-		GameObject gameObject = UnityEngine.Object.Instantiate<GameObject>(DesignManager.specialItemPrefabs[_itemToSpawn]);
-		gameObject.transform.position = base.transform.position;
-		gameObject.transform.forward = base.transform.forward;
+		GameObject specialItem = UnityEngine.Object.Instantiate<GameObject>(DesignManager.specialItemPrefabs[_itemToSpawn]);
+		specialItem.transform.position = base.transform.position;
+		specialItem.transform.forward = base.transform.forward;
 		this.isSelectedForSpawn = false;
-		PowerupManager.Instance.activeSpecialItems.Add(gameObject);
+		PowerupManager.Instance.activeSpecialItems.Add(specialItem);
 		this.myKit.specialItemHasSpawned = true;
 	}
 
@@ -228,23 +228,23 @@ public class EnemySpawner : MonoBehaviour
 		if (base.GetComponentInParent<OBSKit>())
 		{
 			Vector3 position = base.transform.position;
-			Vector3 vector = base.transform.position + base.transform.forward * 1.5f;
-			Gizmos.DrawLine(position, vector);
-			Vector3 vector2 = vector + -base.transform.forward * 0.5f;
-			vector2 += base.transform.right * 0.5f;
-			Gizmos.DrawLine(vector, vector2);
-			vector2 = vector + -base.transform.forward * 0.5f;
-			vector2 -= base.transform.right * 0.5f;
-			Gizmos.DrawLine(vector, vector2);
+			Vector3 arrowTip = base.transform.position + base.transform.forward * 1.5f;
+			Gizmos.DrawLine(position, arrowTip);
+			Vector3 arrowBarb = arrowTip + -base.transform.forward * 0.5f;
+			arrowBarb += base.transform.right * 0.5f;
+			Gizmos.DrawLine(arrowTip, arrowBarb);
+			arrowBarb = arrowTip + -base.transform.forward * 0.5f;
+			arrowBarb -= base.transform.right * 0.5f;
+			Gizmos.DrawLine(arrowTip, arrowBarb);
 			if (EnemyManager.enemyPrefabs.ContainsKey(this.enemyToSpawn))
 			{
-				Enemy component = EnemyManager.enemyPrefabs[this.enemyToSpawn][0].GetComponent<Enemy>();
+				Enemy enemy = EnemyManager.enemyPrefabs[this.enemyToSpawn][0].GetComponent<Enemy>();
 				ObsKitDifficulty difficulty = base.GetComponentInParent<OBSKit>().difficulty;
-				float num = component.enemyStats.movementSpeed * EnemyManager.speedMultipliers[difficulty];
-				float d = num * 2f;
-				Vector3 vector3 = base.transform.position + base.transform.forward * d;
+				float speed = enemy.enemyStats.movementSpeed * EnemyManager.speedMultipliers[difficulty];
+				float lineLength = speed * 2f;
+				Vector3 lineEnd = base.transform.position + base.transform.forward * lineLength;
 				Gizmos.color = Color.red;
-				Gizmos.DrawLine(vector, vector3);
+				Gizmos.DrawLine(arrowTip, lineEnd);
 			}
 		}
 	}
