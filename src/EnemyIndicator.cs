@@ -25,7 +25,7 @@ public class EnemyIndicator : MonoBehaviour {
 		RectTransform rt = GetComponent<RectTransform> ();
 
 		
-		Vector2 enemyAnchorPos = (Vector2)screenPos;
+		Vector2 enemyAnchorPos = screenPos;
 
 		enemyAnchorPos.x /= GameManager.SCREEN_WIDTH;
 		enemyAnchorPos.y /= GameManager.SCREEN_HEIGHT;

@@ -188,7 +188,7 @@ public class UpgradeSystem
   {
     BigInteger averageValue = 0;
 
-    for (AttributeType type = 0; (int)type <= (int)AttributeType.CriticalHit; type++)
+    for (AttributeType type = 0; type <= AttributeType.CriticalHit; type++)
     {
 			averageValue += GetCurrentCost(type);
     }
