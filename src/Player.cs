@@ -349,12 +349,12 @@ public class Player : MonoBehaviour
         //is the player on a death milestoine
         if (milestoneIndex < playerDeathMilstones.Length && value >= playerDeathMilstones[milestoneIndex])
         {
-            var purchaseEvent = new Dictionary<string, object>
+            var milestoneEvent = new Dictionary<string, object>
             {
                 { "Death Milestone", playerDeathMilstones[milestoneIndex].ToString() }
             };
 
-            AnalyticsManager.PayloadCustomEvent("Player Death Milestone", purchaseEvent);
+            AnalyticsManager.PayloadCustomEvent("Player Death Milestone", milestoneEvent);
             SaveData.SetPlayerDeathMilestoneIndex(milestoneIndex + 1);
         }
 
