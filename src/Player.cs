@@ -338,8 +338,8 @@ public class Player : MonoBehaviour
         AudioController.Stop("Torch_Beam_Idle");
 
         //keep track of our deaths
-        int value = SaveData.GetTotalDeathCount() + 1;
-        SaveData.SetPlayerDeathCount(value);
+        int deathCount = SaveData.GetTotalDeathCount() + 1;
+        SaveData.SetPlayerDeathCount(deathCount);
 
         UAManager.DeathMilstones();
 
@@ -347,7 +347,7 @@ public class Player : MonoBehaviour
         int milestoneIndex = SaveData.GetPlayerDeathMilestone();
 
         //is the player on a death milestoine
-        if (milestoneIndex < playerDeathMilstones.Length && value >= playerDeathMilstones[milestoneIndex])
+        if (milestoneIndex < playerDeathMilstones.Length && deathCount >= playerDeathMilstones[milestoneIndex])
         {
             var milestoneEvent = new Dictionary<string, object>
             {
@@ -486,9 +486,9 @@ public class Player : MonoBehaviour
 
     private void CheckForCheckpoint()
     {
-        float calc = (SaveData.GetCurrentMilestoneValue() - GetNodePositon().z);
+        float distanceToMilestone = (SaveData.GetCurrentMilestoneValue() - GetNodePositon().z);
 
-        if (calc <= 0)
+        if (distanceToMilestone <= 0)
         {
             CheckpointManager.Instance.CheckForDifficultyIncrease();
         }
