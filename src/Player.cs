@@ -460,17 +460,15 @@ public class Player : MonoBehaviour
     {
         if (artParent)
         {
+            artParent.ToggleBeamState(false);
+
+            if (TorchTurnedOff != null)
             {
-                artParent.ToggleBeamState(false);
-
-                if (TorchTurnedOff != null)
-                {
-                    TorchTurnedOff();
-                }
-
-                AudioController.Play("Torch_Off");
-                AudioController.Stop("Torch_Beam_Idle");
+                TorchTurnedOff();
             }
+
+            AudioController.Play("Torch_Off");
+            AudioController.Stop("Torch_Beam_Idle");
         }
     }
     #endregion
