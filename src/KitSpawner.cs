@@ -58,8 +58,7 @@ public abstract class BaseKitSpawner : MonoBehaviour
 
 	protected void Update()
 	{
-		bool flag = !GameManager.IsCurrentGameState(GameState.InGame);
-		if (!flag)
+		if (GameManager.IsCurrentGameState(GameState.InGame))
 		{
 			this.CheckForNewKit();
 		}
