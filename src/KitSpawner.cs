@@ -51,9 +51,9 @@ public abstract class BaseKitSpawner : MonoBehaviour
 
 	protected virtual void PopKit(int _index = 0)
 	{
-		GameObject gameObject = this.activeKits[_index];
-		this.recycleStacks[gameObject.name].Recycle(gameObject);
-		this.activeKits.Remove(gameObject);
+		GameObject kit = this.activeKits[_index];
+		this.recycleStacks[kit.name].Recycle(kit);
+		this.activeKits.Remove(kit);
 	}
 
 	protected void Update()
