@@ -24,21 +24,16 @@ public class ChestLogic : MonoBehaviour
 
 	private void Update()
 	{
-		ChestState chestState = this.currentState;
-		if (chestState != ChestState.Idle)
+		if (this.currentState == ChestState.Stunned)
 		{
-			if (chestState == ChestState.Stunned)
-			{
-				this.TakeDamage();
-			}
+			this.TakeDamage();
 		}
 	}
 
 	private void TakeDamage()
 	{
 		this.burningTimer -= Time.deltaTime;
-		bool flag = this.burningTimer <= 0f;
-		if (flag)
+		if (this.burningTimer <= 0f)
 		{
 			this.Explode();
 		}
@@ -46,8 +41,7 @@ public class ChestLogic : MonoBehaviour
 
 	private void Explode()
 	{
-		bool flag = this.hasExploded;
-		if (flag)
+		if (this.hasExploded)
 		{
 			this.currentState = ChestState.Idle;
 		}
@@ -60,8 +54,7 @@ public class ChestLogic : MonoBehaviour
 			AchievementManager.RegisterAchievement(AchievementType.CollectChest, 0, 1);
 			PFXManager.PlayPFX(DesignManager.Instance.coinPuffPFX, this.textLocation.position, PFXManager.Instance.transform);
 			PFXManager.PlayPFX(DesignManager.Instance.chestCoinPFX, this.textLocation.position, PFXManager.Instance.transform);
-			bool flag2 = !GameManager.hapticsOff;
-			if (flag2)
+			if (!GameManager.hapticsOff)
 			{
 				MMVibrationManager.Haptic(HapticTypes.Success);
 			}
@@ -75,8 +68,7 @@ public class ChestLogic : MonoBehaviour
 
 	public void ExplodeForBoss()
 	{
-		bool flag = this.hasExploded;
-		if (flag)
+		if (this.hasExploded)
 		{
 			this.currentState = ChestState.Idle;
 		}
@@ -91,8 +83,7 @@ public class ChestLogic : MonoBehaviour
 
 	private void OnTriggerEnter(Collider other)
 	{
-		bool flag = other.CompareTag("FlashLight");
-		if (flag)
+		if (other.CompareTag("FlashLight"))
 		{
 			this.currentState = ChestState.Stunned;
 			this.animator.SetBool("Stunned", true);
@@ -103,8 +94,7 @@ public class ChestLogic : MonoBehaviour
 
 	private void OnTriggerExit(Collider other)
 	{
-		bool flag = other.CompareTag("FlashLight");
-		if (flag)
+		if (other.CompareTag("FlashLight"))
 		{
 			this.currentState = ChestState.Idle;
 			this.animator.SetBool("Stunned", false);
