@@ -1,5 +1,4 @@
 using System;
-using System.Runtime.CompilerServices;
 using Keiwando.BigInteger;
 using MoreMountains.NiceVibrations;
 using UnityEngine;
