@@ -18,8 +18,7 @@ public class CoinLogic : MonoBehaviour
 
 	private void Update()
 	{
-		bool flag = !this.isTracking;
-		if (flag)
+		if (!this.isTracking)
 		{
 			this.GoToTargetPos();
 		}
@@ -42,14 +41,12 @@ public class CoinLogic : MonoBehaviour
 		float num = Vector3.Distance(position, this.targetPos);
 		Vector3 position2 = base.transform.position;
 		position2.y = this.curve.Evaluate((this.initialDistance - num) / num);
-		bool flag = position2.y.Equals(float.NaN);
-		if (flag)
+		if (position2.y.Equals(float.NaN))
 		{
 			position2.y = 0f;
 		}
 		base.transform.position = position2;
-		bool flag2 = num < 0.1f;
-		if (flag2)
+		if (num < 0.1f)
 		{
 			this.isTracking = true;
 			base.Invoke("TrackToPlayer", 0.2f);
