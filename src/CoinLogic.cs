@@ -36,17 +36,17 @@ public class CoinLogic : MonoBehaviour
 	private void GoToTargetPos()
 	{
 		base.transform.position = Vector3.MoveTowards(base.transform.position, this.targetPos, Time.deltaTime * 5f);
-		Vector3 position = base.transform.position;
-		position.y = 0f;
-		float num = Vector3.Distance(position, this.targetPos);
-		Vector3 position2 = base.transform.position;
-		position2.y = this.curve.Evaluate((this.initialDistance - num) / num);
-		if (position2.y.Equals(float.NaN))
+		Vector3 groundPosition = base.transform.position;
+		groundPosition.y = 0f;
+		float distance = Vector3.Distance(groundPosition, this.targetPos);
+		Vector3 newPosition = base.transform.position;
+		newPosition.y = this.curve.Evaluate((this.initialDistance - distance) / distance);
+		if (newPosition.y.Equals(float.NaN))
 		{
-			position2.y = 0f;
+			newPosition.y = 0f;
 		}
-		base.transform.position = position2;
-		if (num < 0.1f)
+		base.transform.position = newPosition;
+		if (distance < 0.1f)
 		{
 			this.isTracking = true;
 			base.Invoke("TrackToPlayer", 0.2f);
