@@ -4,8 +4,8 @@ public class Checkpoint : MonoBehaviour
 {
 	public void Init(int _position)
 	{
-		Vector3 vector = base.transform.position;
-		vector.z = (float)_position;
-		base.transform.position = vector;
+		Vector3 position = base.transform.position;
+		position.z = _position;
+		base.transform.position = position;
 	}
 }
