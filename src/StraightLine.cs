@@ -51,10 +51,10 @@ public class StraightLine : MonoBehaviour
 		}
 		points = new Vector3[componentsInChildren.Length - 1 + (loop ? 1 : 0)];
 		lineRenderer.positionCount = points.Length;
-		for (int num = componentsInChildren.Length - 1; num > 0; num--)
+		for (int i = componentsInChildren.Length - 1; i > 0; i--)
 		{
-			points[num - 1] = componentsInChildren[num].position;
-			points[num - 1] += offset;
+			points[i - 1] = componentsInChildren[i].position;
+			points[i - 1] += offset;
 		}
 		if (loop)
 		{
