@@ -17,10 +17,10 @@ public static class CameraExtension
 		{
 			return uiCamera;
 		}
-		GameObject gameObject = GameObject.FindWithTag("UICamera");
-		if (gameObject != null)
+		GameObject taggedObject = GameObject.FindWithTag("UICamera");
+		if (taggedObject != null)
 		{
-			uiCamera = gameObject.GetComponent<Camera>();
+			uiCamera = taggedObject.GetComponent<Camera>();
 			if (uiCamera != null)
 			{
 				return uiCamera;
