@@ -120,7 +120,7 @@ public class EnvKitSpawner : BaseKitSpawner
                 {
                     int difficulty = (int)DesignManager.Instance.globalKitDifficulty;
                     difficulty++;
-                    if (difficulty >= 5)
+                    if (difficulty >= (int)ObsKitDifficulty.COUNT)
                         difficulty = 0;
 
                     typeToSpawn = DesignManager.Instance.environmentOrder[difficulty];

@@ -73,7 +73,7 @@ public class ObsKitSpawner : BaseKitSpawner
         {
             int difficulty = (int)DesignManager.Instance.globalKitDifficulty;
             difficulty++;
-            if (difficulty >= 5)
+            if (difficulty >= (int)ObsKitDifficulty.COUNT)
                 difficulty = 0;
 
             next = (ObsKitDifficulty)difficulty;
