@@ -53,10 +53,6 @@ public class ObsKitSpawner : BaseKitSpawner
 
     public override void SpawnInitialKits()
     {
-        int currentSave = (int)DesignManager.Instance.globalKitDifficulty;
-        if (currentSave <= 0)
-            currentSave = 0;
-
         SpawnKit(SelectKitToSpawn(DesignManager.Instance.globalKitDifficulty));
         SpawnKit(SelectKitToSpawn(DesignManager.Instance.globalKitDifficulty), true);
         SpawnKit(SelectKitToSpawn(DesignManager.Instance.globalKitDifficulty), true);
