@@ -44,8 +44,8 @@ public class CheckpointManager : MonoBehaviour {
 
 		float differenceInTargetToFurthestZ = target / Player.Instance.GetNodePositon().z;
 		if (differenceInTargetToFurthestZ <= 1.1f) {
-			int nextV = SaveData.GetCurrentDifficultyIndex() + 1;
-			SaveData.SetCurrentDifficultyIndex(nextV);
+			int nextDifficultyIndex = SaveData.GetCurrentDifficultyIndex() + 1;
+			SaveData.SetCurrentDifficultyIndex(nextDifficultyIndex);
 			DesignManager.Instance.SetKitDifficulty(2);
 			SaveData.SetCurrentKitDifficulty(2);
 		}
