@@ -476,7 +476,7 @@ public class GameManager : MonoBehaviour {
         if (SaveData.ISUpgradesFTUEComplete())
             return;
 
-        if (Player.Instance.upgradeSystem != null && UIManager.UI_Upgrades.CheckIfAnythingAffordable(CurrencyCheckType.Normal) && !PanelManager.Instance.panels[5].gameObject.activeSelf && !PanelManager.Instance.panels[17].gameObject.activeSelf
+        if (Player.Instance.upgradeSystem != null && UIManager.UI_Upgrades.CheckIfAnythingAffordable(CurrencyCheckType.Normal) && !PanelManager.Instance.panels[(int)PanelID.OfflineCoins].gameObject.activeSelf && !PanelManager.Instance.panels[(int)PanelID.Popups].gameObject.activeSelf
             && !SaveData.ISUpgradesFTUEComplete())
             UIManager.UI_FTUE.DisplayUpgradesFTUE();
     }
@@ -487,9 +487,9 @@ public class GameManager : MonoBehaviour {
         if (SaveData.GetUpdateSeen())
             return;
         // check if another screen is open, we dont want to interupt with the notification, so we just ignore it for that time, it will be shown on next game or scene load
-        if (PanelManager.Instance.panels[11].gameObject.activeSelf)
+        if (PanelManager.Instance.panels[(int)PanelID.Duels].gameObject.activeSelf)
             return;
-        if (PanelManager.Instance.panels[17].gameObject.activeSelf)
+        if (PanelManager.Instance.panels[(int)PanelID.Popups].gameObject.activeSelf)
             return;
 
 
@@ -1005,7 +1005,7 @@ public class GameManager : MonoBehaviour {
             return;
         }
 
-        if (PanelManager.Instance.panels[17].gameObject.activeSelf)
+        if (PanelManager.Instance.panels[(int)PanelID.Popups].gameObject.activeSelf)
             return;
 
         var lastPlayed = SaveData.GetLastPlayedTime();
