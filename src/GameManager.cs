@@ -900,8 +900,8 @@ public class GameManager : MonoBehaviour {
     public static BigInteger MultiplierBigIntByFloat(BigInteger _lhs, float _rhs)
     {
         float normalizedValue = _rhs * 1000f;
-        BigInteger a = _lhs * (int)normalizedValue;
-        return  BigInteger.Divide(a, 1000);
+        BigInteger product = _lhs * (int)normalizedValue;
+        return  BigInteger.Divide(product, 1000);
     }
 
     public void ChangeFogColour(EnvironmentType _type)
@@ -1042,10 +1042,10 @@ public class GameManager : MonoBehaviour {
 
     public BigInteger GetCoinsPerMinuteOffline()
     {
-        float percentOfMaximumCoins = maxOfflineMinutes / 60;
+        float maxOfflineHours = maxOfflineMinutes / 60;
         BigInteger bigCoins = Player.Instance.upgradeSystem.CalculateRewardForOwl();
-        BigInteger bigCoins2 = MultiplierBigIntByFloat(bigCoins, percentOfMaximumCoins);
-        return bigCoins2 / maxOfflineMinutes;
+        BigInteger coinsForMaxOfflineTime = MultiplierBigIntByFloat(bigCoins, maxOfflineHours);
+        return coinsForMaxOfflineTime / maxOfflineMinutes;
     }
 
     public string GetCurrencyForUI(BigInteger _coins)
@@ -1121,8 +1121,8 @@ public class GameManager : MonoBehaviour {
         }
         else
         {
-            bool watchingTwitchStream = Time.time - lastWatchAdEndTime < 90f;
-            if (!watchingAd || !watchingTwitchStream)
+            bool adEndedRecently = Time.time - lastWatchAdEndTime < 90f;
+            if (!watchingAd || !adEndedRecently)
                 UpdateOfflineCoins();
         }
     }
