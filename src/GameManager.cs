@@ -887,7 +887,6 @@ public class GameManager : MonoBehaviour {
 
         for (int i = 1; i < _upgradeAmount; i++)
         {
-            double newPercentIncrease = (double)(percentageIncreaseOnUpgrades);
             BigInteger added = MultiplierBigIntByFloat(value, percentageIncreaseOnUpgrades);
             BigInteger newValue = value + added;
             value = newValue;
