@@ -476,7 +476,7 @@ public class GameManager : MonoBehaviour {
         if (SaveData.ISUpgradesFTUEComplete())
             return;
 
-        if (Player.Instance.upgradeSystem != null && UIManager.UI_Upgrades.CheckIfAnythingAffordable(CurrencyCheckType.Normal) && !PanelManager.Instance.panels[5].gameObject.activeSelf && !PanelManager.Instance.panels[17].gameObject.activeSelf
+        if (Player.Instance.upgradeSystem != null && UIManager.UI_Upgrades.CheckIfAnythingAffordable(CurrencyCheckType.Normal) && !PanelManager.Instance.panels[(int)PanelID.OfflineCoins].gameObject.activeSelf && !PanelManager.Instance.panels[(int)PanelID.Popups].gameObject.activeSelf
             && !SaveData.ISUpgradesFTUEComplete())
             UIManager.UI_FTUE.DisplayUpgradesFTUE();
     }
@@ -487,9 +487,9 @@ public class GameManager : MonoBehaviour {
         if (SaveData.GetUpdateSeen())
             return;
         // check if another screen is open, we dont want to interupt with the notification, so we just ignore it for that time, it will be shown on next game or scene load
-        if (PanelManager.Instance.panels[11].gameObject.activeSelf)
+        if (PanelManager.Instance.panels[(int)PanelID.Duels].gameObject.activeSelf)
             return;
-        if (PanelManager.Instance.panels[17].gameObject.activeSelf)
+        if (PanelManager.Instance.panels[(int)PanelID.Popups].gameObject.activeSelf)
             return;
 
 
@@ -887,7 +887,6 @@ public class GameManager : MonoBehaviour {
 
         for (int i = 1; i < _upgradeAmount; i++)
         {
-            double newPercentIncrease = (double)(percentageIncreaseOnUpgrades);
             BigInteger added = MultiplierBigIntByFloat(value, percentageIncreaseOnUpgrades);
             BigInteger newValue = value + added;
             value = newValue;
@@ -900,8 +899,8 @@ public class GameManager : MonoBehaviour {
     public static BigInteger MultiplierBigIntByFloat(BigInteger _lhs, float _rhs)
     {
         float normalizedValue = _rhs * 1000f;
-        BigInteger a = _lhs * (int)normalizedValue;
-        return  BigInteger.Divide(a, 1000);
+        BigInteger product = _lhs * (int)normalizedValue;
+        return  BigInteger.Divide(product, 1000);
     }
 
     public void ChangeFogColour(EnvironmentType _type)
@@ -1005,7 +1004,7 @@ public class GameManager : MonoBehaviour {
             return;
         }
 
-        if (PanelManager.Instance.panels[17].gameObject.activeSelf)
+        if (PanelManager.Instance.panels[(int)PanelID.Popups].gameObject.activeSelf)
             return;
 
         var lastPlayed = SaveData.GetLastPlayedTime();
@@ -1042,10 +1041,10 @@ public class GameManager : MonoBehaviour {
 
     public BigInteger GetCoinsPerMinuteOffline()
     {
-        float percentOfMaximumCoins = maxOfflineMinutes / 60;
+        float maxOfflineHours = maxOfflineMinutes / 60;
         BigInteger bigCoins = Player.Instance.upgradeSystem.CalculateRewardForOwl();
-        BigInteger bigCoins2 = MultiplierBigIntByFloat(bigCoins, percentOfMaximumCoins);
-        return bigCoins2 / maxOfflineMinutes;
+        BigInteger coinsForMaxOfflineTime = MultiplierBigIntByFloat(bigCoins, maxOfflineHours);
+        return coinsForMaxOfflineTime / maxOfflineMinutes;
     }
 
     public string GetCurrencyForUI(BigInteger _coins)
@@ -1121,8 +1120,8 @@ public class GameManager : MonoBehaviour {
         }
         else
         {
-            bool watchingTwitchStream = Time.time - lastWatchAdEndTime < 90f;
-            if (!watchingAd || !watchingTwitchStream)
+            bool adEndedRecently = Time.time - lastWatchAdEndTime < 90f;
+            if (!watchingAd || !adEndedRecently)
                 UpdateOfflineCoins();
         }
     }
