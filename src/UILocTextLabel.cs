@@ -58,7 +58,7 @@ public class UILocTextLabel : UILabelBase
 			if (_overrideFontSizePercentage.HasValue)
 			{
 				hasBeenResized = true;
-				textLabel.fontSize = (int)(_overrideFontSizePercentage * (float)originalTextSize).Value;
+				textLabel.fontSize = (int)(_overrideFontSizePercentage * originalTextSize).Value;
 			}
 			else if (hasBeenResized)
 			{
