@@ -37,10 +37,10 @@ public class InvisibleButton : MonoBehaviour
 	{
 		PointerEventData eventData = new PointerEventData(EventSystem.current);
 		eventData.position = new Vector2(Input.mousePosition.x, Input.mousePosition.y);
-		List<RaycastResult> list = new List<RaycastResult>();
-		EventSystem.current.RaycastAll(eventData, list);
+		List<RaycastResult> raycastResults = new List<RaycastResult>();
+		EventSystem.current.RaycastAll(eventData, raycastResults);
 		// Any raycast hit under the pointer counts as being over UI; the hidden Image is disabled,
 		// so it does not block this trigger.
-		return list.Count > 0;
+		return raycastResults.Count > 0;
 	}
 }
