@@ -106,7 +106,7 @@ public class UI_Upgrades : MonoBehaviour
         upgradeCostText.text = GameManager.Instance.GetCurrencyForUI(currentUpgradeCost);
         UpdatePurchaseButton();
 
-        UpgradeSystem player = Player.Instance.upgradeSystem;
+        UpgradeSystem upgradeSystem = Player.Instance.upgradeSystem;
         if (_type == AttributeType.Damage) 
         {
             strengthButtonAnimator.SetBool("Selected", true);
@@ -120,7 +120,7 @@ public class UI_Upgrades : MonoBehaviour
             string upgradesDamage = LocManager.instance.Get(LocIDs.Upgrade_Damage).Replace("#", playerDamagePercent.ToString("F1"));
             upgradeDescriptionText.text = upgradesDamage;
 
-            int playerDamageCounter = player.DamageCounter;
+            int playerDamageCounter = upgradeSystem.DamageCounter;
             upgradeAmountText.text = (IsMaxedOut(AttributeType.Damage)) ? "[MAX]" : "[" + (playerDamageCounter + 1).ToString() + "]";
         }
         else if (_type == AttributeType.BatteryLength) 
@@ -137,7 +137,7 @@ public class UI_Upgrades : MonoBehaviour
             string upgradesBatteryLength = LocManager.instance.Get(LocIDs.Upgrade_Length).Replace("#", playerBatteryLengthPercent.ToString("F1"));
             upgradeDescriptionText.text = upgradesBatteryLength;
 
-            int playerBatteryLengthCounter = player.BatteryLengthCounter;
+            int playerBatteryLengthCounter = upgradeSystem.BatteryLengthCounter;
             upgradeAmountText.text = (IsMaxedOut(AttributeType.BatteryLength)) ? "[MAX]" : "[" + (playerBatteryLengthCounter + 1).ToString() + "]";
         }
         else if (_type == AttributeType.BatteryLife) 
@@ -154,7 +154,7 @@ public class UI_Upgrades : MonoBehaviour
             string upgradesBatteryLife = LocManager.instance.Get(LocIDs.Upgrade_Battery).Replace("#", playerBatteryLifePercent.ToString("F1"));
             upgradeDescriptionText.text = upgradesBatteryLife;
 
-            int playerBatteryLifeCounter = player.BatteryLifeCounter;
+            int playerBatteryLifeCounter = upgradeSystem.BatteryLifeCounter;
             upgradeAmountText.text = (IsMaxedOut(AttributeType.BatteryLife)) ? "[MAX]" : "[" + (playerBatteryLifeCounter + 1).ToString() + "]";
         }
         else if (_type == AttributeType.CriticalHit) 
@@ -171,7 +171,7 @@ public class UI_Upgrades : MonoBehaviour
             string upgradesCritical = LocManager.instance.Get(LocIDs.Upgrade_Critical).Replace("#", playerCriticalPercent.ToString("F1"));
             upgradeDescriptionText.text = upgradesCritical;
 
-            int playerCriticalCounter = player.CriticalCounter;
+            int playerCriticalCounter = upgradeSystem.CriticalCounter;
             upgradeAmountText.text = (IsMaxedOut(AttributeType.CriticalHit)) ? "[MAX]" : "[" + (playerCriticalCounter + 1).ToString() + "]";
         }
     }
@@ -180,25 +180,25 @@ public class UI_Upgrades : MonoBehaviour
     {
         float max = 0;
         float current = 0;
-        UpgradeSystem player = Player.Instance.upgradeSystem;
+        UpgradeSystem upgradeSystem = Player.Instance.upgradeSystem;
 
         switch (_type)
         {
             case AttributeType.Damage:
                 max = Player.Instance.damageUpgradeIncrement.maxUpgradeAmount;
-                current = player.DamageMultiplier;
+                current = upgradeSystem.DamageMultiplier;
                 break;
             case AttributeType.BatteryLength:
                 max = Player.Instance.batteryLengthUpgradeIncrement.maxUpgradeAmount;
-                current = player.BatteryLengthMultiplier;
+                current = upgradeSystem.BatteryLengthMultiplier;
                 break;
             case AttributeType.BatteryLife:
                 max = Player.Instance.batteryLifeUpgradeIncrement.maxUpgradeAmount;
-                current = player.BatteryLifeMultiplier;
+                current = upgradeSystem.BatteryLifeMultiplier;
                 break;
             case AttributeType.CriticalHit:
                 max = Player.Instance.criticalUpgradeIncrement.maxUpgradeAmount;
-                current = player.CriticalMultiplier;
+                current = upgradeSystem.CriticalMultiplier;
                 break;
         }
 
