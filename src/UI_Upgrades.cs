@@ -445,7 +445,7 @@ public class UI_Upgrades : MonoBehaviour
             switch (_checkType)
             {
                 case CurrencyCheckType.Remove:
-                if (!CurrencyManager.CanAfford(currentAffordability[(int)_type])) 
+                if (!CurrencyManager.CanAfford(currentAffordability[typeIndex])) 
                 {
                     currentAffordability[typeIndex] -= currentCost; // Remove the current cost
                     upgradeCostArray[typeIndex]--; // Remove one upgrade
@@ -462,7 +462,7 @@ public class UI_Upgrades : MonoBehaviour
                 break;
 
                 case CurrencyCheckType.Add:
-                if (CurrencyManager.CanAfford(currentCost + currentAffordability[(int)_type])) 
+                if (CurrencyManager.CanAfford(currentCost + currentAffordability[typeIndex])) 
                 {
                     currentAffordability[typeIndex] += currentCost; // Add the current cost
                     upgradeCostArray[typeIndex] += 1; // Add the upgrade amount
@@ -474,7 +474,7 @@ public class UI_Upgrades : MonoBehaviour
                 break;
 
                 default:
-                if (CurrencyManager.CanAfford(currentCost + currentAffordability[(int)_type])) 
+                if (CurrencyManager.CanAfford(currentCost + currentAffordability[typeIndex])) 
                 {
                     currentAffordability[typeIndex] += currentCost; // Add the current cost
                     upgradeCostArray[typeIndex] += 1; // Add the upgrade amount
@@ -496,5 +496,5 @@ public class UI_Upgrades : MonoBehaviour
         currentAffordability[typeIndex] -= _cost; // Remove the current cost
         upgradeCostArray[typeIndex]--; // Remove one upgrade
     }
+    #endregion
 }
-#endregion
