@@ -93,7 +93,7 @@ public class UI_OfflineCoins : MonoBehaviour
         }
 
         if (_adSuccesful)
-            CurrencyManager.AddCurrency(lastOfflineCoins * (BigInteger) 3);
+            CurrencyManager.AddCurrency(lastOfflineCoins * 3);
         else
             CurrencyManager.AddCurrency(lastOfflineCoins);
 
@@ -127,7 +127,7 @@ public class UI_OfflineCoins : MonoBehaviour
         youEarnedText.text = coinString;
         claimText.text = coinString;
 
-        claimTripleText.text = GameManager.Instance.GetCurrencyForUI(lastOfflineCoins * (BigInteger)3);
+        claimTripleText.text = GameManager.Instance.GetCurrencyForUI(lastOfflineCoins * 3);
 
         if (subscriptionContainer != null)
         {
