@@ -1,10 +1,6 @@
 using UnityEngine;
 
 public class DisplayOfflineCoinsButton : MonoBehaviour {
-	public DisplayOfflineCoinsButton () {
-	
-	}
-	
 	public void DisplayOfflineCoins()
 	{
 		GameManager.Instance.UpdateOfflineCoins();
