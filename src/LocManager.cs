@@ -88,36 +88,34 @@ public class LocManager : MonoBehaviour
 
 	public static LanguageStrings[] GetLanguageStrings()
 	{
-		string name = "Loc_Strings";
-		TextAsset textAsset = Resources.Load<TextAsset>(name);
+		TextAsset textAsset = Resources.Load<TextAsset>(locFileName);
 		if (textAsset == null)
 		{
-			throw new UnityException("Could not open CSV file Resources/" + name);
+			throw new UnityException("Could not open CSV file Resources/" + locFileName);
 		}
 		string text = textAsset.text.Replace("\r\n", "\n");
-		string[] array = text.Split('\n');
+		string[] lines = text.Split('\n');
 		List<LanguageStrings> list = new List<LanguageStrings>();
-		int num = Enum.GetValues(typeof(Languages)).Length;
-		for (int i = 0; i < array.Length; i++)
+		int languageCount = Enum.GetValues(typeof(Languages)).Length;
+		for (int i = 0; i < lines.Length; i++)
 		{
-			string text2 = array[i];
+			string line = lines[i];
 			// Whitespace-only lines are skipped except a line that is exactly one space, so
 			// skipped blank lines do not use up row numbers.
-			if (!(text2 == " ") && string.IsNullOrEmpty(text2.Trim()))
+			if (!(line == " ") && string.IsNullOrEmpty(line.Trim()))
 			{
 				continue;
 			}
 			// Drops everything up to the first tab, treating the first column as a label; a line
 			// without a tab keeps its whole text, since IndexOf gives -1.
-			string text3 = text2.Substring(text2.IndexOf('\t') + 1);
-			string[] array2 = text3.Split('\t');
+			string[] columns = line.Substring(line.IndexOf('\t') + 1).Split('\t');
 			// Extra columns are allowed, missing ones are not; the i in the message is the
 			// zero-based index into the split lines.
-			if (array2.Length < num)
+			if (columns.Length < languageCount)
 			{
-				throw new UnityException("Error parsing 'Loc_Strings.csv' line " + i + ": Incorrect number of columns (has " + array2.Length + ", expected " + num + "\n" + text2);
+				throw new UnityException("Error parsing 'Loc_Strings.csv' line " + i + ": Incorrect number of columns (has " + columns.Length + ", expected " + languageCount + "\n" + line);
 			}
-			list.Add(new LanguageStrings(array2));
+			list.Add(new LanguageStrings(columns));
 		}
 		return list.ToArray();
 	}
@@ -132,20 +130,20 @@ public class LocManager : MonoBehaviour
 	{
 		// Passing true also reaches inactive children, so hidden screens are up to date when they
 		// are shown.
-		UILocTextLabel[] componentsInChildren = base.gameObject.GetComponentsInChildren<UILocTextLabel>(true);
-		for (int i = 0; i < componentsInChildren.Length; i++)
+		UILocTextLabel[] textLabels = base.gameObject.GetComponentsInChildren<UILocTextLabel>(true);
+		for (int i = 0; i < textLabels.Length; i++)
 		{
-			componentsInChildren[i].RefreshText();
+			textLabels[i].RefreshText();
 		}
-		LocalisedURLOpener[] componentsInChildren2 = base.gameObject.GetComponentsInChildren<LocalisedURLOpener>(true);
-		for (int j = 0; j < componentsInChildren2.Length; j++)
+		LocalisedURLOpener[] urlOpeners = base.gameObject.GetComponentsInChildren<LocalisedURLOpener>(true);
+		for (int j = 0; j < urlOpeners.Length; j++)
 		{
-			componentsInChildren2[j].RefreshURL();
+			urlOpeners[j].RefreshURL();
 		}
-		LocalisedImageSwitch[] componentsInChildren3 = base.gameObject.GetComponentsInChildren<LocalisedImageSwitch>(true);
-		for (int k = 0; k < componentsInChildren3.Length; k++)
+		LocalisedImageSwitch[] imageSwitches = base.gameObject.GetComponentsInChildren<LocalisedImageSwitch>(true);
+		for (int k = 0; k < imageSwitches.Length; k++)
 		{
-			componentsInChildren3[k].UpdateImage();
+			imageSwitches[k].UpdateImage();
 		}
 	}
 
