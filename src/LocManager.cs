@@ -83,7 +83,7 @@ public class LocManager : MonoBehaviour
 
 	private void Start()
 	{
-		SetLanguage((Languages)PlayerPrefs.GetInt("CurrentLanguage", (int)defaultLanguage));
+		SetLanguage((Languages)PlayerPrefs.GetInt(playerPrefsKey, (int)defaultLanguage));
 	}
 
 	public static LanguageStrings[] GetLanguageStrings()
@@ -149,7 +149,7 @@ public class LocManager : MonoBehaviour
 
 	public void SaveLanguageSelection()
 	{
-		PlayerPrefs.SetInt("CurrentLanguage", (int)currentLanguage);
+		PlayerPrefs.SetInt(playerPrefsKey, (int)currentLanguage);
 		PlayerPrefs.Save();
 	}
 
