@@ -20,17 +20,17 @@ public class LocNotifier : MonoBehaviour
 	{
 		// Wraps at both ends: from Arabic, value 12, one step forward gives 13, which equals the
 		// count 13 and becomes 0, English; back from English gives 12.
-		int num = (int)LocManager.instance.currentLanguage + (increase ? 1 : (-1));
-		int num2 = Enum.GetValues(typeof(LocManager.Languages)).Length;
-		if (num >= num2)
+		int language = (int)LocManager.instance.currentLanguage + (increase ? 1 : -1);
+		int languageCount = Enum.GetValues(typeof(LocManager.Languages)).Length;
+		if (language >= languageCount)
 		{
-			num = 0;
+			language = 0;
 		}
-		else if (num < 0)
+		else if (language < 0)
 		{
-			num = num2 - 1;
+			language = languageCount - 1;
 		}
-		LocManager.instance.SetLanguage((LocManager.Languages)num);
+		LocManager.instance.SetLanguage((LocManager.Languages)language);
 		LocManager.instance.SaveLanguageSelection();
 	}
 
