@@ -29,9 +29,9 @@ public class AchievementManager
 
     static void HandleLegacyUser()
     {
-        for (int i = AchievementsIterator.Length, n = 0; n < i; n++)
+        for (int n = AchievementsIterator.Length, i = 0; i < n; i++)
         {
-            Achievement ach = AchievementsIterator[n];
+            Achievement ach = AchievementsIterator[i];
 
             if (ach.AchievementState == AchievementState.Achieved)
             {
