@@ -143,12 +143,9 @@ public class AchievementManager
 
             foreach (KeyValuePair<AchievementType, List<Achievement>> kp in achievements)
             {
-                List<Achievement> allOfTypeT = kp.Value;
-                int count = allOfTypeT.Count;
-
                 if (!allAchievementArrays.ContainsKey(kp.Key))
                 {
-                    allAchievementArrays.Add(kp.Key, allOfTypeT.ToArray());
+                    allAchievementArrays.Add(kp.Key, kp.Value.ToArray());
                 }
             }
         }
@@ -190,12 +187,9 @@ public class AchievementManager
                 }
                 else
                 {
-                    int score = _totalScore;
+                    if (_totalScore > ach.savedAmount)
                     {
-                        if (score > ach.savedAmount)
-                        {
-                            ach.savedAmount = score;
-                        }
+                        ach.savedAmount = _totalScore;
                     }
                 }
             }
