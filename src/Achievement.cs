@@ -76,7 +76,7 @@ public class Achievement {
 	public virtual float FillProgress {
 		get {
 			if (isAccumulative) {
-				return (float)savedAmount / (float)requiredAmount;
+				return (float)savedAmount / requiredAmount;
 			}
 			else {
 				return AchievementState == AchievementState.NotAchieved ? 0f : 1f;
