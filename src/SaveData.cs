@@ -227,9 +227,9 @@ public class SaveData : MonoBehaviour
 
 	public static void LoadUnlockedTorches()
 	{
-        string _unlockedChars = PlayerPrefs.GetString(UNLOCKED_TORCH_STRING);
+        string _unlockedTorches = PlayerPrefs.GetString(UNLOCKED_TORCH_STRING);
 
-		string[] unlockedAry = _unlockedChars.Split(';');
+		string[] unlockedAry = _unlockedTorches.Split(';');
 		for (int i = 0; i < unlockedAry.Length; i++)
 		{
 			if (!string.IsNullOrEmpty(unlockedAry[i]) && !unlockedTorches.Contains(unlockedAry[i]))
@@ -275,9 +275,9 @@ public class SaveData : MonoBehaviour
 		return unlockedTorches.Contains(_name) ? CharacterLockState.Unlocked : CharacterLockState.Locked;
 	}
 
-	public static void SetCurrentTorchString(string _character)
+	public static void SetCurrentTorchString(string _torch)
 	{
-		PlayerPrefs.SetString(CURRENT_TORCH_STRING, _character);
+		PlayerPrefs.SetString(CURRENT_TORCH_STRING, _torch);
 		PlayerPrefs.Save();
 	}
 
