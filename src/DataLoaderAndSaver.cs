@@ -88,7 +88,7 @@ public class DataManager : MonoBehaviour {
 	}
 
 	public void LoadSaveData() {
-		if (!PlayerPrefs.HasKey("CurrentCharacter")) {
+		if (!PlayerPrefs.HasKey(SaveData.CURRENT_CHARACTER_STRING)) {
 			SaveData.SetCurrentCharacterString(allCharacterData.charList[0].store_id);
 			SaveData.SetCurrentCharacterIndex(0);
 
@@ -96,28 +96,28 @@ public class DataManager : MonoBehaviour {
 			SaveData.SetCurrentTorchIndex(0);
 		}
 
-		if (!PlayerPrefs.HasKey("UnlockedCharacters")) {
+		if (!PlayerPrefs.HasKey(SaveData.UNLOCKED_CHARACTERS_STRING)) {
 			SaveData.UnlockCharacter(allCharacterData.charList[0].store_id);
 		}
 
-		if (!PlayerPrefs.HasKey("UnlockedTorches")) {
+		if (!PlayerPrefs.HasKey(SaveData.UNLOCKED_TORCH_STRING)) {
 			SaveData.UnlockTorch(allTorchData.torchList[0].store_id);
 		}
 
-		if (!PlayerPrefs.HasKey("DifficultyIndex")) {
+		if (!PlayerPrefs.HasKey(SaveData.DIFFICULTY_INDEX)) {
 			SaveData.SetCurrentDifficultyIndex(1);
 		}
 
-		if (!PlayerPrefs.HasKey("DifficultyKit")) {
+		if (!PlayerPrefs.HasKey(SaveData.DIFFICULTY_KIT)) {
 			SaveData.SetCurrentKitDifficulty(0);
 		}
 
-		if (!PlayerPrefs.HasKey("CurrentMilstone")) {
+		if (!PlayerPrefs.HasKey(SaveData.CURRENT_MILESTONE)) {
 			SaveData.SetCurrentMilestone(0);
 			SaveData.SetCurrentMilestoneValue(allMilestoneData[0].milestoneTarget);
 		}
 
-		if (!PlayerPrefs.HasKey("GameMuted")) {
+		if (!PlayerPrefs.HasKey(SaveData.GAME_MUTED)) {
 			SaveData.SetMutedState(0);
 			SaveData.SetHapticState(0);
 		}
