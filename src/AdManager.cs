@@ -54,16 +54,14 @@ public class AdManager : MonoBehaviour
 		GameManager.lastWatchAdEndTime = Time.time;
 		HZIncentivizedAd.AdDisplayListener adDisplayListener = delegate(string state, string tag)
 		{
-			bool flag = state.Equals("incentivized_result_complete");
-			if (flag)
+			if (state.Equals("incentivized_result_complete"))
 			{
 				GameManager.watchingAd = false;
 				GameManager.lastWatchAdEndTime = Time.time;
 				successCallback();
 				HZIncentivizedAd.Fetch();
 			}
-			bool flag2 = state.Equals("incentivized_result_incomplete");
-			if (flag2)
+			if (state.Equals("incentivized_result_incomplete"))
 			{
 				GameManager.watchingAd = false;
 				GameManager.lastWatchAdEndTime = Time.time;
@@ -73,8 +71,7 @@ public class AdManager : MonoBehaviour
 				}
 				HZIncentivizedAd.Fetch();
 			}
-			bool flag3 = state.Equals("fetch_failed");
-			if (flag3)
+			if (state.Equals("fetch_failed"))
 			{
 				GameManager.watchingAd = false;
 				GameManager.lastWatchAdEndTime = Time.time;
@@ -91,18 +88,15 @@ public class AdManager : MonoBehaviour
 					AdManager.instance.StartCoroutine(AdManager.FetchAdAfter(60f, 1));
 				}
 			}
-			bool flag4 = state.Equals("audio_starting");
-			if (flag4)
+			if (state.Equals("audio_starting"))
 			{
 			}
-			bool flag5 = state.Equals("audio_finished");
-			if (flag5)
+			if (state.Equals("audio_finished"))
 			{
 			}
 		};
 		HZIncentivizedAd.SetDisplayListener(adDisplayListener);
-		bool flag = HZIncentivizedAd.IsAvailable();
-		if (flag)
+		if (HZIncentivizedAd.IsAvailable())
 		{
 			HZIncentivizedAd.Show();
 		}
@@ -110,8 +104,7 @@ public class AdManager : MonoBehaviour
 		{
 			GameManager.watchingAd = false;
 			GameManager.lastWatchAdEndTime = Time.time;
-			bool flag2 = failedToShowAdCallback != null;
-			if (flag2)
+			if (failedToShowAdCallback != null)
 			{
 				failedToShowAdCallback();
 			}
@@ -127,8 +120,7 @@ public class AdManager : MonoBehaviour
 			GameManager.lastWatchAdEndTime = Time.time;
 			HZInterstitialAd.AdDisplayListener adDisplayListener = delegate(string state, string tag)
 			{
-				bool flag16 = state.Equals("fetch_failed");
-				if (flag16)
+				if (state.Equals("fetch_failed"))
 				{
 					if (AdFailCallback != null)
 					{
@@ -138,12 +130,10 @@ public class AdManager : MonoBehaviour
 					GameManager.lastWatchAdEndTime = Time.time;
 					AdManager.instance.StartCoroutine(AdManager.FetchAdAfter(60f, 0));
 				}
-				bool flag17 = state.Equals("audio_starting");
-				if (flag17)
+				if (state.Equals("audio_starting"))
 				{
 				}
-				bool flag18 = state.Equals("audio_finished");
-				if (flag18)
+				if (state.Equals("audio_finished"))
 				{
 					if (AdManager.HZInitialized())
 					{
@@ -154,8 +144,7 @@ public class AdManager : MonoBehaviour
 						AdManager.instance.StartCoroutine(AdManager.FetchAdAfter(60f, 0));
 					}
 				}
-				bool flag19 = state.Equals("dismiss");
-				if (flag19)
+				if (state.Equals("dismiss"))
 				{
 					if (AdShownCallback != null)
 					{
@@ -164,8 +153,7 @@ public class AdManager : MonoBehaviour
 					GameManager.watchingAd = false;
 					GameManager.lastWatchAdEndTime = Time.time;
 				}
-				bool flag20 = state.Equals("banner-dismiss");
-				if (flag20)
+				if (state.Equals("banner-dismiss"))
 				{
 					if (AdShownCallback != null)
 					{
@@ -174,8 +162,7 @@ public class AdManager : MonoBehaviour
 					GameManager.watchingAd = false;
 					GameManager.lastWatchAdEndTime = Time.time;
 				}
-				bool flag21 = state.Equals("hide");
-				if (flag21)
+				if (state.Equals("hide"))
 				{
 					if (AdShownCallback != null)
 					{
