@@ -176,15 +176,13 @@ public class AdManager : MonoBehaviour
 			if (flag2)
 			{
 				HZInterstitialAd.SetDisplayListener(adDisplayListener);
-				bool flag3 = HZInterstitialAd.IsAvailable();
-				if (flag3)
+				if (HZInterstitialAd.IsAvailable())
 				{
 					HZInterstitialAd.Show();
 				}
 				else
 				{
-					bool flag4 = AdFailCallback != null;
-					if (flag4)
+					if (AdFailCallback != null)
 					{
 						AdFailCallback();
 					}
