@@ -214,34 +214,30 @@ public class AdManager : MonoBehaviour
 
 	public static bool HZInitialized()
 	{
-		bool flag = HeyzapAds.IsNetworkInitialized("admob");
-		bool flag2;
-		if (flag)
+		bool initialized;
+		if (HeyzapAds.IsNetworkInitialized("admob"))
 		{
-			flag2 = true;
+			initialized = true;
 		}
 		else
 		{
-			bool flag3 = HeyzapAds.IsNetworkInitialized("adcolony");
-			if (flag3)
+			if (HeyzapAds.IsNetworkInitialized("adcolony"))
 			{
-				flag2 = true;
+				initialized = true;
 			}
 			else
 			{
-				bool flag4 = HeyzapAds.IsNetworkInitialized("vungle");
-				if (flag4)
+				if (HeyzapAds.IsNetworkInitialized("vungle"))
 				{
-					flag2 = true;
+					initialized = true;
 				}
 				else
 				{
-					bool flag5 = HeyzapAds.IsNetworkInitialized("unityads");
-					flag2 = flag5;
+					initialized = HeyzapAds.IsNetworkInitialized("unityads");
 				}
 			}
 		}
-		return flag2;
+		return initialized;
 	}
 
 	public static void RequestIncentivizedAd()
