@@ -46,7 +46,7 @@ public class DebugConsole : MonoBehaviour
 	/// Sized from the screen when the component is created, so a later resolution change does not
 	/// resize it.
 	/// </summary>
-	private Rect m_rect = new Rect(10f, 10f, Screen.width - 20, Screen.height - 20);
+	private Rect m_rect = new Rect(PaddingX, PaddingY, Screen.width - 20, Screen.height - 20);
 
 	public static void EnsureInstance()
 	{
@@ -136,7 +136,7 @@ public class DebugConsole : MonoBehaviour
 		Prune();
 		// The rectangle is reused and moved down per line, so it has to be reset at the top of
 		// each pass.
-		m_rect.y = 10f;
+		m_rect.y = PaddingY;
 		for (int i = 0; i < m_entries.Count; i++)
 		{
 			DebugLogEntry debugLogEntry = m_entries[i];
