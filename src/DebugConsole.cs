@@ -73,11 +73,10 @@ public class DebugConsole : MonoBehaviour
 		// by.
 		if (entry.message.Contains("\n"))
 		{
-			string[] array = entry.message.Split('\n');
-			for (int i = 0; i < array.Length; i++)
+			string[] lines = entry.message.Split('\n');
+			for (int i = 0; i < lines.Length; i++)
 			{
-				DebugLogEntry item = new DebugLogEntry(array[i], entry.logType);
-				m_entries.Add(item);
+				m_entries.Add(new DebugLogEntry(lines[i], entry.logType));
 			}
 		}
 		else
