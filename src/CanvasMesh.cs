@@ -19,7 +19,7 @@ public class CanvasMesh : MonoBehaviour
 
 	public void RefreshMesh()
 	{
-		if ((bool)CustomMesh)
+		if (CustomMesh)
 		{
 			canvasRenderer.SetMaterial(material, null);
 			canvasRenderer.SetMesh(CustomMesh);
