@@ -20,15 +20,15 @@ internal class ScrollingUVsWater : MonoBehaviour
 
 	private void Awake()
 	{
-		Renderer component = GetComponent<Renderer>();
-		if (component == null)
+		Renderer renderer = GetComponent<Renderer>();
+		if (renderer == null)
 		{
 			Debug.LogError("Could not find renderer for '" + base.gameObject.name + "', disabling ScrollingUVs");
 			enabled = false;
 		}
 		else
 		{
-			thisMaterial = component.material;
+			thisMaterial = renderer.material;
 			offset = thisMaterial.mainTextureOffset;
 		}
 	}
