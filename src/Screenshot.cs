@@ -51,17 +51,16 @@ public class Screenshot : MonoBehaviour
 
 	public void CaptureScreenshot()
 	{
-		string text = "Screenshot_";
-		DateTime now = DateTime.Now;
-		text += now.ToString("yyyyMMdd_HHmmss");
-		text += ".png";
+		string path = "Screenshot_";
+		path += DateTime.Now.ToString("yyyyMMdd_HHmmss");
+		path += ".png";
 		if (!Application.isEditor)
 		{
-			text = Path.Combine(Application.persistentDataPath, text);
+			path = Path.Combine(Application.persistentDataPath, path);
 		}
-		Debug.Log("Screenshot saving to: " + text);
+		Debug.Log("Screenshot saving to: " + path);
 		// The multiplier scales the resolution, so a 1920×1080 view with a multiplier of 2 is
 		// written at 3840×2160.
-		ScreenCapture.CaptureScreenshot(text, sizeMultiplier);
+		ScreenCapture.CaptureScreenshot(path, sizeMultiplier);
 	}
 }
