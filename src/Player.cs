@@ -275,7 +275,7 @@ public class Player : MonoBehaviour
     {
         if (_rot == Vector2.zero) return;
 
-        targetRotation = Quaternion.Euler(0.0f, -(Mathf.Atan2(_rot.y, _rot.x) * 57.29578f) + 90, 0.0f);
+        targetRotation = Quaternion.Euler(0.0f, -(Mathf.Atan2(_rot.y, _rot.x) * Mathf.Rad2Deg) + 90, 0.0f);
     }
 
     public void RotateConstant(float _value)
