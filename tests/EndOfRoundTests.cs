@@ -216,7 +216,7 @@ namespace Tests
         {
             var settings = JsonNode.Parse(File.ReadAllText(Path.Combine(System.AppContext.BaseDirectory, "Resources", "RemoteSettings.json")));
             settings["Halloween"] = true;
-            string remote = Path.Combine(Path.GetTempPath(), "game-tests", System.Guid.NewGuid().ToString("N") + ".json");
+            string remote = Path.Combine(Path.GetDirectoryName(Game.NewSave(null)), "remote.json");
             File.WriteAllText(remote, settings.ToJsonString());
             using var game = Menu(null, remote);
             Round(game);
